@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using System.Collections.Generic;
+using System.Linq;
+using LocalizationTool;
+
+namespace LocalizationTool
+{
+    static class Files
+    {
+        /// <summary>
+        /// Build Filename with arbitrary postfix as long as not already there.
+        /// </summary>
+        /// <param name="Basefilename">full filename with extension</param>
+        /// <returns></returns>
+        public static string getNewName(string Basefilename)
+        {
+            string ret = "";
+            string BaseFilepurename=Path.GetDirectoryName(Basefilename);
+            string BaseFilefilename = Path.GetFileName(Basefilename);
+
+            int maxfilenr = 0;
+            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            {
+                string oldfilename2 = Path.GetFileName(oldfilename);
+                if (oldfilename2.StartsWith(BaseFilefilename))
+                {
+                    if (oldfilename2 != BaseFilefilename)
+                    {
+                        // Any other file whose name merely starts with the base name (e.g.
+                        // "a.txt.bak" or "a.txt2") makes int.Parse throw.
+                        string oldfilenr = oldfilename2.Substring(BaseFilefilename.Length + 1);
+                        int nr = int.Parse(oldfilenr);
+                        if (nr > maxfilenr) maxfilenr = nr;
+                    }
+                }
+            }
+            ret = Basefilename + "." + (maxfilenr + 1).ToString();
+            return ret;
+        }
+
+        /// <summary>
+        /// Make Backup with arbitrary postfix as long as not already there.
+        /// </summary>
+        /// <param name="Basefilename">full filename with extension</param>
+        /// <returns></returns>
+        public static string Backup(string Basefilename)
+        {
+            string n2 = getNewName(Basefilename);
+            // File.Copy without overwrite; the derived name is new by construction.
+            File.Copy(Basefilename, n2);
+            return n2;
+        }
+
+        /// <summary>
+        /// True as soon as any other file in the folder begins with the base name, numbered or not.
+        /// </summary>
+        public static bool wasBackuped(string Basefilename)
+        {
+            string BaseFilepurename = Path.GetDirectoryName(Basefilename);
+            string BaseFilefilename = Path.GetFileName(Basefilename);
+
+            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            {
+                string oldfilename2 = Path.GetFileName(oldfilename);
+                if (oldfilename2.StartsWith(BaseFilefilename))
+                {
+                    if (oldfilename2 != BaseFilefilename)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Keeps the numberOfKeeps highest-numbered backups and deletes the rest; zero or a
+        /// negative count deletes all but number 0.
+        /// </summary>
+        public static void removeOldBackups(string Basefilename, int numberOfKeeps)
+        {
+            string BaseFilepurename = Path.GetDirectoryName(Basefilename);
+            string BaseFilefilename = Path.GetFileName(Basefilename);
+            List<int> backuplist=new List<int>();
+
+            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            {
+                string oldfilename2 = Path.GetFileName(oldfilename);
+                if (oldfilename2.StartsWith(BaseFilefilename))
+                {
+                    if (oldfilename2 != BaseFilefilename)
+                    {
+                        // found find number
+                        string oldfilenr = oldfilename2.Substring(BaseFilefilename.Length + 1);
+                        backuplist.Add(int.Parse(oldfilenr));
+                    }
+                }
+            }
+            backuplist.Sort();
+            // Descending order, so the newest backups consume the keep count first. Example:
+            // backups 1..5 with keep 2 removes 3, 2 and 1.
+            backuplist.Reverse();
+            foreach (int entry in backuplist)
+            {
+                numberOfKeeps--;
+                if (numberOfKeeps < 0)
+                    if (entry != 0)
+                    {
+                        // delete backup files
+                        string f = Path.Combine(BaseFilepurename, Basefilename + "." + entry.ToString());
+                        File.Delete(f);
+                    }
+            }
+
+
+        }
+
+    }
+}
