@@ -9,6 +9,8 @@ using NPOI.HSSF.Util;
 
 namespace HMIListGenerator
 {
+    enum states { start, inBlock, gotCount, searchFirstInputfield, copyUntilSlashInputfield, searchIgnorableInputfield, inIgnorableInputfield }
+
     /// <summary>
     /// Line-oriented converters between the block XML and semicolon lists. Parsing is by line
     /// prefix and regex, so each tag must start its own line and carry its attributes on that line.

@@ -1,6 +1,12 @@
 namespace HMIListGenerator
 {
     /// <summary>
+    /// Data point types; -databaseMain writes 0x300 + the number, and T_LOGMAN and T_ANALOGMAN
+    /// match the DDS type codes 0x209 and 0x20A.
+    /// </summary>
+    enum DS_Types { T_BOOLEAN, T_ENUM_BOOLEAN, T_INTEGER, T_ENUM_INTEGER, T_ANALOG, T_TIME, T_STRING, T_TEXT, T_LOGMAN = 9, T_ANALOGMAN = 10 }
+
+    /// <summary>
     /// Holds one parsed data point line; a missing field only logs the line, and the point is still
     /// built with that field left at its default.
     /// </summary>

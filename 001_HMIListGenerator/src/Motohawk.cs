@@ -15,6 +15,8 @@ using System.Text.RegularExpressions;
 
 namespace HMIListGenerator
 {
+    enum SidparseStates { init, inEnum, inDataitem }
+
     /// <summary>
     /// Turns a definition file into a translator list, and a translated spreadsheet into a
     /// localization XML file. Both methods return true when they abort and false when they finish.

@@ -301,7 +301,7 @@ namespace HMIListGenerator
 
                 StreamWriter w = new StreamWriter(File.Create(TargetFilename));
                 w.WriteLine("Status ; Index ; name");
-                string[][] IaN = myNamesAndIds.IndicesAndNames;
+                System.Collections.ArrayList IaN = myNamesAndIds.IndicesAndNames;
                 foreach (string[] elem in IaN)
                 {
                     // Indices starting with '_' are left out, as in the CSV export.

@@ -7,6 +7,11 @@ using System.Collections;
 namespace HMIListGenerator
 {
     /// <summary>
+    /// The three object lists; each name is written into the section header.
+    /// </summary>
+    enum eds_objects_type { Mandatory, Optional, Manufacturer }
+
+    /// <summary>
     /// Holds the FileInfo section values. Each value is read from one macro line, has its double
     /// quotes removed and then gets its placeholders replaced, in that order. A key that is absent
     /// gives an empty string, so that entry is left out when written.

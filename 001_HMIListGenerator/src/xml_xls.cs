@@ -24,7 +24,7 @@ namespace HMIListGenerator
             dynamic xApp = null;
             Workbook xWorkBook = null;
             Worksheet xWorkSheet = null;
-            xApp = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            xApp = new Application();
 
             xApp.Visible = true;
             xWorkBook = xApp.Workbooks.Add(1);
@@ -148,7 +148,7 @@ namespace HMIListGenerator
                     File.Delete(tempfilename);
 
                 dynamic xApp = null;
-                xApp = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                xApp = new Application();
                 xApp.Visible = false;
                 // With alerts off, Excel does not stop to ask about format loss when saving in the
                 // older .xls format.
@@ -637,7 +637,7 @@ namespace HMIListGenerator
                 fs3.Close();
 
                 dynamic xApp = null;
-                xApp = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                xApp = new Application();
                 xApp.Visible = false;
                 var xWorkBook = xApp.Workbooks.Open(tempdest, Missing.Value,
                                           Missing.Value, Missing.Value, Missing.Value, Missing.Value,
