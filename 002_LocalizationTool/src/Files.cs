@@ -110,7 +110,7 @@ namespace LocalizationTool
                     if (entry != 0)
                     {
                         // delete backup files
-                        string f = Path.Combine(BaseFilepurename, Basefilename + "." + entry.ToString());
+                        string f = Path.Combine(BaseFilepurename, BaseFilefilename + "." + entry.ToString());
                         File.Delete(f);
                     }
             }
