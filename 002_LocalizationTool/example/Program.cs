@@ -118,17 +118,17 @@ namespace LocalizationToolExample
             Console.WriteLine();
             Console.WriteLine("== Processes");
             Console.WriteLine("ExecuteCommand(hostname, redirected) -> " + Processes.ExecuteCommand(dir, "hostname", "", true, true));
-            Console.WriteLine("IsProcessOpen(\"LocalizationToolExample\") -> " + Processes.IsProcessOpen("LocalizationToolExample"));
+            Console.WriteLine("IsProcessOpen(\"LocalizationToolExample\") -> " + IsOpen("LocalizationToolExample"));
             // A copy under a name of its own, so killProcess ends only the process started here.
             bool windows = Path.DirectorySeparatorChar == '\\';
             string sleeper = Path.Combine(dir, windows ? "ltsleeper.exe" : "ltsleeper");
             File.Copy(windows ? typeof(Program).Assembly.Location : "/bin/sleep", sleeper);
             Processes.ExecuteCommand(dir, sleeper, "30", false, false);
             Thread.Sleep(500);
-            Console.WriteLine("started ltsleeper 30; IsProcessOpen(\"ltsleeper\") -> " + Processes.IsProcessOpen("ltsleeper"));
+            Console.WriteLine("started ltsleeper 30; IsProcessOpen(\"ltsleeper\") -> " + IsOpen("ltsleeper"));
             Processes.killProcess("ltsleeper");
             Thread.Sleep(500);
-            Console.WriteLine("killProcess(\"ltsleeper\"); IsProcessOpen(\"ltsleeper\") -> " + Processes.IsProcessOpen("ltsleeper"));
+            Console.WriteLine("killProcess(\"ltsleeper\"); IsProcessOpen(\"ltsleeper\") -> " + IsOpen("ltsleeper"));
 
             Console.WriteLine();
             Console.WriteLine("== WWResource");
@@ -142,6 +142,24 @@ namespace LocalizationToolExample
             Console.WriteLine("== Langu");
             Langu langu = new Langu(2, 7, "de");
             Console.WriteLine("new Langu(2, 7, \"de\") -> position " + langu.position + ", enumvalue " + langu.enumvalue + ", shortcut " + langu.shortcut);
+        }
+
+        /// <summary>
+        /// Processes.IsProcessOpen; on Mono a process that ends while it reads the names makes it
+        /// throw, so it is asked again.
+        /// </summary>
+        static bool IsOpen(string name)
+        {
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    return Processes.IsProcessOpen(name);
+                }
+                catch (InvalidOperationException) when (i < 10)
+                {
+                }
+            }
         }
 
         /// <summary>The names of the files in a folder, sorted.</summary>
