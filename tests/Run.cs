@@ -1,11 +1,18 @@
 using System;
 using System.IO;
+using System.Reflection;
 
 namespace Tests
 {
-    /// <summary>Runs the jobs as a user's command line does, in a new temporary folder.</summary>
+    /// <summary>Runs the 001 program's Main as a user's command line does, in a new temporary folder.</summary>
     static class Run
     {
+        public static int HMIListGenerator(params string[] args)
+        {
+            MethodInfo main = typeof(HMIListGenerator.Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            return (int)main.Invoke(null, new object[] { args });
+        }
+
         /// <summary>A new empty folder, made the current one; files named in the jobs' arguments are relative to it.</summary>
         public static string InNewFolder()
         {
