@@ -237,7 +237,8 @@ namespace HMIListGenerator
                 if (IfPosition < 0) break;      // no "#if" found: we're done
                 if_ ifitem = (if_)preprolist[IfPosition];
                 ExpressionParser exp_ = new ExpressionParser(definesdictionary);
-                ifitem.value = exp_.replace(ifitem.value);      // replace all macros
+                if (!ifitem.value.StartsWith("#ifdef") && !ifitem.value.StartsWith("#ifndef"))
+                    ifitem.value = exp_.replace(ifitem.value);      // replace all macros; #ifdef and #ifndef test the name itself
                 int ElsePosition = -1, EndifPosition = -1;
                 getElseAndEndifPosition(preprolist, IfPosition, ref ElsePosition, ref EndifPosition);
                 bool ProcessorResult;
