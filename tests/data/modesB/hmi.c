@@ -1,0 +1,1 @@
+mIndex( kIdxPump , 0 )

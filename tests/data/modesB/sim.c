@@ -1,0 +1,5 @@
+mListhead( RegionMain , kRegion_Normal , kSource_X , kIdxPump )
+mHistory( 0 , 0 , 0 , 0 )
+mIndex( kIdxAM1 , 0 )
+mIndex( kIdxPump , 0 )
+mListend( RegionMain )
