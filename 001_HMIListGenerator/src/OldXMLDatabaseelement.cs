@@ -8,8 +8,7 @@ namespace HMIListGenerator
     {
         /// <summary>
         /// Every field starts as an empty string so it can be concatenated or compared without null
-        /// checks. The exceptions are namespace1, namespace2 and namespace3, which are not set here
-        /// and stay null.
+        /// checks.
         /// </summary>
         public OldXMLDatabaseelement()
         {
@@ -28,6 +27,9 @@ namespace HMIListGenerator
             GAPCategory = "";
             GAPBlockName = "";
             GAPField = "";
+            namespace1 = "";
+            namespace2 = "";
+            namespace3 = "";
             layout = "";
             descript_00 = "";
             format_00 = "";
@@ -96,9 +98,6 @@ namespace HMIListGenerator
         public string GAPCategory;
         public string GAPBlockName;
         public string GAPField;
-        /// <summary>
-        /// These three fields are the only ones left null by the constructor.
-        /// </summary>
         public string namespace1;
         public string namespace2;
         public string namespace3;
