@@ -1,0 +1,3 @@
+#define VARIANT 2
+#define HAS_X
+#define LIMIT 500
