@@ -176,6 +176,28 @@ namespace Tests
             Assert.Equal(kept ? Read("p.xml") : "<db>\n</db>\n", Read("out.xml"));
         }
 
+        /// <summary>ramnil.xml: a writable RAM entry X (index 5) and a NIL entry Y (index 6) without level or limits.</summary>
+        [Fact]
+        public void MakeSidGivesWritableRamEntriesDeviceOnlyWriteAndLeavesNilOut()
+        {
+            Run.InNewFolder();
+            Assert.Equal(0, Run.HMIListGenerator("-OldXML_makeSID", Run.Data("modesF/ramnil.xml"), "out.sid", "S", "S", "1", "2", "3"));
+            string s = Read("out.sid");
+            Assert.Contains("        <DataItem Name=\"5 X\" Access=\"DeviceOnlyWrite\">\n", s);
+            Assert.DoesNotContain("Handle=\"2215641094\"", s);
+        }
+
+        [Fact]
+        public void MakeDatabasePointsNilEntriesAtZero()
+        {
+            Run.InNewFolder();
+            Assert.Equal(0, Run.HMIListGenerator("-MakeDatabase", Run.Data("modesF/ramnil.xml"), "db.c", "names.h", "macros.h"));
+            string db = Read("db.c");
+            Assert.Contains("const DDSInteger DDS_1 =\n{\n  (INTEGER*)&Zero, //variable address\n  0, //default\n  0, //minimum\n  9999, //maximum\n};\n", db);
+            Assert.Contains("    6, //index\n    T_INTEGER, //datatype\n    0, //codelevel read\n    0, //codelevel write\n"
+                + "    ( 0 | FLAG_R| FLAG_LONG| FLAG_Default| 0 ), //flags\n", db);
+        }
+
         [Fact]
         public void ExtractFromOldDBWithTooFewArgumentsFails()
         {
