@@ -112,10 +112,11 @@ namespace Microsoft.Office.Interop.Excel
                     }
                 }
                 for (int c = 0; c < lastColumn; c++)
-                {
                     to.SetColumnWidth(c, from.GetColumnWidth(c));
-                    to.SetColumnHidden(c, from.IsColumnHidden(c));
-                }
+                // A hidden column may lie beyond the cells (256 is the .xls limit).
+                for (int c = 0; c < 256; c++)
+                    if (from.IsColumnHidden(c))
+                        to.SetColumnHidden(c, true);
             }
         }
     }
