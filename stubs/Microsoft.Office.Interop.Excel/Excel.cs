@@ -44,7 +44,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         IWorkbook book;
 
-        public Workbook(IWorkbook book) { this.book = book; }
+        internal Workbook(IWorkbook book) { this.book = book; }
 
         public Sheets Sheets { get { return new Sheets(book); } }
         public bool CheckCompatibility { get; set; }
@@ -125,12 +125,12 @@ namespace Microsoft.Office.Interop.Excel
     {
         IWorkbook book;
 
-        public Sheets(IWorkbook book) { this.book = book; }
+        internal Sheets(IWorkbook book) { this.book = book; }
 
-        /// <summary>A sheet by its 1-based number or by its name.</summary>
+        /// <summary>A sheet by its 1-based number.</summary>
         public object this[object Index]
         {
-            get { return new Worksheet(Index is string ? book.GetSheet((string)Index) : book.GetSheetAt((int)Index - 1)); }
+            get { return new Worksheet(book.GetSheetAt((int)Index - 1)); }
         }
     }
 
@@ -138,7 +138,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         ISheet sheet;
 
-        public Worksheet(ISheet sheet) { this.sheet = sheet; }
+        internal Worksheet(ISheet sheet) { this.sheet = sheet; }
 
         public Range Cells { get { return new Range(sheet, 0, 0); } }
     }
@@ -152,7 +152,7 @@ namespace Microsoft.Office.Interop.Excel
         ISheet sheet;
         int row, column;
 
-        public Range(ISheet sheet, int row, int column)
+        internal Range(ISheet sheet, int row, int column)
         {
             this.sheet = sheet;
             this.row = row;
