@@ -80,6 +80,40 @@ namespace Tests
             Assert.Equal("01.05", book.GetSheet("Logicmanager").GetRow(2).GetCell(1).StringCellValue);
         }
 
+        [Fact]
+        public void MotoHawkTranslatorExportListsEnumElementsDataItemsAndUnits()
+        {
+            Run.InNewFolder();
+            // in.sid's item "201 Hidden" is HiddenRead and is left out with its unit.
+            Assert.Equal(0, Run.HMIListGenerator("-MotoHawkTranslatorExport", ";", "0", Run.Data("loc/in.sid"), "tr.csv"));
+            Assert.Equal(new[] {
+                ";\"--------------Enumerations-------------\"", ";\"Enum-name\";\"English\";\"language2\"",
+                "\"E\";\"ENUM_12\";\"Off\"", "\"E\";\"ENUM_12\";\"On\"", "\"E\";\"ENUM_13\";\"Off\"",
+                ";\"--------------Dataitems-------------\"", ";\" \";\"English\";\"language2\"",
+                "\"D\";;\"200 Breaker\"",
+                ";\"--------------Units-------------\"", ";\"Dataitem-name\";\"English\";\"language2\"",
+                "\"U\";\"200 Breaker\";\"V\"", "END" }, Lines("tr.csv"));
+        }
+
+        [Theory]
+        [InlineData("1", "\"E double\";\"ENUM_13\";\"Off\"")]
+        [InlineData("2", ";\"--------------Dataitems-------------\"")]
+        public void MotoHawkTranslatorExportMarksOrDropsARepeatedElement(string flagDouble, string fifthLine)
+        {
+            Run.InNewFolder();
+            Run.HMIListGenerator("-MotoHawkTranslatorExport", ";", flagDouble, Run.Data("loc/in.sid"), "tr.csv");
+            Assert.Equal(fifthLine, Lines("tr.csv")[4]);
+        }
+
+        [Fact]
+        public void MotoHawkTranslatorExportWritesNothingForAnElementWithoutName()
+        {
+            Run.InNewFolder();
+            File.WriteAllText("bad.sid", "<Enumeration Name=\"ENUM_12\">\n<Element Value=\"0\"/>\n</Enumeration>\n");
+            Run.HMIListGenerator("-MotoHawkTranslatorExport", ";", "0", "bad.sid", "tr.csv");
+            Assert.False(File.Exists("tr.csv"));
+        }
+
         /// <summary>A translator sheet as -MotoHawkTranslatorExport writes it, with translations in column 4.</summary>
         static void TranslatorSheet(string file)
         {

@@ -69,7 +69,11 @@ namespace HMIListGenerator
                         }
                         break;
                     case states.inBlock:
-                        if (line.StartsWith("<RepeatGroup Name=\"RPTnmspace\""))
+                        if (line.StartsWith("</Block>"))
+                        {
+                            state = states.start;
+                        }
+                        else if (line.StartsWith("<RepeatGroup Name=\"RPTnmspace\""))
                         {
                             state = states.gotCount;
                             Regex r = new Regex("^.* RepeatCount=\"([^\"]*)\".*$");
@@ -230,13 +234,16 @@ namespace HMIListGenerator
                         }
                         break;
                     case states.inBlock:
-                        if (line.StartsWith("<RepeatGroup Name=\"RPTnmspace\""))
+                        if (line.StartsWith("</Block>"))
+                        {
+                            state = states.start;
+                        }
+                        else if (line.StartsWith("<RepeatGroup Name=\"RPTnmspace\""))
                         {
                             // The three groups split the line around the count value so the
                             // indentation and other attributes of lineOrig are kept.
                             Regex r = new Regex("^(.* RepeatCount=\")([^\"]*)(\".*)$");
-                            // Blocks without a CSV row stay in inBlock and are copied unchanged
-                            // until the next block, because inBlock never returns to start.
+                            // Blocks without a CSV row are copied unchanged.
                             if (theCorrection != null)
                             {
                                 sw.WriteLine(r.Replace(lineOrig, "$1") + theCorrection.RepeatCount + r.Replace(lineOrig, "$3"));
@@ -540,7 +547,11 @@ namespace HMIListGenerator
                         // Fields still holding their flag value were not found in the block, so
                         // only those are inserted here, and only when they differ from the
                         // default. Returning to start ends editing for this block.
-                        if (line.StartsWith("<OutputField "))
+                        if (line.StartsWith("</Block>"))
+                        {
+                            state = states.start;
+                        }
+                        else if (line.StartsWith("<OutputField "))
                         {
                             if (theCorrection != null)
                             {
