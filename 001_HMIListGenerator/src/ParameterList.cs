@@ -76,8 +76,8 @@ namespace HMIListGenerator
 
                     //find DDS Element
                     DDSElement DDSElement = null;
-                    // If no DDS entry matches, DDSElement stays null. The default and range cases
-                    // then throw, while the scaling falls back to 1.
+                    // If no DDS entry matches, DDSElement stays null. The default and range are
+                    // then left empty, and the scaling falls back to 1.
                     foreach (DDSElement ele in DDSlist)
                     {
                         if (ele.LinkDDS == linkDDS)
@@ -179,9 +179,10 @@ namespace HMIListGenerator
                         }
 
                         // Defaults and ranges are written as default, min, max. Booleans are
-                        // always 0 to 1 and strings always have a maximum of 40.
+                        // always 0 to 1 and strings always have a maximum of 40. Without a DDS
+                        // they are empty, as for a time value.
                         PlainFile.Write(MainElement.levelW.ToString() + ",");
-                        switch (me.type)
+                        switch (DDSElement == null ? DS_Types.T_TIME : me.type)
                         {
                             case DS_Types.T_BOOLEAN:
                                 PlainFile.Write((DDSElement.DefaultBool ? "1" : "0") + ",0,1,");

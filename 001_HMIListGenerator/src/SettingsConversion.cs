@@ -786,12 +786,12 @@ namespace HMIListGenerator
             {
                 // Only new parameters with an index that no row claimed are considered, and only
                 // writable ones (FLAG_W) that are not DeviceOnlyWrite and not bitfields. An index
-                // with no flags leaves flags null, so Contains would throw.
+                // with no flags in the coder file is left out.
                 if ((e.index != "") && !AllConvertedNewIndices.Contains(e.index))
                 {
                     string flags = "";
                     theFlags.TryGetValue(e.index, out flags);
-                    if (flags.Contains("FLAG_W") && (e.access != "DeviceOnlyWrite") && ! theBitfields.Contains(e.index))
+                    if (flags != null && flags.Contains("FLAG_W") && (e.access != "DeviceOnlyWrite") && ! theBitfields.Contains(e.index))
                     {
                         // A parameter whose index also exists in the old file is copied one to
                         // one; otherwise it is added with its default value from the coder file.
