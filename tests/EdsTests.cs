@@ -25,13 +25,16 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("merge/macro.txt", "PRODUCT")]        // NAME=VALUE without '='
-        [InlineData("merge/macro.txt", "A=B=C")]          // more than one '='
-        [InlineData("merge/nomacro.txt", "PRODUCT=Demo")] // macro file missing
-        public void EdsWithWrongArgumentExitsOneAndWritesNothing(string macro, string placeholder)
+        [InlineData("merge/macro.txt", "out.eds", "PRODUCT")]        // NAME=VALUE without '='
+        [InlineData("merge/macro.txt", "out.eds", "A=B=C")]          // more than one '='
+        [InlineData("merge/nomacro.txt", "out.eds", "PRODUCT=Demo")] // macro file missing
+        [InlineData("merge/macro.txt")]                              // no target
+        public void EdsWithWrongArgumentExitsOneAndWritesNothing(string macro, params string[] rest)
         {
             Run.InNewFolder();
-            Assert.Equal(1, Run.HMIListGenerator("-eds", Run.Data(macro), "out.eds", placeholder));
+            var args = new System.Collections.Generic.List<string> { "-eds", Run.Data(macro) };
+            args.AddRange(rest);
+            Assert.Equal(1, Run.HMIListGenerator(args.ToArray()));
             Assert.False(File.Exists("out.eds"));
         }
     }
