@@ -14,23 +14,6 @@ namespace Tests
             return Run.Data("modesA/" + name);
         }
 
-        /// <summary>Runs the program with the console captured; returns what it printed.</summary>
-        static string Printed(out int rc, params string[] args)
-        {
-            TextWriter old = Console.Out;
-            var sw = new StringWriter();
-            Console.SetOut(sw);
-            try
-            {
-                rc = Run.HMIListGenerator(args);
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            return sw.ToString();
-        }
-
         /// <summary>Writes a BMP file with a 40-byte info header, 16 palette entries and the given rows (stored bottom-up).</summary>
         static void Bmp(string path, int width, byte[][] rows, short bits = 4, int compression = 0, string magic = "BM")
         {
@@ -196,7 +179,7 @@ namespace Tests
         {
             Run.InNewFolder();
             File.WriteAllLines("in.s", new[] { "_staHMI_List:", ".short 1", bad });
-            string printed = Printed(out int rc, "-hmi", "L", "in.s", "out.txt");
+            int rc = Run.HMIListGenerator(out string printed, "-hmi", "L", "in.s", "out.txt");
             Assert.Contains("cannot understand line 3<" + bad + ">", printed);
             Assert.False(File.Exists("out.txt"));
         }
@@ -215,7 +198,8 @@ namespace Tests
             string[] args = mode == "-enumdefs"
                 ? new[] { mode, "coder.txt", D("db.xml"), "out.txt" }
                 : new[] { mode, "x", "coder.txt", "out.txt" };
-            Assert.Contains(message + ". -->aborting", Printed(out int rc, args));
+            Run.HMIListGenerator(out string printed, args);
+            Assert.Contains(message + ". -->aborting", printed);
         }
 
         [Theory]
@@ -245,7 +229,7 @@ namespace Tests
         public void LanguageResourcesWarnsOfLongTextsExceptForLanguage00AndExcludedLayouts()
         {
             Run.InNewFolder();
-            string printed = Printed(out int rc, "-languageResources", "V", "00:US", "6", "hidden:calib", D("db.xml"), "lr_00.txt", "lr_US.txt");
+            int rc = Run.HMIListGenerator(out string printed, "-languageResources", "V", "00:US", "6", "hidden:calib", D("db.xml"), "lr_00.txt", "lr_US.txt");
             Assert.Equal(0, rc);
             Assert.Equal(new[] {
                 "WARNING: Index 11, <US> : Text has 14 bytes, longer than allowed 6-1",
@@ -257,7 +241,7 @@ namespace Tests
         public void LanguageResourcesNeedsOneFilePerLanguage()
         {
             Run.InNewFolder();
-            string printed = Printed(out int rc, "-languageResources", "V", "00:US", "40", "x", D("db.xml"), "lr_00.txt");
+            int rc = Run.HMIListGenerator(out string printed, "-languageResources", "V", "00:US", "40", "x", D("db.xml"), "lr_00.txt");
             Assert.Equal(1, rc);
             Assert.Contains("ERROR: -languageResources : parameters inconsistent", printed);
             Assert.False(File.Exists("lr_00.txt"));
@@ -268,7 +252,7 @@ namespace Tests
         {
             Run.InNewFolder();
             File.WriteAllText("db.xml", "<mainlist><dataset>");
-            string printed = Printed(out int rc, "-indexnames", "db.xml", "i.h");
+            int rc = Run.HMIListGenerator(out string printed, "-indexnames", "db.xml", "i.h");
             Assert.Contains("Invalid xml file  -->aborted", printed);
             Assert.False(File.Exists("i.h"));
         }

@@ -17,29 +17,12 @@ namespace Tests
             return Run.Data("modesB/" + name);
         }
 
-        /// <summary>Runs Main and gives what it printed.</summary>
-        static int RunPrinting(out string printed, params string[] args)
-        {
-            TextWriter console = Console.Out;
-            StringWriter capture = new StringWriter();
-            Console.SetOut(capture);
-            try
-            {
-                return Run.HMIListGenerator(args);
-            }
-            finally
-            {
-                Console.SetOut(console);
-                printed = capture.ToString();
-            }
-        }
-
         [Fact]
         public void InternalDoesNothingAndSucceeds()
         {
             Run.InNewFolder();
             string printed;
-            Assert.Equal(0, RunPrinting(out printed, "-internal"));
+            Assert.Equal(0, Run.HMIListGenerator(out printed, "-internal"));
             Assert.Equal("done", printed.Trim());
         }
 
@@ -49,7 +32,7 @@ namespace Tests
             Run.InNewFolder();
             string printed;
             // Mode names are matched case-sensitively.
-            Assert.Equal(1, RunPrinting(out printed, "-hmicheck", "a", "b"));
+            Assert.Equal(1, Run.HMIListGenerator(out printed, "-hmicheck", "a", "b"));
             Assert.Equal("unknown mode <-hmicheck>  -->aborted", printed.Trim());
         }
 
@@ -58,7 +41,7 @@ namespace Tests
         {
             Run.InNewFolder();
             string printed;
-            Assert.Equal(1, RunPrinting(out printed));
+            Assert.Equal(1, Run.HMIListGenerator(out printed));
             Assert.StartsWith("Exception", printed);
         }
 

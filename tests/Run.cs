@@ -13,6 +13,23 @@ namespace Tests
             return (int)main.Invoke(null, new object[] { args });
         }
 
+        /// <summary>Runs the 001 program's Main and gives what it printed.</summary>
+        public static int HMIListGenerator(out string printed, params string[] args)
+        {
+            TextWriter console = Console.Out;
+            StringWriter capture = new StringWriter();
+            Console.SetOut(capture);
+            try
+            {
+                return HMIListGenerator(args);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                printed = capture.ToString();
+            }
+        }
+
         /// <summary>A new empty folder, made the current one; files named in the jobs' arguments are relative to it.</summary>
         public static string InNewFolder()
         {
