@@ -27,7 +27,7 @@ namespace TelegramMapper
                 // Overwrites any ServicePack.out already in the package folder.
                 System.IO.File.Copy(Path.Combine(path_execution, "ServicePack.out"), filepathname_ServicePack, true);
 
-                filepathname_HMIListgenerator = Path.Combine(path_execution, "HmiListgenerator.exe");
+                filepathname_HMIListgenerator = Path.Combine(path_execution, "HMIListGenerator.exe");
             }
 
             // The first line, 2, matches the two command lines that follow.

@@ -359,7 +359,7 @@ public class Dataset
         // The comment was already taken from the text after '#'. Here the text after the separator
         // token is used instead and replaces it.
         line = line.Trim();
-        line = line.Substring(parts[0].Count());
+        line = line.Substring(parts[0].Count()).Trim();
         result = new Dataset(TypesEnum.infoFromGUI(TypesEnum.SEPARATOR), null,
         TypesSizes.Emptysize, "", "", "", line);
       }
