@@ -10,7 +10,7 @@ namespace TelegramMapper
             // extraction path.
             string path_base = PackageHandler.path_base();
 
-            string path_execution = System.Windows.Forms.Application.StartupPath;
+            string path_execution = System.AppDomain.CurrentDomain.BaseDirectory;
 
             string filepathname_ServicePack;
             string filepathname_HMIListgenerator;
