@@ -147,6 +147,19 @@ namespace Tests
         }
 
         [Fact]
+        public void XLStoXML_3args_ReadsATemplateExportBackWithEveryLanguageAndWithoutTheEndMarker()
+        {
+            InFolderWith("fr.xml", "tpl.xls");
+            Assert.Equal(0, Run.HMIListGenerator("-XMLtoXLS", "fr.xml", "tpl.xls", "out.xls", "", "", "", "", "", "", "", ""));
+            Assert.Equal(0, Run.HMIListGenerator("-XLStoXML", "out.xls", "back.xml"));
+
+            // The sheet holds 00 DE US FR side by side from column F, then the 49999 row.
+            Assert.Equal(new[] { "100" }, Indices("back.xml"));
+            foreach (string field in new[] { "descript_00", "descript_DE", "descript_US", "descript_FR", "comment" })
+                Assert.Equal(Field("fr.xml", "100", field), Field("back.xml", "100", field));
+        }
+
+        [Fact]
         public void XLStoXML_MergesColumnOfXlsxIntoDatabase()
         {
             InFolderWith("db.xml", "tr.xlsx");

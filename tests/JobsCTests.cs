@@ -96,6 +96,8 @@ namespace Tests
 
             Assert.Equal(new[] { "200, RatedVolt,RW,Para,Short,2,400,0,1000,\"Rated voltage\",1",
                 "201, ,RWM,Para,Multi,2,1,0,1,\"\",1",
+                // 203 and 202 have no DDS; each has its own width and write level
+                "203, ,R,Para,Long,4,,,,\"\",1",
                 "202, ,R,Para,Short,0,,,,\"\",1" }, File.ReadAllLines("out.csv"));
         }
 

@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ParaDocWritesTheLogicManagerDefaultReadableInTheCustomerSettingCell()
+        public void ParaDocWritesTheLogicManagerDefaultReadableAndTheRangeOfABoolean()
         {
             Run.InNewFolder();
             Assert.Equal(0, Run.HMIListGenerator("-ParaDoc", "REPEAT STATES", Run.Data("loc/database.xml"), Run.Data("loc/coder.txt"), Run.Data("loc/cdr.txt"), "Doc_DE.xls"));
@@ -71,8 +71,11 @@ namespace Tests
             using (FileStream f = File.OpenRead("Doc_DE.xls"))
                 book = new HSSFWorkbook(f);
             IRow header = book.GetSheet("Parameter").GetRow(1);
-            IRow row = book.GetSheet("Parameter").GetRow(2);
+            IRow row = book.GetSheet("Parameter").GetRow(3);
             int customer = header.Cells.First(c => c.StringCellValue == "<Customer setting>").ColumnIndex;
+            int range = header.Cells.First(c => c.StringCellValue == "<Setting range>").ColumnIndex;
+            // 201 is a plain T_BOOLEAN without a unit.
+            Assert.Equal("0 to 1 ", book.GetSheet("Parameter").GetRow(2).GetCell(range).StringCellValue);
             Assert.Equal("200", row.GetCell(9).StringCellValue);
             Assert.Equal("Schalter", row.GetCell(10).StringCellValue);
             Assert.Equal("01.05 00.00 12.02 00.00 00.00 00.00 00.00", row.GetCell(customer).StringCellValue);

@@ -518,11 +518,8 @@ namespace HMIListGenerator
                                     {
                                         case DS_Types.T_BOOLEAN:
                                             l.Add("");
-                                            // Booleans pass the enumstrings list even when it is
-                                            // empty. In mode 1 that gives an empty setting range
-                                            // instead of "0 to 1".
-                                            l.AddRange(MinMaxDefaultUnit(enumstrings, "0", "1", DDSElement.DefaultBool ? "1" : "0", unit, mode));
-                                            if (mode == 1) l.Add(CustomerSetting(enumstrings, ""));
+                                            l.AddRange(MinMaxDefaultUnit(null, "0", "1", DDSElement.DefaultBool ? "1" : "0", unit, mode));
+                                            if (mode == 1) l.Add(CustomerSetting(null, ""));
                                             break;
                                         case DS_Types.T_ENUM_BOOLEAN:
                                             l.Add("");

@@ -86,18 +86,6 @@ namespace HMIListGenerator
                             break;
                         }
                     }
-                    //find Main Element
-                    Mainlistelement MainElement = null;
-                    // The flags and the write level come from the first main entry with the same
-                    // DDS link, which may be a different entry than me.
-                    foreach (Mainlistelement ele in Mainlist)
-                    {
-                        if (ele.LinkDDS == linkDDS)
-                        {
-                            MainElement = ele;
-                            break;
-                        }
-                    }
 
                     if (me.type != DS_Types.T_TEXT)
                     {
@@ -117,7 +105,7 @@ namespace HMIListGenerator
                             case DS_Types.T_INTEGER:
                                 // Bits 5 and 6 of the flags select the width and sign: 0 gives
                                 // Short (or Cosphi), 32 Ushort, 64 Long and 96 ULong.
-                                int TYPE = MainElement.flags & 96;
+                                int TYPE = me.flags & 96;
                                 switch (TYPE)
                                 {
                                     case 0:
@@ -141,7 +129,7 @@ namespace HMIListGenerator
                                 PlainFile.Write("Multi,");
                                 break;
                             case DS_Types.T_ANALOG:
-                                int TYPE2 = MainElement.flags & 96;
+                                int TYPE2 = me.flags & 96;
                                 switch (TYPE2)
                                 {
                                     case 0:
@@ -181,7 +169,7 @@ namespace HMIListGenerator
                         // Defaults and ranges are written as default, min, max. Booleans are
                         // always 0 to 1 and strings always have a maximum of 40. Without a DDS
                         // they are empty, as for a time value.
-                        PlainFile.Write(MainElement.levelW.ToString() + ",");
+                        PlainFile.Write(me.levelW.ToString() + ",");
                         switch (DDSElement == null ? DS_Types.T_TIME : me.type)
                         {
                             case DS_Types.T_BOOLEAN:

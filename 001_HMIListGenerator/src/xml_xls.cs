@@ -338,11 +338,9 @@ namespace HMIListGenerator
                     string lng = Languages.Names[i];
                     if (languages.Contains(lng))
                     {
-                        // Cells are read at 5 + i, the position in the full language list, so this
-                        // lines up only when the sheet carries every language up to the last one
-                        // it uses, in list order. index counts the language columns found, giving
-                        // the comment column just after them.
-                        string str = _stringFromCell(cr.GetCell(5 + i));
+                        // Each language is read at its own header column. index counts the
+                        // language columns found, giving the comment column just after them.
+                        string str = _stringFromCell(cr.GetCell(5 + languages.IndexOf(lng)));
                         lngnames[i] = str;
                         index++;
                     }
@@ -355,10 +353,11 @@ namespace HMIListGenerator
                     _stringFromCell(cr.GetCell(2)),
                     _stringFromCell(cr.GetCell(3)),
                     lngnames);
+                // Reading stops at the end-marker row, which is not written.
+                if (de.index == "49999") break;
                 wr.Write(de.asString(languages));
 
-                // The end-marker row is also written to the output before the loop stops.
-                if ((de.index == "49999") || (row > 50100)) break;
+                if (row > 50100) break;
                 row++;
             }
 
