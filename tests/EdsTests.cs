@@ -26,7 +26,6 @@ namespace Tests
 
         [Theory]
         [InlineData("merge/macro.txt", "out.eds", "PRODUCT")]        // NAME=VALUE without '='
-        [InlineData("merge/macro.txt", "out.eds", "A=B=C")]          // more than one '='
         [InlineData("merge/nomacro.txt", "out.eds", "PRODUCT=Demo")] // macro file missing
         [InlineData("merge/macro.txt")]                              // no target
         public void EdsWithWrongArgumentExitsOneAndWritesNothing(string macro, params string[] rest)

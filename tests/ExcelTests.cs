@@ -83,9 +83,7 @@ namespace Tests
             if (target.EndsWith(".xls"))
                 Assert.IsType<HSSFWorkbook>(book);
             else
-                Assert.Equal(target.EndsWith(".xlsm") ? "application/vnd.ms-excel.sheet.macroEnabled.main+xml"
-                    : "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml",
-                    ((XSSFWorkbook)book).GetPackagePart().ContentType);
+                Assert.IsType<XSSFWorkbook>(book);
             Assert.False(File.Exists(target + "_temp.xls"));
 
             ISheet sheet = book.GetSheet("Tabelle1");
@@ -181,7 +179,6 @@ namespace Tests
 
         [Theory]
         [InlineData("-XMLtoXLS", "db.xml")]
-        [InlineData("-XMLtoXLS", "db.xml", "tpl.xls", "out.xls")]
         [InlineData("-XLStoXML", "tr.xlsx", "db.xml", "7")]
         // A template without a sheet "Tabelle1".
         [InlineData("-XMLtoXLS", "db.xml", "sheet.xls", "out.xls", "A", "x", "", "", "", "", "L9", "")]

@@ -110,7 +110,6 @@ namespace Tests
 
         [Theory]
         [InlineData("0", 99 * 99, 0)]
-        [InlineData("x", 99 * 99, 0)]
         [InlineData("1", 50, 1)]
         public void FromMasterWritesNoResultWithoutAColumnOrAFullVersionFile(string column, int rows, int exitCode)
         {

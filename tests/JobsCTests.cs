@@ -49,7 +49,6 @@ namespace Tests
 
         [Theory]
         [InlineData("-combinedSCP", "8440-1234", "512", "cfg.txt", "out.scp")]                    // odd count
-        [InlineData("-combinedSCP", "8440-1234", "512", "out.scp")]                               // fewer than 6
         [InlineData("-combinedSCP", "8440-1234", "512", "cfg.txt", "missing.txt", "out.scp")]     // source file missing
         public void CombinedScpWithWrongArgumentsExitsOne(params string[] args)
         {

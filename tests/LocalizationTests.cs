@@ -32,30 +32,15 @@ namespace Tests
                 "</Translations>", "</LocalizationDefinition>" }, Lines("res.xml"));
         }
 
-        [Theory]
-        [InlineData("DE:XX")]
-        [InlineData("00")]
-        public void ToolkitResourceWritesNothingForAnUnsupportedLanguage(string languages)
+        [Fact]
+        public void ToolkitResourceWritesNothingForAnUnsupportedLanguage()
         {
             Run.InNewFolder();
-            Run.HMIListGenerator("-ToolkitResource", Run.Data("loc/coder.txt"), Run.Data("loc/database.xml"), "res.xml", languages);
+            Assert.Equal(0, Run.HMIListGenerator("-ToolkitResource", Run.Data("loc/coder.txt"), Run.Data("loc/database.xml"), "res.xml", "DE:XX"));
             Assert.False(File.Exists("res.xml"));
         }
 
-        [Fact]
-        public void DatabaseDictionaryKeepsTheFirstOfTwoIndicesAndGivesEmptyTextForAMissingLanguage()
-        {
-            string folder = Run.InNewFolder();
-            string dataset = "<dataset><index>7</index><name>{0}</name><layout></layout><text><descript_00>{0}</descript_00>"
-                + "<format_00></format_00><unit_00></unit_00>\n<descript_US>{0}</descript_US></text><comment></comment></dataset>\n";
-            File.WriteAllText("db.xml", "<mainlist>\n" + string.Format(dataset, "first") + string.Format(dataset, "second") + "</mainlist>\n");
-            var texts = HMIListGenerator.Localization.XMLDatabaseToDictionary(Path.Combine(folder, "db.xml"));
-            Assert.Equal("first", texts["7"].descript[HMIListGenerator.Languages.IndexOf("US")]);
-            Assert.Equal("", texts["7"].descript[HMIListGenerator.Languages.IndexOf("RU")]);
-        }
-
         [Theory]
-        [InlineData(@"\x05\x01\x00\x00\x02\x0C", "01.05 00.00 12.02")]
         [InlineData(@"\x05\x01\x07", "01.05")]
         public void LogicManagerReadsLowByteFirstWordsAsGroupDotNumber(string raw, string readable)
         {

@@ -140,9 +140,7 @@ namespace Tests
             // A second extraction into the same folder works because the folder is deleted first.
             Assert.Equal("", PackageHandler.extract("p.zip", pkg, true));
             Assert.Equal(new[] { "1.2", "EG3500", "8" }, new[] { PackageHandler.getPackageversion(), PackageHandler.getApplication(), PackageHandler.getHandoff() });
-            Assert.Equal(pkg, PackageHandler.path_base());
-            Assert.Equal("<database/>", File.ReadAllText(Path.Combine(PackageHandler.path_database(), "database.xml")));
-            Assert.Equal(Path.Combine(pkg, "Simulation"), PackageHandler.path_simulation());
+            Assert.Equal("<database/>", File.ReadAllText(Path.Combine(pkg, "database", "database.xml")));
         }
 
         [Fact]

@@ -198,7 +198,7 @@ namespace Tests
             string[] args = mode == "-enumdefs"
                 ? new[] { mode, "coder.txt", D("db.xml"), "out.txt" }
                 : new[] { mode, "x", "coder.txt", "out.txt" };
-            Run.HMIListGenerator(out string printed, args);
+            Assert.Equal(0, Run.HMIListGenerator(out string printed, args));
             Assert.Contains(message + ". -->aborting", printed);
         }
 

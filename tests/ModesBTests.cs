@@ -213,7 +213,8 @@ namespace Tests
             Run.InNewFolder();
             // Code uses only Pump, an enum boolean whose DDS names AM1, an enum integer whose ENUM names LgaLogic1.
             Assert.Equal(0, Run.HMIListGenerator("-FindUnusedIndices", Data("hmi.c"), Data("db.xml"), Data("enums.h"), Data("texts.txt"), "out.csv"));
-            Assert.All(File.ReadAllLines("out.csv").Skip(1), line => Assert.StartsWith("'+HMI", line));
+            Assert.Equal(new[] { "Status ; Index ; name", "'+HMI+GAP+TKT ; 1 ; Pump", "'+HMI+GAP+TKT ; 2 ; AM1", "'+HMI-GAP-TKT ; 3 ; LgaLogic1" },
+                File.ReadAllLines("out.csv"));
         }
 
         [Fact]
