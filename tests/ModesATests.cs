@@ -181,6 +181,7 @@ namespace Tests
             File.WriteAllLines("in.s", new[] { "_staHMI_List:", ".short 1", bad });
             int rc = Run.HMIListGenerator(out string printed, "-hmi", "L", "in.s", "out.txt");
             Assert.Contains("cannot understand line 3<" + bad + ">", printed);
+            Assert.Equal(0, rc);
             Assert.False(File.Exists("out.txt"));
         }
 
