@@ -69,7 +69,7 @@ namespace TelegramMapper
         }
         // -------------------------------------------------------------------------------------
         /// <summary>The panels' buttons: Replace the selected entry, Add before it, or Add at End.</summary>
-        internal void OnPanelDataset(Dataset theDataset, bool insert, bool atEnd)
+        private void OnPanelDataset(Dataset theDataset, bool insert, bool atEnd)
         {
             if (insert) mappinglist.InsertDataset(theDataset, atEnd);
             else mappinglist.ReplaceDataset(theDataset);
@@ -112,15 +112,18 @@ namespace TelegramMapper
         // -------------------------------------------------------------------------------------
         /// <summary>
         /// Unpacks the package into a work folder in the temp folder (replacing the one before),
-        /// reads its database and manager lists and fills the list's header values.
+        /// reads its database and manager lists and fills the list's header values. Gives "" or
+        /// the error; extract has then removed the work folder, so the window goes back to its
+        /// no-package state.
         /// </summary>
-        internal void openPackage(string zipFilename)
+        internal string openPackage(string zipFilename)
         {
             string error = PackageHandler.extract(zipFilename, Path.Combine(Path.GetTempPath(), "TelegramMapper"), true);
             if (error != "")
             {
-                MessageBox.Show(error, "Open package");
-                return;
+                labelPackage.Text = "no package open";
+                foreach (Control control in Controls) control.Enabled = (control == buttonOpenPackage);
+                return error;
             }
             ParseManagers.init();
             ManagerValuesEnum.init();
@@ -133,6 +136,7 @@ namespace TelegramMapper
             labelPackage.Text = "PACKAGE " + PackageHandler.getPackageversion() + "   APPLICATION " + PackageHandler.getApplication()
                                 + "   HANDOFF " + PackageHandler.getHandoff() + "   RELEASE " + PackageHandler.getRelease();
             foreach (Control control in Controls) control.Enabled = true;
+            return "";
         }
         // -------------------------------------------------------------------------------------
         internal void openMapping(string filename)
@@ -178,7 +182,9 @@ namespace TelegramMapper
         private void buttonOpenPackage_Click(object sender, EventArgs e)
         {
             OpenFileDialog dialog = new OpenFileDialog { Filter = "package (*.zip)|*.zip" };
-            if (dialog.ShowDialog() == DialogResult.OK) openPackage(dialog.FileName);
+            if (dialog.ShowDialog() != DialogResult.OK) return;
+            string error = openPackage(dialog.FileName);
+            if (error != "") MessageBox.Show(error, "Open package");
         }
         // -------------------------------------------------------------------------------------
         private void buttonOpenMapping_Click(object sender, EventArgs e)
@@ -226,7 +232,7 @@ namespace TelegramMapper
         }
         // -------------------------------------------------------------------------------------
         /// <summary>A separator has no panel; it is made here as Dataset.ParseLine makes it.</summary>
-        internal void buttonSeparator_Click(object sender, EventArgs e)
+        private void buttonSeparator_Click(object sender, EventArgs e)
         {
             mappinglist.InsertDataset(new Dataset(TypesEnum.infoFromGUI(TypesEnum.SEPARATOR), null, TypesSizes.Emptysize, "", "", "", textBoxSeparator.Text), false);
         }

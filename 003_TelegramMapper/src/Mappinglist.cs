@@ -357,11 +357,12 @@ namespace TelegramMapper
             StreamReader stream = new StreamReader(System.IO.File.OpenRead(filename));
             while (!stream.EndOfStream)
             {
-                // Lines are trimmed first, so indented header lines still match.
+                // Lines are trimmed first, so indented header lines still match, and an empty
+                // comment or protocol is left as the bare keyword.
                 string line = stream.ReadLine().Trim();
-                if (line.StartsWith("#COMMENT "))
+                if (line == "#COMMENT" || line.StartsWith("#COMMENT "))
                 {
-                    comment = line.Substring("#COMMENT ".Length).Trim();
+                    comment = line.Substring("#COMMENT".Length).Trim();
                     callback(callbackcommands.transportComment, null, comment);
                 }
                 else if(line.StartsWith("#APPLICATION "))
@@ -371,9 +372,9 @@ namespace TelegramMapper
                 else if(line.StartsWith("#HANDOFF "))
                 {
                 }
-                else if(line.StartsWith("#PROTOCOL "))
+                else if(line == "#PROTOCOL" || line.StartsWith("#PROTOCOL "))
                 {
-                    protocol = line.Substring("#PROTOCOL ".Length).Trim();
+                    protocol = line.Substring("#PROTOCOL".Length).Trim();
                     callback(callbackcommands.transportProtocol, null, protocol);
                 }
                 else if(line.StartsWith("#PACKAGE ") || line.StartsWith("#RELEASE "))

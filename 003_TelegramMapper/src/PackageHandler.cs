@@ -23,8 +23,8 @@ namespace TelegramMapper
         const string FILE_version = "version.txt";
 
         /// <summary>
-        /// Version values are static and are not reset, so a later package without a key keeps the
-        /// earlier value.
+        /// Version values of the package extracted last; extract resets them first, so a key the
+        /// package lacks is empty.
         /// </summary>
         static string packageversion = "";
         static string application = "";
@@ -33,6 +33,7 @@ namespace TelegramMapper
 
         public static string extract(string zipFilename, string _extractionPath, bool deleteBefore)
         {
+            packageversion = application = handoff = release = "";
             try
             {
                 extractionPath = _extractionPath;

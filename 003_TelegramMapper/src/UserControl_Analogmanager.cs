@@ -72,8 +72,9 @@ namespace TelegramMapper
         // -------------------------------------------------------------------------------------
         public void setDynamicEnums()
         {
-            // Items are appended, not replaced, so a second call lists every entry twice. Text is
+            // Cleared first, so a second package does not list the entries twice. Text is
             // set after AddRange because a DropDownList only accepts a text that matches an item.
+            comboBoxAM.Items.Clear();
             comboBoxAM.Items.AddRange(ManagerValuesEnum.AMenum());
             comboBoxAM.Text = ManagerValuesEnum.AMenum()[0];
         }
