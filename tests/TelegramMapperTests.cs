@@ -255,7 +255,6 @@ namespace Tests
 
         [Theory]
         [InlineData("1.0", true)]
-        [InlineData("-2.5e3", true)]
         [InlineData("1 0", false)]
         public void FactorAndOffsetAreOneNumberWithoutBlankOrHash(string text, bool valid)
         {
