@@ -56,7 +56,7 @@ namespace HMIListGenerator
         /// </summary>
         byte[] GetCompressedPixFromBitmap()
         {
-            FileStream fs;
+            FileStream fs = null;
             string errormessage = "";
             try
             {
@@ -68,7 +68,6 @@ namespace HMIListGenerator
                 {
                     errormessage = BitmapFilename + " is not a BMP file";
                     System.Console.WriteLine("Error: " + errormessage);
-                    // Returns without closing the file stream.
                     return null;
                 }
                 reader.ReadInt32();  // length of file
@@ -210,6 +209,13 @@ namespace HMIListGenerator
             catch (Exception)
             {
                 errormessage = BitmapFilename + " has some unspecified problem";
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
             }
             System.Console.WriteLine("Error: "+errormessage);
             return null;

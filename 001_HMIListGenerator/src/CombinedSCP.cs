@@ -65,9 +65,7 @@ namespace HMIListGenerator
         {
 
             List<string> linelist = new List<string>();
-            // Length counts characters while the bytes are UTF-8, so they agree only for ASCII
-            // names.
-            int length = name.Length;
+            int length = System.Text.Encoding.UTF8.GetByteCount(name);
             byte[] bytes = (System.Text.Encoding.UTF8.GetBytes(name));
             linelist.Add(line_begin(STARTADDRESS_NAME, length));
             linelist.Add(line_write(STARTADDRESS_NAME, length));
@@ -144,7 +142,8 @@ namespace HMIListGenerator
                 catch
                 {
                     Console.WriteLine("ERROR: could not access file " + sourcename);
-                    // On a read error the writer is left open and the file is incomplete.
+                    // On a read error the file is left incomplete.
+                    writer.Close();
                     return true;
                 }
 

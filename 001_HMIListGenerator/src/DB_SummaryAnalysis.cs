@@ -33,49 +33,51 @@ namespace HMIListGenerator
                 {
                     descriptionlist[i] = "";
                 }
-                var freeindexreader = new StreamReader(File.OpenRead(freeindexlistname));
-                while (!freeindexreader.EndOfStream)
+                using (var freeindexreader = new StreamReader(File.OpenRead(freeindexlistname)))
                 {
-                    string freeindexline = freeindexreader.ReadLine().Trim();
-                    var splitted=freeindexline.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
-                    if (splitted.Count() > 0)
+                    while (!freeindexreader.EndOfStream)
                     {
-                        // An index above MAX_INDEX throws; index 0 is stored as false.
-                        var freeindex = Helpers.GetINT(splitted[0], 0);
-                        bool hasname = false;
-                        if ((freeindex > 0) && (splitted.Count() > 1))
+                        string freeindexline = freeindexreader.ReadLine().Trim();
+                        var splitted=freeindexline.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
+                        if (splitted.Count() > 0)
                         {
-                            hasname = splitted[1].Trim()!="";
+                            // An index above MAX_INDEX throws; index 0 is stored as false.
+                            var freeindex = Helpers.GetINT(splitted[0], 0);
+                            bool hasname = false;
+                            if ((freeindex > 0) && (splitted.Count() > 1))
+                            {
+                                hasname = splitted[1].Trim()!="";
+                            }
+                            // A free-index entry counts as used only if it has a non-empty name
+                            // column.
+                            freeindexlist[freeindex]=hasname;
                         }
-                        // A free-index entry counts as used only if it has a non-empty name
-                        // column.
-                        freeindexlist[freeindex]=hasname;
                     }
                 }
-                freeindexreader.Close();
                 sourcefilenames.Add(freeindexlistname);
                 descriptionlists.Add(descriptionlist);
                 freeindexlists.Add(freeindexlist);
                 sourcenames.Add("Freeindexlist");
             }
-            var reader = new StreamReader(File.OpenRead(controlfilename));
-            while (!reader.EndOfStream)
+            using (var reader = new StreamReader(File.OpenRead(controlfilename)))
             {
-                string line = reader.ReadLine().Trim();
-                if (!line.StartsWith("#"))
+                while (!reader.EndOfStream)
                 {
-                    var columns=line.Split(new char[] { '|' },StringSplitOptions.RemoveEmptyEntries);
-                    // Control lines are "label|file"; other column counts are skipped.
-                    if (columns.Count()==2)
+                    string line = reader.ReadLine().Trim();
+                    if (!line.StartsWith("#"))
                     {
-                        Console.WriteLine("parsing " + columns[1]);
-                        sourcenames.Add(columns[0]);
-                        sourcefilenames.Add(columns[1]);
-                        result.Add(OldXMLTools.GetAllDatabasecontent(columns[1]));
+                        var columns=line.Split(new char[] { '|' },StringSplitOptions.RemoveEmptyEntries);
+                        // Control lines are "label|file"; other column counts are skipped.
+                        if (columns.Count()==2)
+                        {
+                            Console.WriteLine("parsing " + columns[1]);
+                            sourcenames.Add(columns[0]);
+                            sourcefilenames.Add(columns[1]);
+                            result.Add(OldXMLTools.GetAllDatabasecontent(columns[1]));
+                        }
                     }
                 }
             }
-            reader.Close();
             // "Others" heads a column that has no data.
             sourcenames.Add("Others");
             Console.WriteLine("analysing");

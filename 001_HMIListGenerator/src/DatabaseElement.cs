@@ -68,7 +68,7 @@ namespace HMIListGenerator
             {
                 if (descript[i] == null)
                 {
-                    result = result + "<descript"+Languages.Names[i]+"> field missing,";
+                    result = result + "<descript_"+Languages.Names[i]+"> field missing,";
                 }
             }
 

@@ -35,38 +35,40 @@ namespace HMIListGenerator
 
             List<HMIIndexelement> indexlist = new List<HMIIndexelement>();
             List<HMIIndexelement> linklist = new List<HMIIndexelement>();
-            StreamReader sr = new StreamReader(File.OpenRead(sourcefilename));
-            string line;
-            while (!sr.EndOfStream)
+            using (StreamReader sr = new StreamReader(File.OpenRead(sourcefilename)))
             {
-                line = sr.ReadLine().Trim();
-                linenumber++;
+                string line;
+                while (!sr.EndOfStream)
+                {
+                    line = sr.ReadLine().Trim();
+                    linenumber++;
 
-                if(line.StartsWith("mListhead("))
-                {
-                    Regex r = new Regex("mListhead\\(([^,]*).*$");
-                    // The region is the first macro argument. It is tagged onto every index and
-                    // link that follows, until the next mListhead.
-                    region = r.Replace(line, "$1").Trim();
-                }
-                else if(line.StartsWith("mIndex("))
-                {
-                    Regex r = new Regex("mIndex\\(([^,]*).*$");
-                    index = r.Replace(line, "$1").Trim();
-                    indexlist.Add(new HMIIndexelement(region, index, linenumber, ""));
-                }
-                else if (line.StartsWith("mButton"))
-                {
-                    // The link is the third button argument. A line that does not match leaves
-                    // link and flag as the whole line.
-                    Regex r = new Regex("mButton\\d\\d\\(([^,]*),([^,]*),([^,]*),(.*)\\).*$");
-                    var link = r.Replace(line, "$3").Trim();
-                    var flag = r.Replace(line, "$4").Trim();
-                    // -1 marks a button without a target. Escape buttons are left out of the
-                    // duplicate-link test.
-                    if(link != "-1" && ! flag.Contains("kHMI_ButEsc"))
+                    if(line.StartsWith("mListhead("))
                     {
-                        linklist.Add(new HMIIndexelement(region, "", linenumber, link));
+                        Regex r = new Regex("mListhead\\(([^,]*).*$");
+                        // The region is the first macro argument. It is tagged onto every index and
+                        // link that follows, until the next mListhead.
+                        region = r.Replace(line, "$1").Trim();
+                    }
+                    else if(line.StartsWith("mIndex("))
+                    {
+                        Regex r = new Regex("mIndex\\(([^,]*).*$");
+                        index = r.Replace(line, "$1").Trim();
+                        indexlist.Add(new HMIIndexelement(region, index, linenumber, ""));
+                    }
+                    else if (line.StartsWith("mButton"))
+                    {
+                        // The link is the third button argument. A line that does not match leaves
+                        // link and flag as the whole line.
+                        Regex r = new Regex("mButton\\d\\d\\(([^,]*),([^,]*),([^,]*),(.*)\\).*$");
+                        var link = r.Replace(line, "$3").Trim();
+                        var flag = r.Replace(line, "$4").Trim();
+                        // -1 marks a button without a target. Escape buttons are left out of the
+                        // duplicate-link test.
+                        if(link != "-1" && ! flag.Contains("kHMI_ButEsc"))
+                        {
+                            linklist.Add(new HMIIndexelement(region, "", linenumber, link));
+                        }
                     }
                 }
             }

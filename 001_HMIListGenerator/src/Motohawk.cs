@@ -73,6 +73,7 @@ namespace HMIListGenerator
                                 System.Console.WriteLine("irregular enum header line <" + sdt + ">  -->aborting");
                                 // Stops at the first malformed header without writing the target
                                 // file.
+                                sr.Close();
                                 return true;
                             }
                         }
@@ -112,6 +113,7 @@ namespace HMIListGenerator
                                 else
                                 {
                                     System.Console.WriteLine("irregular DataitemName header line <" + sdt + ">  -->aborting");
+                                    sr.Close();
                                     return true;
                                 }
                             }
@@ -154,6 +156,7 @@ namespace HMIListGenerator
                             else
                             {
                                 System.Console.WriteLine("irregular enum element line <" + sdt + ">  -->aborting");
+                                sr.Close();
                                 return true;
                             }
                         }
@@ -202,6 +205,7 @@ namespace HMIListGenerator
                             else
                             {
                                 System.Console.WriteLine("irregular unit element line <" + sdt + ">  -->aborting");
+                                sr.Close();
                                 return true;
                             }
                         }

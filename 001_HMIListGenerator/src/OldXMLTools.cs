@@ -717,7 +717,7 @@ namespace HMIListGenerator
           findAndAssign(line,"layout",ref dataSet.layout);
           findAndAssign(line,"descript_00",ref dataSet.descript_00);
           findAndAssign(line,"format_00",ref dataSet.format_00);
-          findAndAssign(line,"unit_0",ref dataSet.unit_00);
+          findAndAssign(line,"unit_00",ref dataSet.unit_00);
           findAndAssign(line,"descript_DE",ref dataSet.descript_DE);
           findAndAssign(line,"format_DE",ref dataSet.format_DE);
           findAndAssign(line,"unit_DE",ref dataSet.unit_DE);
@@ -998,7 +998,6 @@ namespace HMIListGenerator
                 {
                   sidlines.Add("                <Security Operation=\"Read\" Level=\"0\"/>");
                 }
-                sidlines.Add("                <Security Operation=\"Read\" Level=\"0\"/>");
                 sidlines.Add("                <Security Operation=\"Write\" Level=\""+OldXMLTools.hextodez(level)+"\"/>");
               }
               sidlines.Add("        </DataItem>");
@@ -1622,7 +1621,7 @@ namespace HMIListGenerator
 
         List<string> unsignedformat=new List<string>(new string[]
         {
-          "Char",
+          "Uchar",
           "Ushort",
           "Ulong",
           "Alarm",
@@ -2017,7 +2016,7 @@ namespace HMIListGenerator
               }
               else
               {
-                if (elem.IndexOf("(")>=0)
+                if (elem.IndexOf("(")>=0 && elem.IndexOf(")")<0)
                 {
                   tmp=elem.Trim();
                   inside=true;

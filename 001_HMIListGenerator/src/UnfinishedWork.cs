@@ -53,52 +53,53 @@ namespace HMIListGenerator
 
             // First pass: collect analog-manager (ANALI:) and logic-manager (LOGLI:) entries,
             // skipping index 0, each as {idx, group part 1, group part 2, name, description}.
-            tmp_hmi_databaseFile = new StreamReader(File.OpenRead(tmp_hmi_databaseFilename));
-            while (!tmp_hmi_databaseFile.EndOfStream)
+            using (tmp_hmi_databaseFile = new StreamReader(File.OpenRead(tmp_hmi_databaseFilename)))
             {
-                string line = tmp_hmi_databaseFile.ReadLine().Trim();
-                if (line.StartsWith("ANALI:"))
+                while (!tmp_hmi_databaseFile.EndOfStream)
                 {
-                    string idx = Helpers.extract(line, "IDX");
-                    if (idx != "0")
+                    string line = tmp_hmi_databaseFile.ReadLine().Trim();
+                    if (line.StartsWith("ANALI:"))
                     {
+                        string idx = Helpers.extract(line, "IDX");
+                        if (idx != "0")
+                        {
 
-                        string grp = Helpers.extract(line, "GRP");
-                        // GRP must contain a dot, otherwise spl[1] throws; only the first two
-                        // dot-separated parts are kept.
-                        string[] spl = grp.Split('.');
+                            string grp = Helpers.extract(line, "GRP");
+                            // GRP must contain a dot, otherwise spl[1] throws; only the first two
+                            // dot-separated parts are kept.
+                            string[] spl = grp.Split('.');
 
-                        string name = database.find(idx);
-                        string description = database.findDescript(idx);
-                        string[] entry = { idx/*0*/, spl[0]/*1*/, spl[1]/*2*/, name/*3*/, description/*4*/ };
+                            string name = database.find(idx);
+                            string description = database.findDescript(idx);
+                            string[] entry = { idx/*0*/, spl[0]/*1*/, spl[1]/*2*/, name/*3*/, description/*4*/ };
 
-                        ALOgmans.Add(entry);
+                            ALOgmans.Add(entry);
+
+                        }
+
+                    }
+                    else if (line.StartsWith("LOGLI:"))
+                    {
+                        string idx = Helpers.extract(line, "IDX");
+                        if (idx != "0")
+                        {
+
+                            string grp = Helpers.extract(line, "GRP");
+                            string[] spl = grp.Split('.');
+
+                            string name = database.find(idx);
+                            string description = database.findDescript(idx);
+                            // Logic entries are trimmed because name field [3] is later compared for
+                            // equality against "Lga" plus the list head suffix.
+                            string[] entry = { idx.Trim(), spl[0].Trim(), spl[1].Trim(), name.Trim(), description.Trim() };
+                            Logmans.Add(entry);
+
+                        }
 
                     }
 
                 }
-                else if (line.StartsWith("LOGLI:"))
-                {
-                    string idx = Helpers.extract(line, "IDX");
-                    if (idx != "0")
-                    {
-
-                        string grp = Helpers.extract(line, "GRP");
-                        string[] spl = grp.Split('.');
-
-                        string name = database.find(idx);
-                        string description = database.findDescript(idx);
-                        // Logic entries are trimmed because name field [3] is later compared for
-                        // equality against "Lga" plus the list head suffix.
-                        string[] entry = { idx.Trim(), spl[0].Trim(), spl[1].Trim(), name.Trim(), description.Trim() };
-                        Logmans.Add(entry);
-
-                    }
-
-                }
-
             }
-            tmp_hmi_databaseFile.Close();
 
 
 

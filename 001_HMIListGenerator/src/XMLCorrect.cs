@@ -245,8 +245,7 @@ namespace HMIListGenerator
             }
             catch (Exception)
             {
-                xmldoc = null;
-                return null;
+                throw;
             }
 
             XPathNavigator xmlnav = xmldoc.CreateNavigator();
