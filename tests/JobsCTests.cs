@@ -24,6 +24,17 @@ namespace Tests
         }
 
         [Theory]
+        [InlineData("\t<ServiceInterfaceDefinition Identifier=\"OLD\" Specification=\"S1\">")]
+        [InlineData("\t<ServiceInterfaceDefinition Specification=\"S1\" Identifier=\"OLD\">")]
+        public void CreateCANopenSidFileSetsAFirstOrLastIdentifier(string line)
+        {
+            Run.InNewFolder();
+            File.WriteAllLines("src.sid", new[] { line, "</ServiceInterfaceDefinition>" });
+            Assert.Equal(0, Run.HMIListGenerator("-CreateCANopenSidFile", Run.Data("jobsc/sec.txt"), "src.sid", "dev.sid"));
+            Assert.Equal(line.Replace("OLD", "dev"), File.ReadAllLines("dev.sid")[0]);
+        }
+
+        [Theory]
         [InlineData("jobsc/sec.txt", "jobsc/src.sid", null)]        // source and destination the same
         [InlineData("jobsc/nosec.txt", "jobsc/src.sid", "out.sid")]  // missing input file
         [InlineData("jobsc/sec.txt", "jobsc/src.sid", "")]           // wrong argument count

@@ -73,6 +73,20 @@ namespace Tests
         }
 
         [Fact]
+        public void HMICheckHistoryDoesNotFollowALinkBackOnThePath()
+        {
+            Run.InNewFolder();
+            // Loaded screens stay for the whole process, so these names differ from panel.c's.
+            File.WriteAllLines("loop.c", new[] {
+                "mListhead( RegionLoopA , kRegion_Normal , kSource_X , kIdxLoopA )", "mHistory( 0 , 0 , 0 , 0 )", "mLink( kIdxLoopB , kRegionLoopB )",
+                "mListhead( RegionLoopB , kRegion_Normal , kSource_X , kIdxLoopB )", "mHistory( 0 , 0 , 0 , 0 )", "mLink( kIdxLoopA , kRegionLoopA )" });
+            Assert.Equal(0, Run.HMIListGenerator("-HMICheckHistory", "loop.c", "out.c", "0,0,0,0,0,kIdxLoopA,RegionLoopA"));
+            string[] lines = File.ReadAllLines("out.c");
+            Assert.Equal("mHistory( 0 , 0 , 0 , 0 ) // path history", lines[1]);
+            Assert.Equal("mHistory( 0 , 0 , 0 , kIdxLoopA ) // path history", lines[4]);
+        }
+
+        [Fact]
         public void AnalogManagerListFromAtModeListfileWritesTermValues()
         {
             Run.InNewFolder();
@@ -104,6 +118,15 @@ namespace Tests
             Assert.Equal("mHistory( kIdxPump , 0 , 0 , 0 )", lines[7]);
             Assert.Equal("mButton05( kPic_Escape , 0 , kRegionMain , kHMI_ButEsc )", lines[12]);
             Assert.Equal("mListend( RegionAnalogmanAM1 )", lines.Last());
+        }
+
+        [Fact]
+        public void AnalogmanagerLinksAnMIndexLineWithATrailingComment()
+        {
+            Run.InNewFolder();
+            File.WriteAllLines("sim.c", new[] { "mListhead( RegionMain , kRegion_Normal , kSource_X , kIdxPump )", "mIndex( kIdxAM1 , 0 ) // manager 1" });
+            Assert.Equal(0, Run.HMIListGenerator("-analogmanager", Data("points.h"), "sim.c", Data("db.xml"), "out.c"));
+            Assert.Equal("mLink( kIdxAM1 , kRegionAnalogmanAM1 )", File.ReadAllLines("out.c")[1]);
         }
 
         [Fact]

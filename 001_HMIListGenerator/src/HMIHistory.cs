@@ -14,6 +14,7 @@ namespace HMIListGenerator
     {
         static List<LinkInfo> AllLinks = new List<LinkInfo>();
         static List<RegionInfo> AllRegions = new List<RegionInfo>();
+        static List<string> CrawlPath = new List<string>();
 
         public static void Load(string HMIFile_name)
         {
@@ -25,6 +26,7 @@ namespace HMIListGenerator
             // exception.
             string[] actualbuttons = new string[21];
 
+            using (HMIFile)
             while (!HMIFile.EndOfStream)
             {
                 string line = HMIFile.ReadLine();
@@ -147,14 +149,14 @@ namespace HMIListGenerator
 
         /// <summary>
         /// This walks depth-first from regionname and writes its back-path. Each later visit
-        /// overwrites the path, so the last path reached wins. There is no visited check, so a
-        /// cycle of links recurses until the stack overflows.
+        /// overwrites the path, so the last path reached wins. A link back to a screen that is
+        /// already on the current path is not followed, so a cycle of links ends there.
         /// </summary>
         public static void Crawl(string prevhistory1, string prevhistory2, string prevhistory3, string prevhistory4, string prevregionheader, string prevlink, string regionname)
         {
 
             int idx = AllRegions_indexOf(regionname);
-            if (idx >= 0)
+            if ((idx >= 0) && !CrawlPath.Contains(regionname))
             {
                 // The path is shifted in from slot 4 toward slot 1. When all four slots are full,
                 // the oldest entry in slot 4 is dropped. For example, if 4=A, 3=B, 2=C and 1=D,
@@ -199,6 +201,7 @@ namespace HMIListGenerator
                 // from the updated path.
                 List<int> idxes = AllLinks_indexOf(regionname);
 
+                CrawlPath.Add(regionname);
                 foreach (int link in idxes) 
                 {
                   // The child receives this call's prevlink as its header entry, not the current
@@ -206,6 +209,7 @@ namespace HMIListGenerator
                   Crawl(AllRegions[idx].actualHistory1, AllRegions[idx].actualHistory2, AllRegions[idx].actualHistory3, AllRegions[idx].actualHistory4,
                     prevlink, AllLinks[link].linkname, AllLinks[link].targetregionname);
                 }
+                CrawlPath.Remove(regionname);
             }
         }
 
@@ -219,6 +223,8 @@ namespace HMIListGenerator
 
             System.IO.StreamReader sourcefiler = new System.IO.StreamReader(System.IO.File.OpenRead(@sourcefile));
             string actualregionname = "";
+            using (targetfiler)
+            using (sourcefiler)
             while (!sourcefiler.EndOfStream)
             {
                 string line = sourcefiler.ReadLine();

@@ -39,7 +39,7 @@ namespace HMIListGenerator
                 }
                 else
                 {
-                    reg = new Regex("mIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         // Group 1 is greedy, so with more than three commas inside the parentheses
@@ -47,31 +47,31 @@ namespace HMIListGenerator
                         string idx = reg.Replace(line,"$1");
                         ExtraCode.Add("kIdx" + idx.Trim());
                     }
-                    reg = new Regex("mIf_EqualBitGroupLocal\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mIf_EqualBitGroupLocal\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         string idx = reg.Replace(line,"$1");
                         ExtraCode.Add("kIdx" + idx.Trim());
                     }
-                    reg = new Regex("mIf_NotEqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mIf_NotEqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         string idx = reg.Replace(line,"$1");
                         ExtraCode.Add("kIdx" + idx.Trim());
                     }
-                    reg = new Regex("mIf_NotEqualBitGroupLocal\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mIf_NotEqualBitGroupLocal\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         string idx = reg.Replace(line,"$1");
                         ExtraCode.Add("kIdx" + idx.Trim());
                     }
-                    reg = new Regex("mOrIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mOrIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         string idx = reg.Replace(line,"$1");
                         ExtraCode.Add("kIdx" + idx.Trim());
                     }
-                    reg = new Regex("mAndIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
+                    reg = new Regex("^.*mAndIf_EqualBitGroup\\((.*),(.*),(.*)\\)(.*)$");
                     if (reg.IsMatch(line))
                     {
                         string idx = reg.Replace(line,"$1");
@@ -83,6 +83,7 @@ namespace HMIListGenerator
 
 			System.IO.StreamReader sr = new System.IO.StreamReader(File.OpenRead(xmlfilename));
 			List<string> ids = new List<string>();
+			using (sr)
 			while (!sr.EndOfStream)
 			{
 				string line = sr.ReadLine().Trim();

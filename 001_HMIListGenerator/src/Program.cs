@@ -775,12 +775,9 @@ namespace HMIListGenerator
                 bool doit = true;
                 if (s.StartsWith("mIndex("))
                 {
-                    Regex rx = new Regex(@"^mIndex\(\s*([^\s,]*)\s*,\s*([^\s,]*)\s*\)");
+                    Regex rx = new Regex(@"^mIndex\(\s*([^\s,]*)\s*,\s*([^\s,]*)\s*\).*$");
                     if (rx.IsMatch(s))
                     {
-                        // Replace on a whole-line match leaves the captured group plus any text
-                        // after the closing bracket. This is why the regex is anchored only at the
-                        // start.
                         string idx = rx.Replace(s, "$1");
                         if (idx.StartsWith("kIdx"))
                         {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.IO;
 using System;
+using System.Text.RegularExpressions;
 
 /*
  * This class memorizes some information required when creating files for CAN open
@@ -200,9 +201,9 @@ namespace HMIListGenerator
                 {
                     if (parsedLine[i].Contains("Identifier="))
                     {
-                        OutputString += ("Identifier=\"" + identifierStr + "\" ");
+                        parsedLine[i] = Regex.Replace(parsedLine[i], "(^|\\s)Identifier=\"[^\"]*", m => m.Groups[1].Value + "Identifier=\"" + identifierStr);
                     }
-                    else if (i == parsedLine.LongLength - 1)
+                    if (i == parsedLine.LongLength - 1)
                     {
                         OutputString += parsedLine[i];
                     }
