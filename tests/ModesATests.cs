@@ -185,6 +185,15 @@ namespace Tests
             Assert.False(File.Exists("out.txt"));
         }
 
+        [Fact]
+        public void HmiWritesAShortLastLineFilledUpWithZeroWords()
+        {
+            Run.InNewFolder();
+            File.WriteAllLines("in.s", new[] { "_staHMI_List:", ".short 1", ".short 2", ".short 3", ".short 4", ".short 5", ".word 0x10" });
+            Assert.Equal(0, Run.HMIListGenerator("-hmi", "L", "in.s", "out.txt"));
+            Assert.Equal(new[] { "00010002000300040005FFF1", "00100000000000000000FFF0" }, File.ReadAllLines("out.txt").Skip(3));
+        }
+
         [Theory]
         [InlineData("-databaseMain", "INDEX: IDX(2) TYPE(T_BOOLEAN)|INDEX: IDX(2) TYPE(T_BOOLEAN)", "main list data not in ascending order")]
         [InlineData("-databaseMain", "INDEX: IDX(2) TYPE(T_BOOLEAN) DDSNR(7)", "main list linked to a non existing DDS 7")]
@@ -209,6 +218,10 @@ namespace Tests
         [InlineData("DDSTYPE(DDSTime) DEF(1,500) MIN(0,0) MAX(70000,2)", "020500010000000101F4000000000000000111700002EA92")]
         [InlineData("DDSTYPE(DDSString) DEF(\"ab\")", "020600016162000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000009C97")]
         [InlineData("DDSTYPE(DDSLogman) DEF(\"\\x01\\x02\\x03\\x04\\x05\\x06\\x07\\x08\\x09\\x0a\\x0b\\x0c\\x0d\\x0e\")", "020900010102030405060708090A0B0C0D0ECCBE")]
+        // A missing DEF gives an empty string or zero bytes, and a short DEF is filled up with zero bytes.
+        [InlineData("DDSTYPE(DDSString)", "02060001000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000FDF9")]
+        [InlineData("DDSTYPE(DDSAnalogman) DEF(\"\\x01\\x02\\x03\")", "020A00010102030000000000000000000000F9F3")]
+        [InlineData("DDSTYPE(DDSLogman)", "020900010000000000000000000000000000FDF6")]
         public void DatabaseMainWritesEachDdsTypeAsItsLoaderLine(string dds, string expected)
         {
             Run.InNewFolder();

@@ -275,7 +275,7 @@ namespace HMIListGenerator
                     break;
                 case "DDSString":       // string,  DDSSTRING3(3,DIS("3_TOOL_NO")DEF("t200"))
                     s += Helpers.Hex16(0x0206, ref check); s += Helpers.Hex16(LinkDDS, ref check);
-                    string s1 = DefaultString;
+                    string s1 = DefaultString ?? "";            // a line without DEF gives an empty string
                     // Only 48 characters fit in the string field; longer text is cut.
                     if (s1.Length > 48)                         // maximum length of a string
                         s1 = s1.Substring(0, 48);
@@ -300,11 +300,11 @@ namespace HMIListGenerator
                     break;
                 case "DDSAnalogman":       // string,
                     s += Helpers.Hex16(0x020A, ref check); s += Helpers.Hex16(LinkDDS, ref check);
-                    // all default values are "0"
-                    string[] items = DefaultAnalogman.Split(new string[] { @"\x" }, StringSplitOptions.None);  // split is done at the escape character (like))
+                    // all default values are "0", also the bytes that a missing or short DEF leaves out
+                    string[] items = (DefaultAnalogman ?? "").Split(new string[] { @"\x" }, StringSplitOptions.None);  // split is done at the escape character (like))
                     //write out as 7 16-bit values
                     byte[] b = new byte[14];                 // maximum length of the string: always 14
-                    for (int i = 0; i < 14; i++)
+                    for (int i = 0; i < 14 && i + 1 < items.Length; i++)
                         b[i] = (byte)Helpers.GetINT("0x" + items[i + 1], 0);
                     // 14 bytes become 7 words, high byte first.
                     for (int i = 0; i < 14; i += 2)
@@ -318,11 +318,11 @@ namespace HMIListGenerator
                     break;
                 case "DDSLogman":       // string,
                     s += Helpers.Hex16(0x0209, ref check); s += Helpers.Hex16(LinkDDS, ref check);
-                    // all default values are "0"
-                    string[] items2 = DefaultLogman.Split(new string[] { @"\x" }, StringSplitOptions.None);  // split is done at the escape character (like))
+                    // all default values are "0", also the bytes that a missing or short DEF leaves out
+                    string[] items2 = (DefaultLogman ?? "").Split(new string[] { @"\x" }, StringSplitOptions.None);  // split is done at the escape character (like))
                     //write out as 7 16-bit values
                     byte[] c = new byte[14];                 // maximum length of the string: always 14
-                    for (int i = 0; i < 14; i++)
+                    for (int i = 0; i < 14 && i + 1 < items2.Length; i++)
                         c[i] = (byte)Helpers.GetINT("0x" + items2[i + 1], 0);
                     for (int i = 0; i < 14; i += 2)
                     {

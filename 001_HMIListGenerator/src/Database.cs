@@ -21,7 +21,7 @@ namespace HMIListGenerator
             string nameval = "";
             string description = "";
             string unit ="";
-            System.IO.StreamReader tr = new System.IO.StreamReader(System.IO.File.OpenRead(filename));
+            using (System.IO.StreamReader tr = new System.IO.StreamReader(System.IO.File.OpenRead(filename)))
             while (!tr.EndOfStream)
             {
                 string line = tr.ReadLine().Trim();
@@ -164,7 +164,7 @@ namespace HMIListGenerator
             //Check for doubles in index, name and/or description
             Boolean hasError = false;
             int previndex=0;
-            int prevmulti = 0;
+            int prevmulti = -1;     // below any multi, so a first entry with index 0 and multi 0 is in sequence
             List<string> names = new List<string>();
             List<string> descriptions = new List<string>();
             var reportwriter = new StreamWriter(File.Create(reportfilename));

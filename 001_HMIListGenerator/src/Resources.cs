@@ -130,8 +130,8 @@ private static StreamWriter destination3;         //outputFile
         // duplicate index also aborts the run.
         if (index_prev >= mainlistelement.index) {
             System.Console.WriteLine("main list data not in ascending order. -->aborting");
-            // true means failure. Because returning skips Close, the partly written output and the
-            // open reader stay open.
+            // true means failure; the partly written output is closed and left behind.
+            source.Close (); destination.Close ();
             return true;
         }
         index_prev = mainlistelement.index;
@@ -160,6 +160,7 @@ private static StreamWriter destination3;         //outputFile
                         }                       
                         if (!found1) {
                             System.Console.WriteLine("DDS linked to a non existing enum. -->aborting");
+                            source.Close (); destination.Close ();
                             return true;
                         }
                     }      
@@ -168,6 +169,7 @@ private static StreamWriter destination3;         //outputFile
             }
             if (!found) {
                 System.Console.WriteLine("main list linked to a non existing DDS "+dds_ref.ToString()+". -->aborting");   
+                source.Close (); destination.Close ();
                 return true;
             }
         }
@@ -224,6 +226,7 @@ public static bool Make_HMIList (string[] args) {
                     // treated as an unparsable value and the whole list is aborted.
                     if (u <= -100000) {
                         System.Console.WriteLine("cannot understand line "+no_lines.ToString()+"<"+inputline+">");
+                        source.Close ();
                         return true;
                     }
                     outputline = Helpers.Hex16 (u,ref chksum);              // remember the sum of all data words in chksum (for later)
@@ -233,6 +236,7 @@ public static bool Make_HMIList (string[] args) {
                     var u = Helpers.GetINT (v, -100000);
                     if (u <= -100000) {
                             System.Console.WriteLine("cannot understand line "+no_lines.ToString()+"<"+inputline+">");
+                        source.Close ();
                         return true;
                     }
                     outputline = Helpers.Hex16 (u,ref chksum);              // remember the sum of all data words in chksum (for later)
@@ -277,7 +281,7 @@ public static bool Make_HMIList (string[] args) {
                 currentLine = currentLine + outputline;
                 // The post-increment compares the old count, so the fifth element (count 4) closes
                 // the line and the counter restarts at 0. Elements left over when the input ends
-                // are never written, since currentLine is only added to dataLines here.
+                // are written as a last line after the loop.
                 if (no_outputline_elements++ == 4) {          // close the data line with the checksum word after five data items
                     // Two's complement of the 16-bit sum of the five data words, so data plus
                     // checksum adds to 0 mod 65536. Example: words 0x0001 and 0x0002 give sum 3
@@ -294,6 +298,11 @@ public static bool Make_HMIList (string[] args) {
         }
     }
     source.Close ();
+    if (no_outputline_elements > 0) {                    // a last line of fewer than five data items is filled up with zero words
+        while (no_outputline_elements++ < 5)
+            currentLine = currentLine + "0000";
+        dataLines.Add (currentLine + Helpers.Hex16 (-chksum & 65535));
+    }
 
     // The output file is only created after the whole input has been read, so an abort on a bad
     // line leaves no partial file behind.
@@ -653,6 +662,8 @@ public static bool Make_Languages (string[] args ) {
         
     } catch {
             System.Console.WriteLine("Cannot create resource files  -->aborted");
+            foreach (var Factory in Factories)
+                Factory.Close ();
             return true;
     }
 
@@ -891,6 +902,7 @@ public static bool Make_Enumdefs (string[] args) {
         // above 0.
         if (index_prev >= mainlistelement.index) {
             System.Console.WriteLine("main list data not in ascending order. -->aborting");
+            destination.Close ();
             return true;
         }
         index_prev = mainlistelement.index;
@@ -930,6 +942,7 @@ public static bool Make_Enumdefs (string[] args) {
                                 }                       
                                 if (!found1) {
                                     System.Console.WriteLine("DDS linked to a non existing enum. -->aborting");
+                                    destination.Close ();
                                     return true;
                                 }
                                 break;
@@ -952,6 +965,7 @@ public static bool Make_Enumdefs (string[] args) {
             }
             if (!found) {
                 System.Console.WriteLine("main list linked to a non existing DDS "+dds_ref.ToString()+". -->aborting");   
+                destination.Close ();
                 return true;
             }
         }
