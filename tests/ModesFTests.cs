@@ -198,6 +198,17 @@ namespace Tests
                 + "    ( 0 | FLAG_R| FLAG_LONG| FLAG_Default| 0 ), //flags\n", db);
         }
 
+        /// <summary>make_HMI_CSV has no mode, so it is called directly; its rows follow the header's columns.</summary>
+        [Fact]
+        public void HmiCsvRowsFollowTheHeaderColumns()
+        {
+            Run.InNewFolder();
+            HMIListGenerator.CreateHMI_Points.make_HMI_CSV(OldXml, "points.csv");
+            string[] lines = File.ReadAllLines("points.csv");
+            Assert.StartsWith("index;type;name;descript;namespace1;namespace2;namespace3;GAPCategory;GAPBlockName;GAPField;minimum;", lines[0]);
+            Assert.Equal("10;HMI_PT_DB;Speed;;NsMain;;;DRIVE;MAIN;SPEED;0;0x1F4;100;1;2;1;1;0;0;;;;", lines[1]);
+        }
+
         [Fact]
         public void ExtractFromOldDBWithTooFewArgumentsFails()
         {

@@ -181,12 +181,12 @@ namespace HMIListGenerator
 											tablename + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.name) + ";" +
                                             descript_00 + ";" +
-                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPCategory) + ";" +
-                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPBlockName) + ";" +
-                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPField) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace1) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace2) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace3) + ";" +
+                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPCategory) + ";" +
+                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPBlockName) + ";" +
+                                            OldXMLTools.HandleHTMLEscapes(oldRecord.GAPField) + ";" +
                                             normalizeIntString(oldRecord.minimum) + ";" +
                                             normalizeIntString(oldRecord.maximum) + ";" +
                                             normalizeIntString(oldRecord.default_) + ";" +
@@ -219,7 +219,8 @@ namespace HMIListGenerator
             // This element is only used for its makeHTML conversion of text columns.
             DatabaseElement e = new DatabaseElement("", "", "", "", "", "", new string[] { "00", "DE", "US", "JP", "PT", "CN", "RU", "TR", "ES", "KR", "FR", "NL", "IT", "SE", "PL", "SK", "FI", "S1", "S2" });
             List<GAP_HMI_PT_DB> listOfAllPoints = new List<GAP_HMI_PT_DB>();
-            StreamReader source = new StreamReader(File.OpenRead(sourcefilename));
+            using (StreamReader source = new StreamReader(File.OpenRead(sourcefilename)))
+            {
 			// The first line is the header row and is discarded.
 			source.ReadLine();
 			while (!source.EndOfStream)
@@ -278,6 +279,7 @@ namespace HMIListGenerator
                 listOfAllPoints.Add(new GAP_HMI_PT_DB(int.Parse(index), GAPName, group, namespace1, type, 0, 0, 0, int.Parse(level), memsave, events, double.Parse(intFormat), enums, namespaceList, tgroup.ToUpper(), wrReq, def, min, max, intFormat, descript));  
 			}
             source.Close();
+            }
 
             // Groups are collected in first-seen order, which decides the order of sheets in the
             // output.
@@ -299,7 +301,8 @@ namespace HMIListGenerator
                     distinctNS.Add(elem.group);
                 }
             }
-            StreamWriter target = new StreamWriter(File.Create(targetfilename));
+            using (StreamWriter target = new StreamWriter(File.Create(targetfilename)))
+            {
             target.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>");
             target.WriteLine("<GAP3ModFile xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"GAP3ModFile.xsd\">");
             target.WriteLine("  <TemplateFilename>PGX 1.05.Template</TemplateFilename>");
@@ -444,6 +447,7 @@ namespace HMIListGenerator
             }
             target.WriteLine("</GAP3ModFile>");
             target.Close();
+            }
 		}
 
         /// <summary>

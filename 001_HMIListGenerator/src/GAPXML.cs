@@ -787,8 +787,9 @@ namespace HMIListGenerator
                             if (i1 < 1 || i1 > 99 || i2 < 1 || i2 > 99)
                             {
                                 System.Console.WriteLine("irregular master XML file");
-                                // Stops at the first bad field without closing the writer, so the
-                                // result file is left incomplete.
+                                // Stops at the first bad field, so the result file ends before it.
+                                sw.Close();
+                                srXML.Close();
                                 return;
                             }
                             if (!exists[i1, i2]) // remove address info 
