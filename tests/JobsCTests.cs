@@ -79,12 +79,13 @@ namespace Tests
             Assert.Equal(0, Run.HMIListGenerator("-Settingsconverter_prep", "rules.xls", Run.Data("jobsc/old.sid"), Run.Data("jobsc/new.sid"),
                 Run.Data("jobsc/coder.txt"), "out.txt", "SRC_A:SRC_B", "TGT_A"));
 
-            // 204 of the new SID has no coder entry, so it is not added
+            // 204 of the new SID has no coder entry, so it is not added; 205 has no DEF line
             Assert.Equal(new[] { "-SOURCE:SRC_A", "-SOURCE:SRC_B", "-TARGET:TGT_A", "",
                 "copy: \"Gen\" \"100 Rated voltage\" \"Generator\" \"200 Rated voltage\" 0.5 T_INTEGER",
                 "add: \"Generator\" \"203 Device only\" \"2.5\" T_INTEGER",
                 "### added commands",
-                "add: \"Generator\" \"202 New value\" \"1.5\" T_ANALOG" }, File.ReadAllLines("out.txt"));
+                "add: \"Generator\" \"202 New value\" \"1.5\" T_ANALOG",
+                "add: \"Generator\" \"205 Site name\" \"\" T_STRING" }, File.ReadAllLines("out.txt"));
         }
 
         [Fact]

@@ -66,6 +66,9 @@ namespace Tests
             Assert.Equal("01.05 00.00 12.02 00.00 00.00 00.00 00.00", row.GetCell(customer).StringCellValue);
             Assert.Equal("Ruhe", book.GetSheet("States").GetRow(2).GetCell(2).StringCellValue);
             Assert.Equal("01.05", book.GetSheet("Logicmanager").GetRow(2).GetCell(1).StringCellValue);
+            // 998 is not in the database: its row is written with an empty text.
+            Assert.Equal("998", book.GetSheet("Analogmanager").GetRow(2).GetCell(2).StringCellValue);
+            Assert.Equal("", book.GetSheet("Analogmanager").GetRow(2).GetCell(3).StringCellValue);
         }
 
         [Fact]

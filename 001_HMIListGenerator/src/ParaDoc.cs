@@ -335,7 +335,7 @@ namespace HMIListGenerator
 
                     // The definition file is read again for every language, because the manager
                     // and alarm lists need the localized text for that language.
-                    file = new StreamReader(File.OpenRead(gapfilename));
+                    using (file = new StreamReader(File.OpenRead(gapfilename)))
                     while (file.EndOfStream == false)
                     {
                         string Line = file.ReadLine().Trim();
@@ -350,11 +350,10 @@ namespace HMIListGenerator
                                 l.Add(extendManagernumber(Helpers.extract(Line, "GRP").Trim()));
                                 l.Add(index_string);
                                 DatabaseElement g = null;
-                                // The text lookup result is used without a null check, so an index
-                                // missing from the database throws here. The same holds for the
-                                // other lookups that do not check for null.
+                                // An index missing from the database gets an empty text, here and
+                                // in the other lookups below.
                                 AllTexts.TryGetValue(index_string, out g);
-                                string fullname = replaceObtanixBreaks(g.descript[index]);
+                                string fullname = g == null ? "" : replaceObtanixBreaks(g.descript[index]);
                                 l.Add(fullname);
                                 l.Add(removeManagerNumber(fullname));
                                 aoutlines.Add(l);
@@ -370,7 +369,7 @@ namespace HMIListGenerator
                                 l.Add(index_string);
                                 DatabaseElement g = null;
                                 AllTexts.TryGetValue(index_string, out g);
-                                string fullname = replaceObtanixBreaks(g.descript[index]);
+                                string fullname = g == null ? "" : replaceObtanixBreaks(g.descript[index]);
                                 l.Add(fullname);
                                 l.Add(removeManagerNumber(fullname));
                                 loutlines.Add(l);
@@ -387,15 +386,14 @@ namespace HMIListGenerator
                             l.Add(index_string);
                             DatabaseElement g = null;
                             AllTexts.TryGetValue(index_string, out g);
-                            l.Add(replaceObtanixBreaks(g.descript[index]));
-                            l.Add(replaceObtanixBreaks(g.descript[0]));
+                            l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[index]));
+                            l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[0]));
                             if (isALARM)
                                 aoutlines2.Add(l);
                             else
                                 aoutlines3.Add(l);
                         }
                     }
-                    file.Close();
 
                     List<List<string>> aoutlinesStates = new List<List<string>>();
                     foreach (string s in GroupNames)
@@ -404,8 +402,8 @@ namespace HMIListGenerator
                         l.Add(s);
                         DatabaseElement g = null;
                         AllTexts.TryGetValue(s, out g);
-                        l.Add(replaceObtanixBreaks(g.descript[index]));
-                        l.Add(replaceObtanixBreaks(g.descript[0]));
+                        l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[index]));
+                        l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[0]));
                         aoutlinesStates.Add(l);
                     }
 
@@ -482,7 +480,7 @@ namespace HMIListGenerator
                                     AllTexts.TryGetValue(index_string, out e);
 
                                     //localized rest
-                                    l.Add(replaceObtanixBreaks(e.descript[index]));
+                                    l.Add(e == null ? "" : replaceObtanixBreaks(e.descript[index]));
                                     List<string> enumstrings = new List<string>();
                                     if (EnumElement != null)
                                     {
@@ -490,17 +488,17 @@ namespace HMIListGenerator
                                         {
                                             DatabaseElement enumt = null;
                                             AllTexts.TryGetValue(ee.ToString(), out enumt);
-                                            enumstrings.Add(replaceObtanixBreaks(enumt.descript[index]));
+                                            enumstrings.Add(enumt == null ? "" : replaceObtanixBreaks(enumt.descript[index]));
                                         }
                                     }
                                     else if (element.type == DS_Types.T_ENUM_BOOLEAN)
                                     {
                                         DatabaseElement enumt = null;
                                         AllTexts.TryGetValue(DDSElement.indices[0].ToString(), out enumt);
-                                        enumstrings.Add(replaceObtanixBreaks(enumt.descript[index]));
+                                        enumstrings.Add(enumt == null ? "" : replaceObtanixBreaks(enumt.descript[index]));
 
                                         AllTexts.TryGetValue(DDSElement.indices[1].ToString(), out enumt);
-                                        enumstrings.Add(replaceObtanixBreaks(enumt.descript[index]));
+                                        enumstrings.Add(enumt == null ? "" : replaceObtanixBreaks(enumt.descript[index]));
                                     }
 
                                     // The enumerations column exists only in mode 0. Other modes
@@ -510,7 +508,7 @@ namespace HMIListGenerator
                                     {
                                         l.Add(Enumstring(enumstrings, ", ", false));
                                     }
-                                    string unit = e.unit_00;
+                                    string unit = e == null ? "" : e.unit_00;
                                     // Each case first adds the scaling cell and then the columns
                                     // from MinMaxDefaultUnit. In mode 1 it also adds the customer
                                     // setting. Only integer and analog rows fill in the scaling.

@@ -49,7 +49,7 @@ namespace HMIListGenerator
             file.Close();
 
             //write line by line till finish.
-            StreamWriter PlainFile = new System.IO.StreamWriter(System.IO.File.Create(target_name));
+            using (StreamWriter PlainFile = new System.IO.StreamWriter(System.IO.File.Create(target_name)))
             foreach (Mainlistelement me in Mainlist)
             {
                 if (ReadableAndWriteable || me.Writeable())
@@ -193,9 +193,9 @@ namespace HMIListGenerator
                                 PlainFile.Write(",,,");
                                 break;
                             case DS_Types.T_STRING:
-                                // A comma inside a string default is written without quotes, so it
-                                // splits the line into extra columns.
-                                PlainFile.Write(DDSElement.DefaultString + ",,40,");
+                                // Quoted like the description, so a comma inside the default
+                                // stays in its column; a missing default stays empty.
+                                PlainFile.Write("\"" + (DDSElement.DefaultString ?? "").Replace("\"", "\"\"") + "\",,40,");
                                 break;
                             case DS_Types.T_TEXT:
                                 PlainFile.Write(",,,");
@@ -253,9 +253,9 @@ namespace HMIListGenerator
                                 break;
                         }
 
-                        // Commas in the description are replaced by spaces because the field is
-                        // quoted but inner quotes are not escaped.
-                        description = description.Replace(",", " ");
+                        // Commas in the description are replaced by spaces and inner quotes are
+                        // doubled, as the field is quoted.
+                        description = description.Replace(",", " ").Replace("\"", "\"\"");
                         PlainFile.Write("\"" + description + "\",");
 
 
@@ -274,9 +274,6 @@ namespace HMIListGenerator
                     }
                 }
             }
-            // The writer is closed only when the loop completes. If an exception occurs, the file
-            // is left open and partly written.
-            PlainFile.Close();
         }
     }
 }

@@ -496,7 +496,8 @@ namespace HMIListGenerator
             HSSFWorkbook hssfworkbook = new HSSFWorkbook(new FileStream(excelfilename, FileMode.Open));
             worksheet = hssfworkbook.GetSheetAt(0);
             destination = new StreamWriter(File.Create(targetfilename));
-
+            try
+            {
             foreach (var parameter in sourceSpecs)
             {
                 destination.WriteLine("-SOURCE:" + parameter);
@@ -801,8 +802,9 @@ namespace HMIListGenerator
                         {
                             String type = "";
                             theTypes.TryGetValue(e.index, out type);
-                            String defaultvalue = "";
-                            defaultValues.TryGetValue(e.index, out defaultvalue);
+                            // Without a DEF line the default is empty, not null.
+                            String defaultvalue;
+                            if (!defaultValues.TryGetValue(e.index, out defaultvalue)) defaultvalue = "";
                             String newvalue = "";
                             switch (type)
                             {
@@ -843,8 +845,11 @@ namespace HMIListGenerator
                     }
                 }
             }
-            destination.Close();
-
+            }
+            finally
+            {
+                destination.Close();
+            }
         }
     }
 }
