@@ -52,6 +52,14 @@ namespace Tests
             Assert.Equal("1", new Parameters("p.loc").read("locked"));
         }
 
+        [Fact]
+        public void PrepopulatedValueWithAmpersandAndBracketsReadsBack()
+        {
+            Run.InNewFolder();
+            Parameters.makeFile("p.loc", new Dictionary<string, string> { { "Languagename", "Deutsch & <Englisch>" } });
+            Assert.Equal("Deutsch & <Englisch>", new Parameters("p.loc").read("Languagename"));
+        }
+
         [Theory]
         [InlineData("<LocalizationProject><locked>0</locked></LocalizationProject>", true)]
         [InlineData("<Other><locked>0</locked></Other>", false)]
@@ -84,6 +92,22 @@ namespace Tests
         }
 
         [Fact]
+        public void BackupsSkipOtherFilesThatStartWithTheName()
+        {
+            Run.InNewFolder();
+            Directory.CreateDirectory("w");
+            string loc = Path.Combine("w", "a.loc");
+            File.WriteAllText(loc, "text");
+            File.WriteAllText(loc + ".bak", "copy");
+            File.WriteAllText(loc + "19", "other");
+
+            Assert.Equal(loc + ".1", Files.Backup(loc));
+            Assert.Equal(loc + ".2", Files.Backup(loc));
+            Files.removeOldBackups(loc, 1);
+            Assert.Equal("a.loc a.loc.2 a.loc.bak a.loc19", Listing("w"));
+        }
+
+        [Fact]
         public void HandshakeCarriesThreeLinesAndClearsAllMarkerFiles()
         {
             string dir = Run.InNewFolder();
@@ -106,6 +130,23 @@ namespace Tests
             Assert.Null(FileCommunication.Receivestatemachine("H1"));
             Assert.Equal("", Listing(dir));
             Assert.True(FileCommunication.canSend("H1"));
+        }
+
+        [Fact]
+        public void CommandForABusyHandleStaysQueued()
+        {
+            string dir = Run.InNewFolder();
+            FileCommunication.init(dir, null);
+            FileCommunication.addcommand("H2", "first", "a", "b");
+            FileCommunication.addcommand("H2", "second", "a", "b");
+            FileCommunication.Sendstatemachine("H2");
+            // H1 is idle, but the queue's next command is for H2, whose exchange is still going on.
+            FileCommunication.Sendstatemachine("H1");
+            Assert.Equal("first", File.ReadLines("H2_DAT").First());
+
+            File.Delete("H2_DAT");
+            FileCommunication.Sendstatemachine("H1");
+            Assert.Equal("second", File.ReadLines("H2_DAT").First());
         }
 
         [Theory]

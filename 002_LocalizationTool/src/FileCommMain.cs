@@ -191,11 +191,10 @@ namespace LocalizationTool
                     if (sendcommands.Count > 0)
                     {
                         FileCommData first = sendcommands[0];
-                        // send data file
-                        sendStrings(first.handle, first.line1, first.line2, first.line3);
-                        // The entry is dequeued whether or not sendStrings succeeded, so a send
-                        // refused by a nonzero state drops that command.
-                        sendcommands.RemoveAt(0);
+                        // send data file; a send refused because that handle is still busy
+                        // keeps the command queued for a later call
+                        if (sendStrings(first.handle, first.line1, first.line2, first.line3))
+                            sendcommands.RemoveAt(0);
                     }
                     break;
                 case 1:

@@ -29,11 +29,11 @@ namespace LocalizationTool
                 {
                     if (oldfilename2 != BaseFilefilename)
                     {
-                        // Any other file whose name merely starts with the base name (e.g.
-                        // "a.txt.bak" or "a.txt2") makes int.Parse throw.
+                        // Only "<name>.<number>" is a backup; any other file whose name merely
+                        // starts with the base name (e.g. "a.txt.bak" or "a.txt2") is skipped.
                         string oldfilenr = oldfilename2.Substring(BaseFilefilename.Length + 1);
-                        int nr = int.Parse(oldfilenr);
-                        if (nr > maxfilenr) maxfilenr = nr;
+                        int nr;
+                        if (int.TryParse(oldfilenr, out nr) && oldfilename2 == BaseFilefilename + "." + nr && nr > maxfilenr) maxfilenr = nr;
                     }
                 }
             }
@@ -93,9 +93,10 @@ namespace LocalizationTool
                 {
                     if (oldfilename2 != BaseFilefilename)
                     {
-                        // found find number
+                        // found find number; other files starting with the base name are skipped
                         string oldfilenr = oldfilename2.Substring(BaseFilefilename.Length + 1);
-                        backuplist.Add(int.Parse(oldfilenr));
+                        int nr;
+                        if (int.TryParse(oldfilenr, out nr) && oldfilename2 == BaseFilefilename + "." + nr) backuplist.Add(nr);
                     }
                 }
             }

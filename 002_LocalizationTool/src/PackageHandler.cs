@@ -25,6 +25,7 @@ class PackageHandler {
 	static string handoff = "";
 
 	public static string extract(string zipFilename, string _extractionPath, bool deleteBefore) {
+		packageversion = application = handoff = "";
 		try {
 			extractionPath = _extractionPath;
 			if (deleteBefore && Directory.Exists(extractionPath)) {
@@ -57,8 +58,7 @@ class PackageHandler {
 				}
 			}
 			file.Close();
-			// The three values are static and never reset, so a package lacking a key still passes
-			// if an earlier extract call had set it.
+			// The values were reset at the start, so a key this package lacks fails it.
 			if (packageversion == "" || application == "" || handoff == "") {
 				return "incorrect package file";
 			}

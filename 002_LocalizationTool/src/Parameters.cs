@@ -58,9 +58,8 @@ class Parameters {
 			if (prepopulate.TryGetValue(key, out newvalue)) {
 				value = newvalue;
 			}
-			// Values are written as raw text without XML escaping, so a value with '<' or '&'
-			// makes the file unreadable by getDictionary.
-			Xmlfile.WriteLine("  <" + key + ">" + value + "</" + key + ">");
+			// Values are XML-escaped, so a value with '<' or '&' reads back unchanged.
+			Xmlfile.WriteLine("  <" + key + ">" + System.Security.SecurityElement.Escape(value) + "</" + key + ">");
 		}
 		Xmlfile.WriteLine("</" + XMLRootName + ">");
 		Xmlfile.Flush();
