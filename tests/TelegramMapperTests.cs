@@ -187,6 +187,7 @@ namespace Tests
                 form.saveMapping("map2.txt");
                 form.saveHTML("map.html");
                 form.makeSCP(Path.GetFullPath("tele.scp"));
+                form.makeSCP(Path.GetFullPath("my tele.scp"));
             }
             Assert.Equal(expected, File.ReadAllLines("map2.txt"));
 
@@ -204,6 +205,8 @@ namespace Tests
             Assert.Contains("74 65 6C 65 2E 74 78 74", scp);
             Assert.Contains("53 50", scp);
             Assert.Equal("end", scp.Last());
+            // A name with a blank is one argument to the 001 program ("my tele.txt").
+            Assert.Contains("6D 79 20 74 65 6C 65 2E 74 78 74", File.ReadAllLines("my tele.scp"));
         }
 
         [Fact]
@@ -214,6 +217,16 @@ namespace Tests
                 Assert.Equal("", form.openPackage(Package("PACKAGE 2.00", "APPLICATION 8440-1234", "HANDOFF H02")));
                 Assert.Equal("PACKAGE 2.00   APPLICATION 8440-1234   HANDOFF H02   RELEASE ", form.Controls["labelPackage"].Text);
                 Assert.Equal("incorrect package file", form.openPackage(Package("PACKAGE 2.00", "APPLICATION 8440-1234", "RELEASE R3")));
+            }
+        }
+
+        [Fact]
+        public void OpenPackageLeavesItsManagerListsFree()
+        {
+            using (Form1 form = Window())
+            {
+                File.WriteAllText(Path.Combine(PackageHandler.path_simresource(), "Analoglist.wwsimu"), "0");
+                File.WriteAllText(Path.Combine(PackageHandler.path_simresource(), "Logiclist.wwsimu"), "0");
             }
         }
 

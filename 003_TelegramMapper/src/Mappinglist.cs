@@ -324,24 +324,26 @@ namespace TelegramMapper
 
         public void writeCommandlist(string filename)
         {
-            StreamWriter stream = new StreamWriter(filename);
-            // Header lines come first, each as a keyword and a space, which loadCommandlist
-            // matches by prefix.
-            stream.WriteLine("#COMMENT "+comment);
-
-            stream.WriteLine("#APPLICATION " + application);
-            stream.WriteLine("#HANDOFF " + handoff);
-            stream.WriteLine("#RELEASE " + packagerelease);
-            stream.WriteLine("#PROTOCOL " + protocol);
-            stream.WriteLine("#PACKAGE " + packageversion);
-
-
-            foreach (string item in asList())
+            using (StreamWriter stream = new StreamWriter(filename))
             {
-                stream.WriteLine(item);
+                // Header lines come first, each as a keyword and a space, which loadCommandlist
+                // matches by prefix.
+                stream.WriteLine("#COMMENT "+comment);
+
+                stream.WriteLine("#APPLICATION " + application);
+                stream.WriteLine("#HANDOFF " + handoff);
+                stream.WriteLine("#RELEASE " + packagerelease);
+                stream.WriteLine("#PROTOCOL " + protocol);
+                stream.WriteLine("#PACKAGE " + packageversion);
+
+
+                foreach (string item in asList())
+                {
+                    stream.WriteLine(item);
+                }
+                stream.Flush();
+                stream.Close();
             }
-            stream.Flush();
-            stream.Close();
         }
 
         public string loadCommandlist(string filename)

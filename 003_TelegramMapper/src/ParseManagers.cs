@@ -28,7 +28,7 @@ namespace TelegramMapper
         {
             List<string> result = new List<string>();
 
-            StreamReader stream = new StreamReader(File.OpenRead(filename));
+            using (StreamReader stream = new StreamReader(File.OpenRead(filename)))
             while (!stream.EndOfStream)
             {
                 string line = stream.ReadLine().Trim();

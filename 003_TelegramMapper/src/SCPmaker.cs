@@ -41,8 +41,9 @@ namespace TelegramMapper
 
 
             // The generator is given relative names and full paths; its working directory is
-            // path_base, so both point at the same files.
-            string arguments = @"-combinedSCP " + application + @" 512 " + mappingfilename + @" command.txt ServicePack.out " + Path.Combine(path_base, mappingfilename) +@" "+ Path.Combine(path_base, "command.txt") + @" " + filepathname_ServicePack + @" " + Path.Combine(path_base, SCPfileName);
+            // path_base, so both point at the same files. Names and paths are quoted, so one with
+            // a blank stays one argument.
+            string arguments = @"-combinedSCP """ + application + @""" 512 """ + mappingfilename + @""" command.txt ServicePack.out """ + Path.Combine(path_base, mappingfilename) + @""" """ + Path.Combine(path_base, "command.txt") + @""" """ + filepathname_ServicePack + @""" """ + Path.Combine(path_base, SCPfileName) + @"""";
 
             // Waits for the generator so the SCP file is complete when this method returns.
             Processes.ExecuteCommand(path_base, filepathname_HMIListgenerator, arguments,true);

@@ -28,8 +28,7 @@ namespace TelegramMapper
       string format_00 = "";
       string descript_00 = "";
 
-      var databasefile = new StreamReader(File.OpenRead(filename));
-
+      using (var databasefile = new StreamReader(File.OpenRead(filename)))
       while (!databasefile.EndOfStream)
       {
         string line = databasefile.ReadLine().Trim();
@@ -96,8 +95,6 @@ namespace TelegramMapper
 
 
       }
-
-      databasefile.Close();
     }
 
 
