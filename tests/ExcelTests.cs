@@ -170,6 +170,24 @@ namespace Tests
             Assert.True(File.Exists("tr.xlsx"));
         }
 
+        [Fact]
+        public void XLStoXML_MergeGivesAnEmptyTextForARowWithoutACell()
+        {
+            InFolderWith("db.xml");
+            HSSFWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Tabelle1");
+            sheet.CreateRow(15).CreateCell(0).SetCellValue("0012");
+            sheet.GetRow(15).CreateCell(6).SetCellValue("Pumpe ein");
+            sheet.CreateRow(16).CreateCell(0).SetCellValue("_7");
+            sheet.CreateRow(17).CreateCell(0).SetCellValue("49999");
+            using (FileStream stream = File.Create("tr.xls"))
+                book.Write(stream);
+            Assert.Equal(0, Run.HMIListGenerator("-XLStoXML", "tr.xls", "db.xml", "7", "DE"));
+
+            Assert.Equal("Pumpe ein", Field("db.xml", "0012", "descript_DE"));
+            Assert.Equal("", Field("db.xml", "_7", "descript_DE"));
+        }
+
         /// <summary>
         /// The 6- and 8-argument forms skip hidden rows; the 7- and 8-argument forms first copy
         /// the original over the database.
@@ -266,10 +284,14 @@ namespace Tests
             Assert.Equal("first\nline", Field("out.xml", "0012", "comment"));
         }
 
-        /// <summary>"pre" matches every layout, a layout matches only itself; without "kill" every dataset stays.</summary>
+        /// <summary>
+        /// "pre" matches every layout, a layout matches only itself, a command without "layout:language" copies
+        /// nothing; without "kill" every dataset stays.
+        /// </summary>
         [Theory]
         [InlineData("pre:DE", "=Pumpe & an", "12.34 LM:")]
         [InlineData("L2:DE", "", "12.34 LM:")]
+        [InlineData("none", "", "")]
         public void AddToXML_LayoutSelectsWhereTextIsCopied(string command, string textOf0012, string textOf7)
         {
             InFolderWith("db.xml");
@@ -296,8 +318,6 @@ namespace Tests
         }
 
         [Theory]
-        // A command without "layout:language" matches every line, and the layout line is cut as a descript.
-        [InlineData("-addToXML", "db.xml", "out.xml", "none", "FR", "kill")]
         [InlineData("-addToXML", "db.xml", "out.xml", "pre:DE", "FR")]
         [InlineData("-emptyXMLfields", "db.xml", "out.xml", "descript_DE;descript_DE")]
         [InlineData("-emptyXMLfields", "db.xml", "out.xml", "descript_D")]

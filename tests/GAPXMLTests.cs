@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Tests
@@ -117,6 +118,17 @@ namespace Tests
             VersionFile("version.csv", rows);
             Assert.Equal(exitCode, Run.HMIListGenerator("-AM_fromMaster", Run.Data("loc/master.xml"), "result.xml", "version.csv", column));
             Assert.False(File.Exists("result.xml"));
+        }
+
+        /// <summary>A point block of a module (no mode writes modules) escapes its group and namespaces.</summary>
+        [Fact]
+        public void ModulePointBlockEscapesGroupAndNamespaces()
+        {
+            var point = new HMIListGenerator.GAP_HMI_PT_DB(7, "", "", "Pump", "HMI_PT_DB", 0, 0, 0, 2, false, false, 1,
+                new List<int>(), new List<string> { "A<B" }, "P&M", true, "", "", "", "1", "");
+            XElement block = XElement.Parse(point.asString());
+            Assert.Equal("P&M", (string)block.Attribute("Category"));
+            Assert.Equal("\"#: A<B\"", (string)block.Elements("InputField").Single(f => (string)f.Attribute("Name") == "NMSPACE_").Attribute("Value"));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Security;
 
 namespace HMIListGenerator
 {
@@ -68,8 +70,8 @@ namespace HMIListGenerator
 
 
         /// <summary>
-        /// Builds the block XML by hand; values are inserted without escaping, so quotes or angle
-        /// brackets in fields end up unescaped in the output.
+        /// Builds the block XML by hand; group and namespaces are escaped here, the description
+        /// comes escaped from the caller.
         /// </summary>
         public string asString()
         {
@@ -77,7 +79,7 @@ namespace HMIListGenerator
             bool isenumformat = (this.type == "HMI_ENUM_DB");
             bool isbitfield = (this.type == "HMI_BITFIELD");
             string ret="";
-            ret = ret+"    <Block Category=\""+this.group+"\" Blockname=\"NO_"+this.index.ToString()+"\" Type=\""+this.type+"\" x1=\""+x+"\" y1=\""+y+"\" Shape=\"Generic\">\n";
+            ret = ret+"    <Block Category=\""+SecurityElement.Escape(this.group)+"\" Blockname=\"NO_"+this.index.ToString()+"\" Type=\""+this.type+"\" x1=\""+x+"\" y1=\""+y+"\" Shape=\"Generic\">\n";
             if (isbitfield)
             {
                 ret = ret + "      <Rategroup>160</Rategroup>\n";
@@ -130,7 +132,7 @@ namespace HMIListGenerator
             {
                 // References the name block's input, e.g. group "G", index 7 gives "G.NO_7_T.IN";
                 // empty when no name block exists.
-                ret = ret + "      <InputField Name=\"VAR\" Value=\"" + (hasNameblock? this.group + ".NO_" + index.ToString() + "_T.IN" : "") + "\" />\n";
+                ret = ret + "      <InputField Name=\"VAR\" Value=\"" + (hasNameblock? SecurityElement.Escape(this.group) + ".NO_" + index.ToString() + "_T.IN" : "") + "\" />\n";
             }
 
 
@@ -141,7 +143,7 @@ namespace HMIListGenerator
             foreach (string ns in namespaces)
             { 
                 
-                ret = ret + "      <InputField Name=\"NMSPACE_\" Value=\"&quot;#: " + ns + "&quot;\">\n";
+                ret = ret + "      <InputField Name=\"NMSPACE_\" Value=\"&quot;#: " + SecurityElement.Escape(ns) + "&quot;\">\n";
                 ret = ret + "        <Hide />\n";
                 ret = ret + "        <RepeatLevel>1</RepeatLevel>\n";
                 ret = ret + "        <RepeatNumber1>" + (count++) + "</RepeatNumber1>\n";
@@ -159,9 +161,8 @@ namespace HMIListGenerator
 
                 if (isintformat)
                 {
-                    // format is a double, so its text depends on the current culture's decimal
-                    // separator.
-                    ret = ret + "      <InputField Name=\"INT_FORMAT\" Value=\"" + format + "\" />\n";
+                    // format is a double, written with '.' whatever the machine culture.
+                    ret = ret + "      <InputField Name=\"INT_FORMAT\" Value=\"" + format.ToString(CultureInfo.InvariantCulture) + "\" />\n";
                     ret = ret + "      <InputField Name=\"FLAG_MAP\" Value=\"" + (map ? "TRUE" : "FALSE") + "\">\n";
                     ret = ret + "        <Hide />\n";
                     ret = ret + "      </InputField>\n";

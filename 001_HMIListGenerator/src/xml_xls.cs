@@ -90,7 +90,7 @@ namespace HMIListGenerator
                 row++;
             }
             //save the file
-            xWorkBook.SaveAs(destination, XlSaveAsAccessMode.xlNoChange,
+            xWorkBook.SaveAs(destination, XlFileFormat.xlExcel8,
                                 Missing.Value, Missing.Value, Missing.Value, Missing.Value, XlSaveAsAccessMode.xlNoChange,
                                 Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
 
@@ -205,7 +205,7 @@ namespace HMIListGenerator
 
 
                         var transcell = currentrow.GetCell(col - 1);
-                        var transvalue = transcell.StringCellValue;
+                        var transvalue = transcell == null ? "" : transcell.StringCellValue;
                         //search for element in list
                         foreach (DatabaseElement de in db)
                         {
@@ -431,6 +431,7 @@ namespace HMIListGenerator
                         nslist.Add(ns[i + 2]);
                     namespaces[varname] = nslist;
                 }
+                sr.Close();
             }
 
 
@@ -676,7 +677,7 @@ namespace HMIListGenerator
             // The command has the form "layout:language". With "pre" as the layout, every layout
             // line matches; otherwise only lines starting with "<layout>" + layout + "<" match,
             // which requires the exact layout value. Without exactly two parts, key_string stays
-            // empty and every line after the layout matches it.
+            // empty, nothing is copied and the new language stays empty.
             if (commands_separated.Count() == 2)
             {
                 key_string = "<descript_" + commands_separated[1];
@@ -726,7 +727,7 @@ namespace HMIListGenerator
 
                                 if (adapted)
                                 {
-                                    if (needle.StartsWith(key_string))
+                                    if ((key_string != "") && needle.StartsWith(key_string))
                                     {
                                         // Takes the text between a 13-character opening tag such
                                         // as "<descript_DE>" and a 14-character closing tag such
