@@ -181,7 +181,7 @@ namespace Tests
             File.WriteAllLines("in.s", new[] { "_staHMI_List:", ".short 1", bad });
             int rc = Run.HMIListGenerator(out string printed, "-hmi", "L", "in.s", "out.txt");
             Assert.Contains("cannot understand line 3<" + bad + ">", printed);
-            Assert.Equal(0, rc);
+            Assert.Equal(1, rc);
             Assert.False(File.Exists("out.txt"));
         }
 
@@ -208,7 +208,7 @@ namespace Tests
             string[] args = mode == "-enumdefs"
                 ? new[] { mode, "coder.txt", D("db.xml"), "out.txt" }
                 : new[] { mode, "x", "coder.txt", "out.txt" };
-            Assert.Equal(0, Run.HMIListGenerator(out string printed, args));
+            Assert.Equal(1, Run.HMIListGenerator(out string printed, args));
             Assert.Contains(message + ". -->aborting", printed);
         }
 
@@ -269,6 +269,7 @@ namespace Tests
             int rc = Run.HMIListGenerator(out string printed, "-indexnames", "db.xml", "i.h");
             Assert.Contains("Invalid xml file  -->aborted", printed);
             Assert.False(File.Exists("i.h"));
+            Assert.Equal(1, rc);
         }
 
         [Fact]

@@ -78,12 +78,12 @@ namespace HMIListGenerator
                 {
                     case "-hmi":
                         Console.WriteLine("create hmi list resource");
-                        Resources.Make_HMIList(args);
+                        if (Resources.Make_HMIList(args)) return 1;
                         break;
 
                     case "-databaseMain":
                         Console.WriteLine("create database resource for simulation");
-                        Resources.Make_Database_Mainlist(args);
+                        if (Resources.Make_Database_Mainlist(args)) return 1;
                         break;
 
                     case "-AnalogSource":
@@ -108,7 +108,7 @@ namespace HMIListGenerator
 
                     case "-language":
                         Console.WriteLine("create language resources and index list");
-                        Resources.Make_Languages(args);
+                        if (Resources.Make_Languages(args)) return 1;
                         break;
 
                     case "-bitmapcreate":
@@ -142,7 +142,7 @@ namespace HMIListGenerator
 
                     case "-enumdefs":
                         Console.WriteLine("make definition file for HMI_ENUM");
-                        Resources.Make_Enumdefs(args);
+                        if (Resources.Make_Enumdefs(args)) return 1;
                         break;
 
                     case "-eds":  // Make "electronic data sheet" - Library files
@@ -385,7 +385,7 @@ namespace HMIListGenerator
                         break;
 
                     case "-indexnames":
-                        Resources.make_indexnames(args[1], args[2]);
+                        if (Resources.make_indexnames(args[1], args[2])) return 1;
                         break;
 
                     case "-CreateCANopenSidFile":
