@@ -227,6 +227,35 @@ namespace Tests
         }
 
         [Fact]
+        public void RegionnamesTakesTheArgumentTypesOfTheMatchedDefinition()
+        {
+            Run.InNewFolder();
+            // An earlier mListhead without arguments (and so without argument types) does not match the line.
+            File.WriteAllText("p.xml", File.ReadAllText(D("parserdef.xml")).Replace("<parserlist>", "<parserlist><element><Command>mListhead</Command>" +
+                "<NoOfArguments>0</NoOfArguments><Regionstart>0</Regionstart><Regionend>0</Regionend><Bodystart>0</Bodystart><Argtypes/><SearchPattern/>" +
+                "<Exclude/><Indent/><DataFromMacroRulesNo>0</DataFromMacroRulesNo><Flaggroups/><Explanation>x</Explanation></element>"));
+            File.WriteAllLines("src.txt", new[] { "mListhead( RegionMain , 0 )", "mListend( RegionMain )" });
+            Assert.Equal(0, Run.HMIListGenerator("-regionnames", "p.xml", "src.txt", "r.h", "s.h", "t.h", "c.h"));
+            Assert.Equal(new[] { "#define kRegionMain 0", "#define kNoOfRegions 1" }, File.ReadAllLines("r.h"));
+        }
+
+        [Fact]
+        public void RegionnamesSkipsACommandWithOnlyAnOpeningBracket()
+        {
+            Run.InNewFolder();
+            File.WriteAllLines("src.txt", new[] { "mListhead( RegionMain , 0 )", "mIndex(", "mListend( RegionMain )" });
+            Assert.Equal(0, Run.HMIListGenerator("-regionnames", D("parserdef.xml"), "src.txt", "r.h", "s.h", "t.h", "c.h"));
+            Assert.Equal(new[] { "#define kRegionMain 0", "#define kNoOfRegions 1" }, File.ReadAllLines("r.h"));
+        }
+
+        [Fact]
+        public void RegionnamesParserKeepsTheNumberOfAnIndexArgument()
+        {
+            HMIListGenerator.Parser.init(D("parserdef.xml"));
+            Assert.Equal("3:kIdxA", HMIListGenerator.Parser.Parse("mIndex( 3:kIdxA , 0 )").ArgumentsForListview(0));
+        }
+
+        [Fact]
         public void LanguageResourcesWarnsOfLongTextsExceptForLanguage00AndExcludedLayouts()
         {
             Run.InNewFolder();

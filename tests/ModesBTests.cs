@@ -226,6 +226,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ExtractDefinesEvaluatesAndBeforeOr()
+        {
+            Run.InNewFolder();
+            File.WriteAllLines("p.h", new[] { "#if 1 || 1 && 0", "#define R yes", "#else", "#define R no", "#endif" });
+            Assert.Equal(0, Run.HMIListGenerator("-extractDefines", "", "p.h", "out.h"));
+            Assert.Equal(new[] { "#define R yes" }, File.ReadAllLines("out.h"));
+        }
+
+        [Fact]
         public void ExtractDefinesIfdefAndIfndefTestTheNameItself()
         {
             Run.InNewFolder();

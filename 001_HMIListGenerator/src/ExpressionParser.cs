@@ -214,9 +214,10 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    // The || and && rules accept only the literals 0 and 1. Operands such as 2 are
-                    // never reduced and end in the warning given by evaluate.
-                    r = new Regex("^(.*)\\s*0\\s*\\|\\|\\s*0\\s*(.*)$");
+                    // The || and && rules accept only the literals 0 and 1. Operands such as 2 or 10
+                    // are never reduced and end in the warning given by evaluate. An || waits while
+                    // an operand of it is also an operand of &&, so && binds first as in C.
+                    r = new Regex("^(.*)\\s*(?<!\\d|&&\\s*)0\\s*\\|\\|\\s*0(?!\\d|\\s*&&)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -225,7 +226,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*0\\s*\\|\\|\\s*1\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d|&&\\s*)0\\s*\\|\\|\\s*1(?!\\d|\\s*&&)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -234,7 +235,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*1\\s*\\|\\|\\s*0\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d|&&\\s*)1\\s*\\|\\|\\s*0(?!\\d|\\s*&&)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -243,7 +244,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*1\\s*\\|\\|\\s*1\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d|&&\\s*)1\\s*\\|\\|\\s*1(?!\\d|\\s*&&)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -252,7 +253,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*0\\s*&&\\s*0\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d)0\\s*&&\\s*0(?!\\d)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -261,7 +262,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*0\\s*&&\\s*1\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d)0\\s*&&\\s*1(?!\\d)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -270,7 +271,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*1\\s*&&\\s*0\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d)1\\s*&&\\s*0(?!\\d)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");
@@ -279,7 +280,7 @@ namespace HMIListGenerator
                     }
                 }
                 {
-                    r = new Regex("^(.*)\\s*1\\s*&&\\s*1\\s*(.*)$");
+                    r = new Regex("^(.*)\\s*(?<!\\d)1\\s*&&\\s*1(?!\\d)\\s*(.*)$");
                     while (r.IsMatch(argument))
                     {
                         string xx = r.Replace(argument, "$1");

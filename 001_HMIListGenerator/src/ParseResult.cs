@@ -31,9 +31,8 @@ namespace HMIListGenerator
 		
 		
 		public String ArgumentsForListview(int position) {
-			// Types are looked up by Command, so Command must be set before this call, or
-			// GetArgtypes returns null and indexing throws.
-			String ArgTypedescript = Parser.GetArgtypes(Command)[position];
+			// Types come from the definition this line matched, not the first one with its command.
+			String ArgTypedescript = Argtypes[position];
 			switch(ArgTypedescript) {
 				case Parameters.Argtypedescript_index:
 					if(ArgumentsAsNumeric(position) == 0) {
@@ -53,9 +52,9 @@ namespace HMIListGenerator
 		}
 		
 		public void SetArguments(int position, String txt) {
-			// Command must already be set. Slots with an empty type code fall to default and keep
-			// whatever they held, which is null in a new result.
-			String ArgTypedescript = Parser.GetArgtypes(Command)[position];
+			// Slots with an empty type code fall to default and keep whatever they held, which is
+			// null in a new result.
+			String ArgTypedescript = Argtypes[position];
 			switch(ArgTypedescript) {
 				case Parameters.Argtypedescript_bitmap:
 					Arguments_[position]    = txt;
@@ -68,10 +67,10 @@ namespace HMIListGenerator
 					} else {
 						String [] splitted = txt.Split(':');
 						// Keeps the part after the first colon when one is present, so "3:Main"
-						// stores "Main"; text without a colon is stored whole.
+						// stores 3 and "Main"; text without a colon is stored whole, with 0.
 						txt = (splitted.GetUpperBound(0) == 0) ? splitted[0].Trim() : splitted[1].Trim();
 						Arguments_[position] = txt;
-						ArgumentsAsNumeric_[position]    = 0;
+						ArgumentsAsNumeric_[position]    = (splitted.GetUpperBound(0) == 0) ? 0 : Helpers.GetINT(splitted[0].Trim(), 0);
 					}
 					break;
 				// Flags leave the numeric slot untouched; it keeps its previous value, which is 0

@@ -187,7 +187,7 @@ namespace HMIListGenerator
 							break;
 						case 1:
 							s = s.Substring(t.Length);
-							if(s.Length == 0 || s.Substring(0, 1) != "(") {
+							if(s.Length < 2 || s.Substring(0, 1) != "(") {
 								continue; // try next pattern
 							};
 							// Schneide die Schließende Klammer ab und trenne nach parametern auf.
@@ -200,7 +200,7 @@ namespace HMIListGenerator
 							break;
 						default:
 							s = s.Substring(t.Length);
-							if(s.Length == 0 || s.Substring(0, 1) != "(") {
+							if(s.Length < 2 || s.Substring(0, 1) != "(") {
 								continue; // try next pattern
 							};
 							// Schneide die Schließende Klammer ab und trenne nach parametern auf.

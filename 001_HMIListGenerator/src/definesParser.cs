@@ -183,6 +183,7 @@ namespace HMIListGenerator
                     multilines = "";
                 }
             }
+            readfile.Close();
             // first collect all processor lines
             List<string> sourcelist = new List<string>();
             foreach (string arg in readmultilines)
