@@ -109,7 +109,9 @@ namespace Tests
                 "201, ,RWM,Para,Multi,2,1,0,1,\"\",1",
                 // 203 and 202 have no DDS; each has its own width and write level
                 "203, ,R,Para,Long,4,,,,\"\",1",
-                "202, ,R,Para,Short,0,,,,\"\",1" }, File.ReadAllLines("out.csv"));
+                "202, ,R,Para,Short,0,,,,\"\",1",
+                // a Logman DDS without DEF gives no default words
+                "206, ,RW,Para,Logman,2,,,\"\",1" }, File.ReadAllLines("out.csv"));
         }
 
         [Fact]
@@ -119,7 +121,7 @@ namespace Tests
             Assert.Equal(0, Run.HMIListGenerator("-WriteableParameterlist", Run.Data("jobsc/paramcoder.txt"), Run.Data("jobsc/database.xml"), "out.csv"));
 
             Assert.Equal(new[] { "200, RatedVolt,RW,Para,Short,2,400,0,1000,\"Rated voltage\",1",
-                "201, ,RWM,Para,Multi,2,1,0,1,\"\",1" }, File.ReadAllLines("out.csv"));
+                "201, ,RWM,Para,Multi,2,1,0,1,\"\",1", "206, ,RW,Para,Logman,2,,,\"\",1" }, File.ReadAllLines("out.csv"));
         }
     }
 }

@@ -569,7 +569,7 @@ namespace HMIListGenerator
                                         case DS_Types.T_LOGMAN:
                                             l.Add("");
 
-                                            String DefaultLogman = DDSElement.DefaultLogman;
+                                            String DefaultLogman = DDSElement.DefaultLogman ?? "";   // a line without DEF gives no words
                                             // The default is a string of "\x.." bytes. The bytes
                                             // are taken in pairs, low byte first, and each pair is
                                             // written as one 16-bit word. For example "\x34\x12"
@@ -607,7 +607,7 @@ namespace HMIListGenerator
                                             break;
                                         case DS_Types.T_ANALOGMAN:
                                             l.Add("");
-                                            String DefaultAnalogman = DDSElement.DefaultAnalogman;
+                                            String DefaultAnalogman = DDSElement.DefaultAnalogman ?? "";   // a line without DEF gives no words
                                             String[] hexvalues2 = DefaultAnalogman.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
                                             String hexstring2 = "";

@@ -204,7 +204,7 @@ namespace HMIListGenerator
                                 // Pairs the "\x.." bytes into 16-bit words, low byte first, as in
                                 // the workbook export. The result already ends with a comma, so
                                 // the following ",," leaves the min and max empty.
-                                String DefaultLogman = DDSElement.DefaultLogman;
+                                String DefaultLogman = DDSElement.DefaultLogman ?? "";   // a line without DEF gives no words
                                 String[] hexvalues = DefaultLogman.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
                                 String hexstring = "";
@@ -228,7 +228,7 @@ namespace HMIListGenerator
                                 PlainFile.Write(hexstring + ",,");
                                 break;
                             case DS_Types.T_ANALOGMAN:
-                                String DefaultAnalogman = DDSElement.DefaultAnalogman;
+                                String DefaultAnalogman = DDSElement.DefaultAnalogman ?? "";   // a line without DEF gives no words
                                 String[] hexvalues2 = DefaultAnalogman.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
                                 String hexstring2 = "";
