@@ -278,7 +278,6 @@ namespace HMIListGenerator
                 // kept both as a number and as the original string.
                 listOfAllPoints.Add(new GAP_HMI_PT_DB(int.Parse(index), GAPName, group, namespace1, type, 0, 0, 0, int.Parse(level), memsave, events, double.Parse(intFormat), enums, namespaceList, tgroup.ToUpper(), wrReq, def, min, max, intFormat, descript));  
 			}
-            source.Close();
             }
 
             // Groups are collected in first-seen order, which decides the order of sheets in the
@@ -446,7 +445,6 @@ namespace HMIListGenerator
                 target.WriteLine("  </Sheet>");
             }
             target.WriteLine("</GAP3ModFile>");
-            target.Close();
             }
 		}
 

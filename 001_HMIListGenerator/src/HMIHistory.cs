@@ -116,7 +116,6 @@ namespace HMIListGenerator
                     }
                 }
             }
-            HMIFile.Close();
 
             return ;
         }
@@ -256,8 +255,6 @@ namespace HMIListGenerator
                     targetfiler.WriteLine(line);
                 }
             }
-            targetfiler.Close();
-            sourcefiler.Close();
 
             return ;
         }

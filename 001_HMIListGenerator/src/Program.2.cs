@@ -146,7 +146,6 @@ namespace HMIListGenerator
 					}
 				}
 			}
-			sr.Close();
 
 			// The point list file is read a second time, now for index, DDS and enum records.
 			ArrayList mainelements = new ArrayList();

@@ -232,20 +232,14 @@ namespace HMIListGenerator
 
             XPathDocument xmldoc;
 
-            try
+            // A parse error reaches the caller.
+            using (XmlTextReader reader = new XmlTextReader(filename))
             {
-                using (XmlTextReader reader = new XmlTextReader(filename))
-                {
-                    // DTDs are ignored, and with no resolver no external entities or schemas are
-                    // fetched while parsing.
-                    reader.DtdProcessing = DtdProcessing.Ignore;
-                    reader.XmlResolver = null;
-                    xmldoc = new XPathDocument(reader);
-                }
-            }
-            catch (Exception)
-            {
-                throw;
+                // DTDs are ignored, and with no resolver no external entities or schemas are
+                // fetched while parsing.
+                reader.DtdProcessing = DtdProcessing.Ignore;
+                reader.XmlResolver = null;
+                xmldoc = new XPathDocument(reader);
             }
 
             XPathNavigator xmlnav = xmldoc.CreateNavigator();

@@ -341,8 +341,6 @@ namespace TelegramMapper
                 {
                     stream.WriteLine(item);
                 }
-                stream.Flush();
-                stream.Close();
             }
         }
 
