@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The jobs of 001 that move the XML database to and from Excel files, and the XML and text
+    /// The jobs of HMIListGenerator that move the XML database to and from Excel files, and the XML and text
     /// checkers beside them: -XMLtoXLS, -XLStoXML, -UTF8Check, -UTF8CheckReplace, -addToXML,
     /// -emptyXMLfields, -convertXmlTextextensions.
     /// </summary>

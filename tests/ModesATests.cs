@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The 001 modes -hmi, -databaseMain, -enumerations, -regionnames, -language, -stripExclude,
+    /// <summary>The HMIListGenerator modes -hmi, -databaseMain, -enumerations, -regionnames, -language, -stripExclude,
     /// -bitfielddefs, -enumdefs, -languageResources, -indexnames and -bitmapcreate, run through Program.Main.</summary>
     public class ModesATests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001's argument forms, its answer to an unknown mode, and the modes -internal, -AnalogSource,
+    /// HMIListGenerator's argument forms, its answer to an unknown mode, and the modes -internal, -AnalogSource,
     /// -AnalogManagerList, -analogmanager, -VandV_Managerlists, -namespacelist, -HMICheckHistory,
     /// -HMIcheck, -DB_SummaryAnalysis, -checkXML, -FindUnusedIndices and -extractDefines.
     /// </summary>

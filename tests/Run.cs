@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Tests
 {
-    /// <summary>Runs the 001 program's Main as a user's command line does, in a new temporary folder.</summary>
+    /// <summary>Runs the HMIListGenerator program's Main as a user's command line does, in a new temporary folder.</summary>
     static class Run
     {
         public static int HMIListGenerator(params string[] args)
@@ -13,7 +13,7 @@ namespace Tests
             return (int)main.Invoke(null, new object[] { args });
         }
 
-        /// <summary>Runs the 001 program's Main and gives what it printed.</summary>
+        /// <summary>Runs the HMIListGenerator program's Main and gives what it printed.</summary>
         public static int HMIListGenerator(out string printed, params string[] args)
         {
             TextWriter console = Console.Out;

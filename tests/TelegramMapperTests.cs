@@ -199,13 +199,13 @@ namespace Tests
             Assert.Contains("<td colspan=\"6\">Block 2</td>", html);
             Assert.Contains("<td>50003</td>", html);
 
-            // The 001 program packed the mapping (tele.txt), command.txt and ServicePack.out ("SP").
+            // The HMIListGenerator program packed the mapping (tele.txt), command.txt and ServicePack.out ("SP").
             string[] scp = File.ReadAllLines("tele.scp");
             Assert.Equal("product 8440-1234", scp[0]);
             Assert.Contains("74 65 6C 65 2E 74 78 74", scp);
             Assert.Contains("53 50", scp);
             Assert.Equal("end", scp.Last());
-            // A name with a blank is one argument to the 001 program ("my tele.txt").
+            // A name with a blank is one argument to the HMIListGenerator program ("my tele.txt").
             Assert.Contains("6D 79 20 74 65 6C 65 2E 74 78 74", File.ReadAllLines("my tele.scp"));
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Excel's COM interop library (Microsoft.Office.Interop.Excel): Excel can't be had here.
-// It holds only the members that 001's xml_xls.cs and Motohawk.cs call, and does their work with NPOI:
+// It holds only the members that HMIListGenerator's xml_xls.cs and Motohawk.cs call, and does their work with NPOI:
 // it opens .xls, .xlsx and .xlsm files and saves a workbook as .xls, .xlsx or .xlsm.
 using System.IO;
 using NPOI.HSSF.UserModel;

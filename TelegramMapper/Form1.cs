@@ -168,7 +168,7 @@ namespace TelegramMapper
         // -------------------------------------------------------------------------------------
         /// <summary>
         /// Saves the mapping into the package folder under the SCP file's name with ".txt" (the
-        /// name it gets on the device) and has the 001 program pack it into the SCP file.
+        /// name it gets on the device) and has the HMIListGenerator program pack it into the SCP file.
         /// </summary>
         internal void makeSCP(string SCPfilename)
         {
