@@ -17,12 +17,11 @@ namespace LocalizationTool
         /// <returns></returns>
         public static string getNewName(string Basefilename)
         {
-            string ret = "";
-            string BaseFilepurename=Path.GetDirectoryName(Basefilename);
+            string BaseFiledirectory=Path.GetDirectoryName(Basefilename);
             string BaseFilefilename = Path.GetFileName(Basefilename);
 
             int maxfilenr = 0;
-            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            foreach (string oldfilename in Directory.GetFiles(BaseFiledirectory))
             {
                 string oldfilename2 = Path.GetFileName(oldfilename);
                 if (oldfilename2.StartsWith(BaseFilefilename))
@@ -37,8 +36,7 @@ namespace LocalizationTool
                     }
                 }
             }
-            ret = Basefilename + "." + (maxfilenr + 1).ToString();
-            return ret;
+            return Basefilename + "." + (maxfilenr + 1).ToString();
         }
 
         /// <summary>
@@ -48,10 +46,10 @@ namespace LocalizationTool
         /// <returns></returns>
         public static string Backup(string Basefilename)
         {
-            string n2 = getNewName(Basefilename);
+            string backupfilename = getNewName(Basefilename);
             // File.Copy without overwrite; the derived name is new by construction.
-            File.Copy(Basefilename, n2);
-            return n2;
+            File.Copy(Basefilename, backupfilename);
+            return backupfilename;
         }
 
         /// <summary>
@@ -59,10 +57,10 @@ namespace LocalizationTool
         /// </summary>
         public static bool wasBackuped(string Basefilename)
         {
-            string BaseFilepurename = Path.GetDirectoryName(Basefilename);
+            string BaseFiledirectory = Path.GetDirectoryName(Basefilename);
             string BaseFilefilename = Path.GetFileName(Basefilename);
 
-            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            foreach (string oldfilename in Directory.GetFiles(BaseFiledirectory))
             {
                 string oldfilename2 = Path.GetFileName(oldfilename);
                 if (oldfilename2.StartsWith(BaseFilefilename))
@@ -82,11 +80,11 @@ namespace LocalizationTool
         /// </summary>
         public static void removeOldBackups(string Basefilename, int numberOfKeeps)
         {
-            string BaseFilepurename = Path.GetDirectoryName(Basefilename);
+            string BaseFiledirectory = Path.GetDirectoryName(Basefilename);
             string BaseFilefilename = Path.GetFileName(Basefilename);
             List<int> backuplist=new List<int>();
 
-            foreach (string oldfilename in Directory.GetFiles(BaseFilepurename))
+            foreach (string oldfilename in Directory.GetFiles(BaseFiledirectory))
             {
                 string oldfilename2 = Path.GetFileName(oldfilename);
                 if (oldfilename2.StartsWith(BaseFilefilename))
@@ -111,8 +109,7 @@ namespace LocalizationTool
                     if (entry != 0)
                     {
                         // delete backup files
-                        string f = Path.Combine(BaseFilepurename, BaseFilefilename + "." + entry.ToString());
-                        File.Delete(f);
+                        File.Delete(Path.Combine(BaseFiledirectory, BaseFilefilename + "." + entry.ToString()));
                     }
             }
 
