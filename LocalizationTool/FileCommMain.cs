@@ -97,8 +97,7 @@ namespace LocalizationTool
         {
             if (status(handle) == 0)
             {
-                string[] tmp_lines = new string[3] { line1, line2, line3 };
-                File.WriteAllLines(DATfile(handle), tmp_lines);
+                File.WriteAllLines(DATfile(handle), new string[3] { line1, line2, line3 });
                 return true;
             }
             return false;
@@ -116,8 +115,7 @@ namespace LocalizationTool
         {
             if (status(handle) == 6)
             {
-                FileStream f = File.Create(ACKfile(handle));
-                f.Close();
+                File.Create(ACKfile(handle)).Close();
                 return true;
             }
             return false;
@@ -167,8 +165,7 @@ namespace LocalizationTool
                         retdata = new FileCommData(handle, l1, l2, l3);
                     }
                     // send ack file
-                    FileStream f = File.Create(ACKfile(handle));
-                    f.Close();
+                    File.Create(ACKfile(handle)).Close();
                     break;
                 case 7:
                     // data, rdy, ack, error state
@@ -210,8 +207,7 @@ namespace LocalizationTool
                 case 4:
                     // data but nothing more
                     // send rdy
-                    FileStream f0 = File.Create(RDYfile(handle));
-                    f0.Close();
+                    File.Create(RDYfile(handle)).Close();
                     break;
                 // Deleting the data file leaves only the ack, which the receiver clears in its
                 // state 1.
