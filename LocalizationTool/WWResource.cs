@@ -14,7 +14,6 @@ static class WWResource {
 // finds number of alternatives from res-file with the given index
 	public static int getNoOfAlternatives(string filename, int index) {
 		int noOfAlternatives = -1; // return this. -1 is an error
-		string temp;
 		// The index is matched as 4 upper-case hex digits, e.g. 26 becomes "001A", at columns 4-7
 		// of a trimmed line.
 		string indexString = index.ToString("X4");
@@ -40,8 +39,7 @@ static class WWResource {
 							// Eight hex digits at column 24 hold the highest alternative number,
 							// so "00000002" gives 3 alternatives; -1 is returned if the index or
 							// link is not found.
-							temp = line.Substring(24, 8);
-							noOfAlternatives = Convert.ToInt32(temp, 16) + 1;
+							noOfAlternatives = Convert.ToInt32(line.Substring(24, 8), 16) + 1;
 							state = state_gotValue;
 						}
 					} catch {}
