@@ -90,52 +90,52 @@ namespace HMIListGenerator
             string[] allLines = System.IO.File.ReadAllLines(SourceUnzippedSidFileName);
 
             SidElements elementType = SidElements.CopyAndPaste;
-            foreach (var ulineu in allLines)
+            foreach (var fileLine in allLines)
             {
-                var uline = ulineu.Trim();
+                var line = fileLine.Trim();
                 switch (elementType)
                 {
                     case SidElements.CopyAndPaste:
                         {
-                            if (uline.StartsWith("<ServiceInterfaceDefinition"))
+                            if (line.StartsWith("<ServiceInterfaceDefinition"))
                             {
-                                uline = RewriteServiceInterfaceDefinition(ulineu, DestinationSidFileName);
-                                this.OutputList.Add(uline);
+                                line = RewriteServiceInterfaceDefinition(fileLine, DestinationSidFileName);
+                                this.OutputList.Add(line);
                             }
-                            else if (uline.StartsWith("<NonVolatileProtocol"))
+                            else if (line.StartsWith("<NonVolatileProtocol"))
                             {
                                 // The whole line is replaced, so anything else on the same line is
                                 // lost.
                                 this.OutputList.Add("\t<NonVolatileProtocol Type=\"None\"/>");
                             }
-                            else if (uline.StartsWith("<SecurityProtocols>"))
+                            else if (line.StartsWith("<SecurityProtocols>"))
                             {
                                 // Lines from here up to the closing tag are dropped, the closing
                                 // tag included; if the closing tag never comes, the rest of the
                                 // file is dropped and no replacement is inserted.
                                 elementType = SidElements.SecurityProtocols;
                             }
-                            else if (uline.StartsWith("<Boolean Enumeration"))
+                            else if (line.StartsWith("<Boolean Enumeration"))
                             {
                                 // Only the exact text Size="8" on Boolean lines and Size="32" on
                                 // Integer lines becomes 16; other sizes are left as they are.
-                                uline = ulineu.Replace("Size=\"8\"", "Size=\"16\"");
-                                this.OutputList.Add(uline);
+                                line = fileLine.Replace("Size=\"8\"", "Size=\"16\"");
+                                this.OutputList.Add(line);
                             }
-                            else if (uline.StartsWith("<Integer Enumeration"))
+                            else if (line.StartsWith("<Integer Enumeration"))
                             {
-                                uline = ulineu.Replace("Size=\"32\"", "Size=\"16\"");
-                                this.OutputList.Add(uline);
+                                line = fileLine.Replace("Size=\"32\"", "Size=\"16\"");
+                                this.OutputList.Add(line);
                             }
                             else
                             {
-                                this.OutputList.Add(ulineu);
+                                this.OutputList.Add(fileLine);
                             }
                         }
                         break;
                     case (SidElements.SecurityProtocols):
                         {
-                            if (uline.StartsWith("</SecurityProtocols>"))
+                            if (line.StartsWith("</SecurityProtocols>"))
                             {
                                 string[] SecurityLines = System.IO.File.ReadAllLines(ReplacementForSecurityProtocolsFileName);
                                 foreach (var securityLine in SecurityLines)
@@ -180,12 +180,12 @@ namespace HMIListGenerator
         /// "out/dev.v2.sid" gives "dev.v2". The line is split on a closing quote followed by a
         /// space, so the attributes must be written in that form; a file name with no dot throws.
         /// </summary>
-        private String RewriteServiceInterfaceDefinition(String Input, String Identifier)
+        private String RewriteServiceInterfaceDefinition(String Input, String OutputFileName)
         {
             string OutputString = "";
             string[] parsedLine = Input.Split(new string[] { "\" " }, StringSplitOptions.None);
-            string[] splitIdentifier = Identifier.Split(new string[] { "/", "\\" }, StringSplitOptions.None);
-            string[] splitIDname = splitIdentifier[splitIdentifier.Length - 1].Split(new string[] { "." }, StringSplitOptions.None);
+            string[] splitPath = OutputFileName.Split(new string[] { "/", "\\" }, StringSplitOptions.None);
+            string[] splitIDname = splitPath[splitPath.Length - 1].Split(new string[] { "." }, StringSplitOptions.None);
             if (splitIDname.Length < 2)
             {
                 throw new SidFileForCANOpenException("Wrong formated output file, an extension is needed.");
