@@ -20,14 +20,12 @@ namespace HMIListGenerator
         static string line_begin(UInt32 startaddr, int length)
         {
             // End address is start plus length, one past the last byte.
-            string line = "begin " + startaddr.ToString("X8") + " " + (startaddr + length).ToString("X8");
-            return line;
+            return "begin " + startaddr.ToString("X8") + " " + (startaddr + length).ToString("X8");
         }
 
         static string line_write(UInt32 startaddr, int length)
         {
-            string line = "write " + startaddr.ToString("X8") + " " + length.ToString();
-            return line;
+            return "write " + startaddr.ToString("X8") + " " + length.ToString();
         }
 
         /// <summary>
@@ -66,7 +64,7 @@ namespace HMIListGenerator
 
             List<string> linelist = new List<string>();
             int length = System.Text.Encoding.UTF8.GetByteCount(name);
-            byte[] bytes = (System.Text.Encoding.UTF8.GetBytes(name));
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(name);
             linelist.Add(line_begin(STARTADDRESS_NAME, length));
             linelist.Add(line_write(STARTADDRESS_NAME, length));
             int offset = 0;
@@ -96,7 +94,7 @@ namespace HMIListGenerator
         {
             List<string> linelist = new List<string>();
             int length = bytes.Length;
-            linelist.Add(line_begin((UInt32)0, length));
+            linelist.Add(line_begin(STARTADDRESS_DATA, length));
             UInt32 startaddr = STARTADDRESS_DATA;
             while (offset < length)
             {
