@@ -17,17 +17,17 @@ namespace HMIListGenerator
         /// </summary>
         public LogicManager(string DefaultLogman)
         {
-            string old = "";
+            string lowByte = "";
             foreach (string hexchar in DefaultLogman.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                if (old == "")
+                if (lowByte == "")
                 {
-                    old = hexchar.Replace("x", "");
+                    lowByte = hexchar.Replace("x", "");
                 }
                 else
                 {
-                    words.Add(Convert.ToInt32(hexchar.Replace("x", ""), 16) * 256 + Convert.ToInt32(old, 16));
-                    old = "";
+                    words.Add(Convert.ToInt32(hexchar.Replace("x", ""), 16) * 256 + Convert.ToInt32(lowByte, 16));
+                    lowByte = "";
                 }
             }
         }
