@@ -386,10 +386,10 @@ namespace HMIListGenerator
             for (int x = 0; x < no_of_comments; x++)
             {
                 s = "COMMENT_" + x.ToString();
-                string p = Helpers.extractString(macroline, s, "");
-                p = p.Replace("\"", "");
-                p = ReplacePlaceHolder(p, ReplaceList);
-                comments.Add(p);
+                string comment = Helpers.extractString(macroline, s, "");
+                comment = comment.Replace("\"", "");
+                comment = ReplacePlaceHolder(comment, ReplaceList);
+                comments.Add(comment);
             }
         }
 
