@@ -22,8 +22,7 @@ namespace HMIListGenerator
         /// </summary>
         public EdsPlaceHolder(string arg)
         {
-            char[] separators = { '=' };
-            string[] components = arg.Split(separators);
+            string[] components = arg.Split('=');
             if (components.Length != 2)
             {
                 throw new EdsPlaceHolderException("Element " + arg + " is wrong");
