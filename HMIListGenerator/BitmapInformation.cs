@@ -119,7 +119,7 @@ namespace HMIListGenerator
                 // rawdata now contains two pixels per byte (4 bits each); now compress
                 ArrayList buffer = new ArrayList(100);
                 byte cur;
-                byte[] temp = new byte[128];
+                byte[] literals = new byte[128];
                 int count = 0;
                 int numbuffer = 0;
                 byte prev = (byte)rawdata[0];
@@ -136,7 +136,7 @@ namespace HMIListGenerator
                             if (count == 128)
                             {
                                 buffer.Add((byte)(-count+1));
-                                buffer.Add((byte)prev);
+                                buffer.Add(prev);
                                 count = 0;
                             }
                         }
@@ -147,7 +147,7 @@ namespace HMIListGenerator
                             buffer.Add((byte)(numbuffer-1));
                             for (int j = 0; j < numbuffer ; j++)
                             {
-                                buffer.Add((byte)temp[j]);
+                                buffer.Add(literals[j]);
                             }
                             count++;
                             numbuffer = 0;
@@ -160,12 +160,12 @@ namespace HMIListGenerator
                             // count holds the repeats seen, so the run length is count+1.
                             count++;
                             buffer.Add((byte)(-count+1));
-                            buffer.Add((byte)prev);
+                            buffer.Add(prev);
                             count = 0;
                         }
                         else
                         {
-                            temp[numbuffer] = (byte)prev;
+                            literals[numbuffer] = prev;
                             numbuffer++;
                             // Literal blocks are flushed at 128 bytes, control byte 127.
                             if (numbuffer == 128)
@@ -173,7 +173,7 @@ namespace HMIListGenerator
                                 buffer.Add((byte)(numbuffer - 1));
                                 for (int j = 0; j < numbuffer; j++)
                                 {
-                                    buffer.Add((byte)temp[j]);
+                                    buffer.Add(literals[j]);
                                 }
                                 numbuffer = 0;
                             }
@@ -184,12 +184,12 @@ namespace HMIListGenerator
                 // handle last count
                 if (numbuffer > 0 || (numbuffer == 0 && count == 0))
                 {
-                    temp[numbuffer] = prev;
+                    literals[numbuffer] = prev;
                     numbuffer++;
                     buffer.Add((byte)(numbuffer - 1));
                     for (int j = 0; j < numbuffer; j++)
                     {
-                        buffer.Add((byte)temp[j]);
+                        buffer.Add(literals[j]);
                     }
                     numbuffer = 0;
                 }
@@ -197,7 +197,7 @@ namespace HMIListGenerator
                 {
                     count++;
                     buffer.Add((byte)(-count + 1));
-                    buffer.Add((byte)prev);
+                    buffer.Add(prev);
                 }
                 NoOfBytes = buffer.Count;
                 return (byte[])buffer.ToArray(typeof(byte));
