@@ -39,15 +39,13 @@ namespace HMIListGenerator
                             {
                                 headerload = true;
                                 //create 'blank' first element at index 0 to get correct indices when writing to file
-                                BitmapInformation _bitmap = new BitmapInformation(bitmapname);
-                                BitmapList.Add(_bitmap);
+                                BitmapList.Add(new BitmapInformation(bitmapname));
                             }
                             else
                             {
                                 // The path is prefixed as plain text, so it must end with a
                                 // directory separator.
-                                BitmapInformation _bitmap = new BitmapInformation(bitmapname, _path+bitmapfile);
-                                BitmapList.Add(_bitmap);
+                                BitmapList.Add(new BitmapInformation(bitmapname, _path+bitmapfile));
                             }
                         }
                     }
@@ -64,14 +62,14 @@ namespace HMIListGenerator
         {
             bool error = false;
             System.IO.StreamWriter tw=new System.IO.StreamWriter(System.IO.File.Create(filnam));
-            System.IO.StreamWriter tw2 = new System.IO.StreamWriter(System.IO.File.Create(headerfile));
+            System.IO.StreamWriter headerwriter = new System.IO.StreamWriter(System.IO.File.Create(headerfile));
 
             tw.WriteLine("BITMAPRESOURCE");
             tw.WriteLine(version);
             tw.WriteLine("Format: 3 lines header, then number of bitmaps, then for each bitmap: TextId, numericId, width, height, noofbytes, bytes in groups of 10 with checksum");
             // Count excludes the header entry at index 0.
             tw.WriteLine((BitmapList.Count-1).ToString());
-            tw2.WriteLine("#define " + ((BitmapInformation)BitmapList[0]).BitmapName + " 0");
+            headerwriter.WriteLine("#define " + ((BitmapInformation)BitmapList[0]).BitmapName + " 0");
 
             for (int i = 1; i < BitmapList.Count; i++)  //skip first one
             {
@@ -89,8 +87,8 @@ namespace HMIListGenerator
                 tw.WriteLine(info.height.ToString());
                 tw.WriteLine(info.NoOfBytes.ToString());
                 tw.Flush();
-                tw2.WriteLine("#define " + info.BitmapName + " " + i.ToString());
-                tw2.Flush();
+                headerwriter.WriteLine("#define " + info.BitmapName + " " + i.ToString());
+                headerwriter.Flush();
                 // Data is written in lines of 10 bytes; the last line is zero-padded, e.g. 23
                 // bytes give 3 lines with 7 padding zeros.
                 for (int start = 0; start < info.NoOfBytes; start += 10)
@@ -107,9 +105,8 @@ namespace HMIListGenerator
                         {
                             val = (info.Bitmapdata[(start + j)]);
                         }
-                        int i2 = val;
                         tw.Flush();
-                        tw.Write(Helpers.Hex8(i2, ref cs));
+                        tw.Write(Helpers.Hex8(val, ref cs));
                     }
                     // Two's-complement checksum: the 10 bytes plus this byte sum to 0 modulo 256.
                     cs = (-cs) & 255;
@@ -119,8 +116,8 @@ namespace HMIListGenerator
             }
             tw.Flush();
             tw.Close();
-            tw2.Flush();
-            tw2.Close();
+            headerwriter.Flush();
+            headerwriter.Close();
             if(error) 
             {
                 System.IO.File.Delete(filnam);
