@@ -19,8 +19,8 @@ namespace HMIListGenerator
 			PosInParseDescriptList = _PosInParseDescriptList;  // Querbezug zur Definition der Komponenten
 			// Sized to Parser.MAXNOOFARGUMENTS (20); Parse and GetDefault fill every slot from 0
 			// to 19.
-			Arguments_	= new string[20];
-			ArgumentsAsNumeric_ = new int[20];
+			Arguments_	= new string[Parser.MAXNOOFARGUMENTS];
+			ArgumentsAsNumeric_ = new int[Parser.MAXNOOFARGUMENTS];
 			Command     = "";
 			Comment		= "";
 		}

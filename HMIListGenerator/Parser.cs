@@ -32,9 +32,7 @@ namespace HMIListGenerator
 			XPathNodeIterator itr = nav.Select("/parserlist/element");
 			while (itr.MoveNext())
 			{
-				XPathNavigator nav2 = itr.Current;
-			
-				XPathNodeIterator ChildrenIterator =  nav2.SelectDescendants(XPathNodeType.All, false);
+				XPathNodeIterator ChildrenIterator =  itr.Current.SelectDescendants(XPathNodeType.All, false);
 				
 				// The first descendant's value is taken as the command, so each element must begin
 				// with its command child.
