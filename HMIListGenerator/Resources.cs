@@ -49,25 +49,25 @@ private static StreamWriter destination3;         //outputFile
     
     while (!source.EndOfStream) {
         var nextliston = source.ReadLine ();
-        string nextliston_tribm = nextliston.Trim ();
+        string nextliston_trimmed = nextliston.Trim ();
         switch(state){ 
-            case "beforeRegion": if(nextliston_tribm.StartsWith (begin))
+            case "beforeRegion": if(nextliston_trimmed.StartsWith (begin))
                                     state = "inRegion";
                                  destination.WriteLine(nextliston);
                                  break;
-            case "inRegion": if(nextliston_tribm.StartsWith (end)) {
+            case "inRegion": if(nextliston_trimmed.StartsWith (end)) {
                                        state = "beforeRegion";
                                        destination.WriteLine(nextliston);
-                             } else if(nextliston_tribm.StartsWith (exclude_start)) {
+                             } else if(nextliston_trimmed.StartsWith (exclude_start)) {
                                        state = "inExclude";
                              } else {
                                        destination.WriteLine(nextliston);   
                              }
                          break;
-             case "inExclude" : if(nextliston_tribm.StartsWith (end)) {
+             case "inExclude" : if(nextliston_trimmed.StartsWith (end)) {
                                        state = "beforeRegion";
                                        destination.WriteLine(nextliston);
-                                } else if(nextliston_tribm.StartsWith (exclude_stop)) {
+                                } else if(nextliston_trimmed.StartsWith (exclude_stop)) {
                                        state = "inRegion";
                                 }    
                                 break;
@@ -220,34 +220,34 @@ public static bool Make_HMIList (string[] args) {
         } else {
             if (inSegment) {
                 if (inputline.StartsWith (".short")) {
-                    var v = inputline.Remove (0, 6).Trim ();        // find the  data entries in the segment data
-                    var u = Helpers.GetINT (v, -100000);
+                    var argument = inputline.Remove (0, 6).Trim ();        // find the  data entries in the segment data
+                    var value = Helpers.GetINT (argument, -100000);
                     // -100000 is the fallback passed to GetINT, so a result at or below it is
                     // treated as an unparsable value and the whole list is aborted.
-                    if (u <= -100000) {
+                    if (value <= -100000) {
                         System.Console.WriteLine("cannot understand line "+no_lines.ToString()+"<"+inputline+">");
                         source.Close ();
                         return true;
                     }
-                    outputline = Helpers.Hex16 (u,ref chksum);              // remember the sum of all data words in chksum (for later)
+                    outputline = Helpers.Hex16 (value,ref chksum);              // remember the sum of all data words in chksum (for later)
                 }
                 if (inputline.StartsWith (".word")) {
-                    var v = inputline.Remove (0, 5).Trim ();        // find the  data entries in the line
-                    var u = Helpers.GetINT (v, -100000);
-                    if (u <= -100000) {
+                    var argument = inputline.Remove (0, 5).Trim ();        // find the  data entries in the line
+                    var value = Helpers.GetINT (argument, -100000);
+                    if (value <= -100000) {
                             System.Console.WriteLine("cannot understand line "+no_lines.ToString()+"<"+inputline+">");
                         source.Close ();
                         return true;
                     }
-                    outputline = Helpers.Hex16 (u,ref chksum);              // remember the sum of all data words in chksum (for later)
+                    outputline = Helpers.Hex16 (value,ref chksum);              // remember the sum of all data words in chksum (for later)
                 }
                 if (inputline.StartsWith (".zero")) {
-                    var v = inputline.Remove (0, 5).Trim ();        // find the  data entries in the line
-                    var u = Helpers.GetINT (v, -100000);
+                    var argument = inputline.Remove (0, 5).Trim ();        // find the  data entries in the line
+                    var value = Helpers.GetINT (argument, -100000);
                     // Only lengths 2, 4 and 6 bytes produce output, as one, two or three zero
                     // words. Any other length, including a value GetINT cannot read, is dropped
                     // and adds nothing to the current data line.
-                    switch (u) {                                    // the length must be 2,4,6 others are drooped
+                    switch (value) {                                    // the length must be 2,4,6 others are drooped
                         case 2:
                             chksum = chksum + 0;
                             outputline = "0000";
@@ -558,10 +558,9 @@ public static bool make_languageResources(string version,string languagelist,str
                 textenumerator.MoveNext ();                                                  // find all correct text patterns 
 
                 DestinationFile.WriteLine (index);
-                var list1 = textenumerator.Current.Elements (); 
                 // Name matching is by substring, and only the first matching element is written.
                 // If no element matches, the line is missing and the groups of four lines shift.
-                foreach (XElement subelement in list1.Where(el => el.Name.ToString().Contains(name_descriptor))) {
+                foreach (XElement subelement in textenumerator.Current.Elements ().Where(el => el.Name.ToString().Contains(name_descriptor))) {
                     var Text = subelement.Value;	                                        // this is the designated element
                     // Language "00" and layouts listed in layout_excludes are not length-checked.
                     // Otherwise a text of MaxDescriptBytes UTF-8 bytes or more only gives a
@@ -576,13 +575,11 @@ public static bool make_languageResources(string version,string languagelist,str
                     DestinationFile.WriteLine (Text);
                     break;
                 }
-                var list2 = textenumerator.Current.Elements (); 
-                foreach (XElement subelement in list2.Where(el => el.Name.ToString().Contains(name_format))) {
+                foreach (XElement subelement in textenumerator.Current.Elements ().Where(el => el.Name.ToString().Contains(name_format))) {
                     DestinationFile.WriteLine (subelement.Value);
                     break;
                  }
-                var list3 = textenumerator.Current.Elements (); 
-                foreach (XElement subelement in list3.Where(el => el.Name.ToString().Contains(name_unit))) {
+                foreach (XElement subelement in textenumerator.Current.Elements ().Where(el => el.Name.ToString().Contains(name_unit))) {
                     DestinationFile.WriteLine (subelement.Value);
                     break;
                 }                   
@@ -698,9 +695,9 @@ public static bool Make_Languages (string[] args ) {
             var textenumerator = mainlistenumerator.Current.Elements ("text").GetEnumerator ();   //find all text patterns (multiple language)
             textenumerator.MoveNext ();
             var texts = textenumerator.Current.Elements ().Where (el => el.Name.ToString ().Contains ("descript_"));
-            int les = 0;        
+            int position = 0;        
             foreach (XElement subelement in texts) {
-                designatedDescriptions[les++] = subelement.Value;
+                designatedDescriptions[position++] = subelement.Value;
             }
 
         }
@@ -712,11 +709,10 @@ public static bool Make_Languages (string[] args ) {
             var texts = textenumerator.Current.Elements ();
 // Text description
             var factory = Factories.GetEnumerator();
-            var l1 = texts.Where(el => el.Name.ToString ().Contains ("descript_"));
             // A dataset with more descript_ elements than there are files makes MoveNext fail, and
             // Current is then invalid. With fewer elements, some files miss the index and text
             // lines.
-            foreach (XElement subelement in l1)  {
+            foreach (XElement subelement in texts.Where(el => el.Name.ToString ().Contains ("descript_")))  {
                 factory.MoveNext(); // get next language sink 
                 factory.Current.WriteLine (index);
                 factory.Current.WriteLine (subelement.Value);
@@ -841,20 +837,6 @@ public static bool Make_Bitfielddefs (string[] args) {
 }
 
 
-
-
-
-
-
-
-
-
-
-
-
-
-
-
 // Generate the defines for Enums out of a mouse-converted "Database file" and an generated Enumsdefintion file
 
 public static bool Make_Enumdefs (string[] args) {    
@@ -933,8 +915,8 @@ public static bool Make_Enumdefs (string[] args) {
                                         // index list. Repeat must not be larger than the length of
                                         // that list.
                                         for (int l = 0; l < Enumelement.Repeat; l++) {
-                                            var name1 = FileDB.find (Enumelement.indices [l].ToString ());
-                                            destination.WriteLine ("#define EN_" + name + "_Alt_" + name1 + "    " + l.ToString ());
+                                            var altername = FileDB.find (Enumelement.indices [l].ToString ());
+                                            destination.WriteLine ("#define EN_" + name + "_Alt_" + altername + "    " + l.ToString ());
                                         }
                                         break;
                                     }
@@ -954,8 +936,8 @@ public static bool Make_Enumdefs (string[] args) {
                                 // A boolean DDS always gives exactly two alternatives, numbered 0
                                 // and 1, from its first two indices.
                                 for (int k = 0; k < 2; k++) {
-                                    var name1 = FileDB.find (DDSelement.indices [k].ToString ());
-                                    destination.WriteLine ("#define EN_" + name + "_Alt_" + name1 + "    " + k.ToString ());
+                                    var altername = FileDB.find (DDSelement.indices [k].ToString ());
+                                    destination.WriteLine ("#define EN_" + name + "_Alt_" + altername + "    " + k.ToString ());
                                 }
                                 break;
                             }
