@@ -23,8 +23,6 @@ namespace HMIListGenerator
             Databaseset = null;
             BitfieldIndex = "";
             BitfieldElements = null;
-            return;
-
         }
 
     }
