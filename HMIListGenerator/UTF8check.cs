@@ -45,8 +45,7 @@ namespace HMIListGenerator
         private static int replace(int unicodeval, ref Boolean changed)
         {
 			int newval = -1;
-            Boolean found = Replacement.TryGetValue(unicodeval,out newval);
-            if (found)
+            if (Replacement.TryGetValue(unicodeval,out newval))
 			{
                 changed = true;
                 return (newval);
@@ -74,17 +73,17 @@ namespace HMIListGenerator
 				// Get the UTF8 encodes bytes of the string line
 				
 				byte[] bytes = Encoding.UTF8.GetBytes(line);
-                int cycles = 0;
+                int position = 0;
                 int count = bytes.Count();
                 while (true)
 				{
                     int currentUnicodeValue = 0;
 					List<byte> bf = new List<byte>();
-                    if (cycles >= count)
+                    if (position >= count)
                         break; // empty line
                     // A truncated sequence reads past the array end; the resulting exception is
                     // caught below and reported as not UTF-8.
-                    byte leading = bytes[cycles++];
+                    byte leading = bytes[position++];
 
                     if ((leading & 0x80) == 0) // (leading & 0x1000_0000 == 0b0000_0000)
                     {
@@ -95,7 +94,7 @@ namespace HMIListGenerator
                     else if ((leading & 0xE0) == 0xC0) // (leading & 0xAAA0_0000 == 0b1100_0000)
                     {
                         // We found a character consisting of two UTF-8 bytes. See l.: http://de.wikipedia.org/wiki/UTF-16
-                        byte follower = bytes[cycles++];
+                        byte follower = bytes[position++];
 
                         // Check if the second bytes' leading begin with '10'
                         if (!isFollowerByte(follower))
@@ -120,7 +119,7 @@ namespace HMIListGenerator
                     {
                         // We found a character consisting of three UTF-8 bytes
                         // Check if the leading two bytes for the second and third byte begin with '10'
-                        byte follower = bytes[cycles++];
+                        byte follower = bytes[position++];
                         if (!isFollowerByte(follower))
                         {
                             // No? Bomb goes off...
@@ -128,7 +127,7 @@ namespace HMIListGenerator
                             diagnosis = "line=\"" + line + "\" : not UTF-8";
                             return (line);
                         }
-                        byte follower2 = bytes[cycles++];
+                        byte follower2 = bytes[position++];
                         if (!isFollowerByte(follower2))
 						{
                             // No? Bomb goes off...
@@ -161,15 +160,15 @@ namespace HMIListGenerator
 						return (line);
 					}
 					Boolean haschanged = false;
-					int newvalThing = replace(currentUnicodeValue, ref haschanged);
+					int newval = replace(currentUnicodeValue, ref haschanged);
 					if (haschanged)
 					{
 						// Only the last replacement of a line survives in the diagnosis.
-						diagnosis = "line=\"" + line + "\" : replaced 0x" + currentUnicodeValue.ToString("X") + " with 0x" + newvalThing.ToString("X");
+						diagnosis = "line=\"" + line + "\" : replaced 0x" + currentUnicodeValue.ToString("X") + " with 0x" + newval.ToString("X");
 						changeDone = true;
 						// Only the low 16 bits of the replacement are encoded, so replacement
 						// targets must be below 0x10000.
-						byte[] newBytes = new byte[] {(byte)(newvalThing >> 8), (byte)(newvalThing & 0xFF)};
+						byte[] newBytes = new byte[] {(byte)(newval >> 8), (byte)(newval & 0xFF)};
                         byte[] utf8repr = Encoding.Convert(Encoding.BigEndianUnicode,Encoding.UTF8,newBytes);
 						foreach (byte i in utf8repr)
 						{
@@ -188,8 +187,7 @@ namespace HMIListGenerator
                 {
                     if (changeDone)
                     {
-                        string newline = Encoding.UTF8.GetString(fixin.ToArray());
-                        return (newline);
+                        return (Encoding.UTF8.GetString(fixin.ToArray()));
                     }
                 }
                 return (line);
