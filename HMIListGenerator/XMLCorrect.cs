@@ -37,12 +37,10 @@ namespace HMIListGenerator
             // An index and type are remembered until an extra line arrives, so within an entry
             // they must come before extra.
             StreamReader streamin = new StreamReader(File.OpenRead(database_old));
-            string filesTextLine;
             string filesText;
             while (!streamin.EndOfStream)
             {
-                filesTextLine = streamin.ReadLine();
-                filesText = filesTextLine.Trim();
+                filesText = streamin.ReadLine().Trim();
 
                 if (filesText.StartsWith("<index>"))
                 {
@@ -123,9 +121,9 @@ namespace HMIListGenerator
                         // Positions are language slots, so the text at a slot is joined with the
                         // linked entry's text at the same slot. Both arrays have one slot per
                         // Languages.Names.
-                        for (int linez = 0; linez < data.descript.Count(); linez++)
+                        for (int langid = 0; langid < data.descript.Count(); langid++)
                         {
-                            string dat = data.descript[linez];
+                            string dat = data.descript[langid];
                             if (dat == "")
                             {
                                 continue;
@@ -138,14 +136,14 @@ namespace HMIListGenerator
                             r = new Regex("^\\d\\d\\.\\d\\d$");
                             if (r.IsMatch(dat))
                             {
-                                data.descript[linez] = data.descript[linez] + " " + refer.descript[linez];
+                                data.descript[langid] = data.descript[langid] + " " + refer.descript[langid];
                                 correct = true;
                                 continue;
                             }
                             r = new Regex("^\\d\\d\\.\\d\\d LM:$");
                             if (r.IsMatch(dat))
                             {
-                                data.descript[linez] = data.descript[linez] + " " + refer.descript[linez];
+                                data.descript[langid] = data.descript[langid] + " " + refer.descript[langid];
                                 correct = true;
                                 continue;
                             }
