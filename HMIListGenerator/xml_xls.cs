@@ -71,10 +71,9 @@ namespace HMIListGenerator
                 xWorkSheet.Cells[row, col++] = '\'' + dbe.layout;
                 foreach (string c in dbe.descript)
                 {
-                    var length = c.Length;
                     // Empty descriptions are written without the apostrophe so the cell remains
                     // truly empty.
-                    if (length == 0)
+                    if (c.Length == 0)
                         xWorkSheet.Cells[row, col++] = c;
                     else
                         xWorkSheet.Cells[row, col++] = '\'' + c;
@@ -124,8 +123,7 @@ namespace HMIListGenerator
             var col = getExcelCol(descriptor);
             // Assumes a single-letter column followed by a 1-based row number: "C17" gives column
             // 2, row 16, both 0-based as NPOI expects. A two-letter column makes int.Parse throw.
-            var rowstr = descriptor.Substring(1);
-            var row = int.Parse(rowstr) - 1;
+            var row = int.Parse(descriptor.Substring(1)) - 1;
             ret.Add(col);
             ret.Add(row);
             return ret;
@@ -230,8 +228,7 @@ namespace HMIListGenerator
             StreamReader sr = new StreamReader(File.OpenRead(destination));
             while (!sr.EndOfStream)
             {
-                string line = sr.ReadLine();
-                lines.Add(line);
+                lines.Add(sr.ReadLine());
             }
             sr.Close();
 
@@ -244,11 +241,10 @@ namespace HMIListGenerator
                 if (str.Trim().StartsWith("<index>"))
                 {
                     var newindex = str.Trim().Substring(7);
-                    var length = newindex.Length;
                     // The closing tag "</index>" is 8 characters, so removing the last 8 leaves
                     // the bare index; Substring(7) drops "<index>". Example: "<index>1234</index>"
                     // gives "1234". A line shorter than this throws.
-                    newindex = newindex.Remove(length - 8);
+                    newindex = newindex.Remove(newindex.Length - 8);
 
                     current = null;
                     foreach (DatabaseElement de in db)
@@ -329,30 +325,29 @@ namespace HMIListGenerator
             while (true)
             {
                 cr = sh.GetRow(row - 1);
-                string[] lngnames = new string[Languages.Names.Length];
+                string[] descript = new string[Languages.Names.Length];
 
-                int index = 5;
+                int commentcol = 5;
 
                 for (int i = 0; i < Languages.Names.Length; i++)
                 {
                     string lng = Languages.Names[i];
                     if (languages.Contains(lng))
                     {
-                        // Each language is read at its own header column. index counts the
+                        // Each language is read at its own header column. commentcol counts the
                         // language columns found, giving the comment column just after them.
-                        string str = _stringFromCell(cr.GetCell(5 + languages.IndexOf(lng)));
-                        lngnames[i] = str;
-                        index++;
+                        descript[i] = _stringFromCell(cr.GetCell(5 + languages.IndexOf(lng)));
+                        commentcol++;
                     }
                 }
                 DatabaseElement de = new DatabaseElement(
                     _stringFromCell(cr.GetCell(0)),
                     _stringFromCell(cr.GetCell(1)),
                     _stringFromCell(cr.GetCell(4)),
-                    _stringFromCell(cr.GetCell(index)),
+                    _stringFromCell(cr.GetCell(commentcol)),
                     _stringFromCell(cr.GetCell(2)),
                     _stringFromCell(cr.GetCell(3)),
-                    lngnames);
+                    descript);
                 // Reading stops at the end-marker row, which is not written.
                 if (de.index == "49999") break;
                 wr.Write(de.asString(languages));
@@ -535,8 +530,7 @@ namespace HMIListGenerator
                             // serve as the source.
                             sheetRow.CopyCell(srcCol, trgCol);
                         }
-                        var comment = dbe.comment;
-                        sheetRow.CreateCell(x++).SetCellValue(comment);
+                        sheetRow.CreateCell(x++).SetCellValue(dbe.comment);
 
                         if (namespaces != null)
                         {
@@ -632,9 +626,9 @@ namespace HMIListGenerator
                 // Excel then converts it to the requested .xlsx or .xlsm format.
                 if (File.Exists(destination))
                     File.Delete(destination);
-                FileStream fs3 = new FileStream(tempdest, FileMode.Create, FileAccess.ReadWrite);
-                wb.Write(fs3);
-                fs3.Close();
+                FileStream tempstream = new FileStream(tempdest, FileMode.Create, FileAccess.ReadWrite);
+                wb.Write(tempstream);
+                tempstream.Close();
 
                 dynamic xApp = null;
                 xApp = new Application();
@@ -655,9 +649,9 @@ namespace HMIListGenerator
             }
             else
             {
-                FileStream fs2 = new FileStream(destination, FileMode.Create, FileAccess.ReadWrite);
-                wb.Write(fs2);
-                fs2.Close();
+                FileStream stream = new FileStream(destination, FileMode.Create, FileAccess.ReadWrite);
+                wb.Write(stream);
+                stream.Close();
             }
         }
 
@@ -687,8 +681,8 @@ namespace HMIListGenerator
                     overritelayout_string = "<layout>" + commands_separated[0] + "<";
             }
 
-            var str1 = "<descript_" + new_lng + ">";
-            var str2 = "</descript_" + new_lng + ">";
+            var opentag = "<descript_" + new_lng + ">";
+            var closetag = "</descript_" + new_lng + ">";
 
             bool adapted = false;
 
@@ -742,7 +736,7 @@ namespace HMIListGenerator
                                     // it lands as the last entry inside the text block;
                                     // description is empty unless the layout matched and the key
                                     // language line came earlier in this dataset.
-                                    current_file.Add("      " + str1 + description + str2);
+                                    current_file.Add("      " + opentag + description + closetag);
                                 }
                                 current_file.Add(currentline);
 
