@@ -320,18 +320,18 @@ namespace HMIListGenerator
 
                     // Created first so that "Flags" is the first sheet in the workbook. Nothing is
                     // written to it.
-                    NPOI.SS.UserModel.ISheet ldw_dummysheet = hssfworkbook.CreateSheet("Flags");
-                    NPOI.SS.UserModel.ISheet sheet0 = hssfworkbook.CreateSheet("Parameter");
-                    NPOI.SS.UserModel.ISheet sheet1 = hssfworkbook.CreateSheet("Alarmlist");
-                    NPOI.SS.UserModel.ISheet sheet2 = hssfworkbook.CreateSheet("Eventlist");
-                    NPOI.SS.UserModel.ISheet sheet3 = hssfworkbook.CreateSheet("Logicmanager");
-                    NPOI.SS.UserModel.ISheet sheet4 = hssfworkbook.CreateSheet("Analogmanager");
-                    NPOI.SS.UserModel.ISheet sheet5 = hssfworkbook.CreateSheet("States");
+                    NPOI.SS.UserModel.ISheet flagssheet = hssfworkbook.CreateSheet("Flags");
+                    NPOI.SS.UserModel.ISheet parametersheet = hssfworkbook.CreateSheet("Parameter");
+                    NPOI.SS.UserModel.ISheet alarmsheet = hssfworkbook.CreateSheet("Alarmlist");
+                    NPOI.SS.UserModel.ISheet eventsheet = hssfworkbook.CreateSheet("Eventlist");
+                    NPOI.SS.UserModel.ISheet logicsheet = hssfworkbook.CreateSheet("Logicmanager");
+                    NPOI.SS.UserModel.ISheet analogsheet = hssfworkbook.CreateSheet("Analogmanager");
+                    NPOI.SS.UserModel.ISheet statesheet = hssfworkbook.CreateSheet("States");
 
                     List<List<string>> aoutlines = new List<List<string>>();
                     List<List<string>> loutlines = new List<List<string>>();
-                    List<List<string>> aoutlines2 = new List<List<string>>();
-                    List<List<string>> aoutlines3 = new List<List<string>>();
+                    List<List<string>> alarmoutlines = new List<List<string>>();
+                    List<List<string>> eventoutlines = new List<List<string>>();
 
                     // The definition file is read again for every language, because the manager
                     // and alarm lists need the localized text for that language.
@@ -389,9 +389,9 @@ namespace HMIListGenerator
                             l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[index]));
                             l.Add(g == null ? "" : replaceObtanixBreaks(g.descript[0]));
                             if (isALARM)
-                                aoutlines2.Add(l);
+                                alarmoutlines.Add(l);
                             else
-                                aoutlines3.Add(l);
+                                eventoutlines.Add(l);
                         }
                     }
 
@@ -591,12 +591,12 @@ namespace HMIListGenerator
                                                 else
                                                 {
                                                     string neu = hexchar.Replace("x", "");
-                                                    int i1 = Convert.ToInt32(neu, 16);
-                                                    int i2 = Convert.ToInt32(old, 16);
+                                                    int highbyte = Convert.ToInt32(neu, 16);
+                                                    int lowbyte = Convert.ToInt32(old, 16);
                                                     // The second byte of a pair is the high byte, so the
                                                     // result is always between 0 and 0xFFFF when each
                                                     // byte is between 00 and FF.
-                                                    int ierg = i1 * 256 + i2;
+                                                    int ierg = highbyte * 256 + lowbyte;
                                                     hexstring += "0x" + ierg.ToString("X4") + ",";
                                                     old = "";
                                                 }
@@ -621,9 +621,9 @@ namespace HMIListGenerator
                                                 else
                                                 {
                                                     string neu = hexchar.Replace("x", "");
-                                                    int i1 = Convert.ToInt32(neu, 16);
-                                                    int i2 = Convert.ToInt32(old2, 16);
-                                                    int ierg = i1 * 256 + i2;
+                                                    int highbyte = Convert.ToInt32(neu, 16);
+                                                    int lowbyte = Convert.ToInt32(old2, 16);
+                                                    int ierg = highbyte * 256 + lowbyte;
                                                     hexstring2 += "0x" + ierg.ToString("X4") + ",";
                                                     old2 = "";
                                                 }
@@ -769,11 +769,11 @@ namespace HMIListGenerator
                     }
                     // The sheet names and headers must match the column order of the lines built
                     // above.
-                    putOnExcel(aoutlines, new List<string> { "<Analog input>", "<index>", "<text>", "<text shortened>" }, sheet4);
-                    putOnExcel(loutlines, new List<string> { "<Logic input>", "<index>", "<text>", "<text shortened>" }, sheet3);
-                    putOnExcel(aoutlines2, new List<string> { "<index>", "<text>", "<text_00>" }, sheet1);
-                    putOnExcel(aoutlines3, new List<string> { "<index>", "<text>", "<text_00>" }, sheet2);
-                    putOnExcel(aoutlinesStates, new List<string> { "<index>", "<text>", "<text_00>" }, sheet5);
+                    putOnExcel(aoutlines, new List<string> { "<Analog input>", "<index>", "<text>", "<text shortened>" }, analogsheet);
+                    putOnExcel(loutlines, new List<string> { "<Logic input>", "<index>", "<text>", "<text shortened>" }, logicsheet);
+                    putOnExcel(alarmoutlines, new List<string> { "<index>", "<text>", "<text_00>" }, alarmsheet);
+                    putOnExcel(eventoutlines, new List<string> { "<index>", "<text>", "<text_00>" }, eventsheet);
+                    putOnExcel(aoutlinesStates, new List<string> { "<index>", "<text>", "<text_00>" }, statesheet);
                     // The header must list the cells in the order the row loop appends them. Mode
                     // 1 has 18 columns and mode 0 has 21.
                     switch (mode)
@@ -798,7 +798,7 @@ namespace HMIListGenerator
                                 "<Codelevel Read>",
                                 "<Codelevel>",
                                 "<Par. ID + 2000h>"
-                            }, sheet0);
+                            }, parametersheet);
                             break;
                         default:
                             putOnExcel(outlines, new List<string> { 
@@ -823,7 +823,7 @@ namespace HMIListGenerator
                                 "<Codelevel Read>",
                                 "<Codelevel Write>",
                                 "<Par. ID + 2000h>"
-                            }, sheet0);
+                            }, parametersheet);
                             break;
                     }
 
