@@ -298,31 +298,31 @@ namespace HMIListGenerator
                 string targetlangs;
 
 
-                object o1 = oSheet.Cells[cellnr,1].Value;
-                object o2 = oSheet.Cells[cellnr,2].Value;
-                object o3 = oSheet.Cells[cellnr,3].Value;
-                object o4 = oSheet.Cells[cellnr,targetlanguageCol].Value;
+                object typecell = oSheet.Cells[cellnr,1].Value;
+                object namecell = oSheet.Cells[cellnr,2].Value;
+                object englishcell = oSheet.Cells[cellnr,3].Value;
+                object translationcell = oSheet.Cells[cellnr,targetlanguageCol].Value;
 
-                if (o1 == null) {
+                if (typecell == null) {
                     TypE = "";
                 } else {
-                TypE = o1.ToString (); 
+                TypE = typecell.ToString (); 
                 }
 
-                if (o2 != null) {
-                    o2 .ToString (); 
+                if (namecell != null) {
+                    namecell .ToString (); 
                 }
 
-                if (o3 == null) {
+                if (englishcell == null) {
                     Eenglishs = "";
                 } else {
-                Eenglishs = o3.ToString (); 
+                Eenglishs = englishcell.ToString (); 
                 }
 
-                if (o4 == null) {
+                if (translationcell == null) {
                     targetlangs = "";
                 } else {
-                targetlangs = o4.ToString (); 
+                targetlangs = translationcell.ToString (); 
                 }
 
                 Eenglishs = makeHTML(Eenglishs);
@@ -343,15 +343,15 @@ namespace HMIListGenerator
                 // an index.
                 if ((TypE == "E") || (TypE == "D") || (TypE == "U"))
                 {
-                    string s;
+                    string source;
                     index++;
                     // Units are tagged with the unit_ source, while enumeration elements and data
                     // items share descript_.
-                    s = (TypE == "U")?"unit_":"descript_";
+                    source = (TypE == "U")?"unit_":"descript_";
                     // The same index number links an entry in Indexes to its entry in
                     // Translations.
                     listIndexes.Add("    <data index=\"" + index.ToString() + "\">");
-                    listIndexes.Add("      <element idx=\"" + index.ToString() + "\" source= \""+ s +"\">" + Eenglishs + "</element>");
+                    listIndexes.Add("      <element idx=\"" + index.ToString() + "\" source= \""+ source +"\">" + Eenglishs + "</element>");
                     listIndexes.Add("    </data>");
 
                     listTranslations.Add("    <element idx=\"" + index.ToString() + "\" index=\"" + index.ToString() + "\">");
