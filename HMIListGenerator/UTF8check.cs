@@ -78,7 +78,7 @@ namespace HMIListGenerator
                 while (true)
 				{
                     int currentUnicodeValue = 0;
-					List<byte> bf = new List<byte>();
+					List<byte> charbytes = new List<byte>();
                     if (position >= count)
                         break; // empty line
                     // A truncated sequence reads past the array end; the resulting exception is
@@ -89,7 +89,7 @@ namespace HMIListGenerator
                     {
                         // Ignore ASCII characters
                         currentUnicodeValue = leading; // force passthrough silently.
-                        bf.Add(leading);
+                        charbytes.Add(leading);
                     }
                     else if ((leading & 0xE0) == 0xC0) // (leading & 0xAAA0_0000 == 0b1100_0000)
                     {
@@ -111,8 +111,8 @@ namespace HMIListGenerator
                             int bLo = follower & 0x3F;
                             // Example: C3 A4 gives (0x03 << 6) + 0x24 = 0xE4.
                             currentUnicodeValue = bHi + bLo;
-                            bf.Add(leading);
-                            bf.Add(follower);
+                            charbytes.Add(leading);
+                            charbytes.Add(follower);
                         }
                     }
                     else if ((leading & 0xF0) == 0xE0) // (leading & 0xAAAA_0000 == 0b1110_0000)
@@ -142,9 +142,9 @@ namespace HMIListGenerator
                         int bMd = (follower & 0x3F) << 6;
                         int bLo = follower2 & 0x3F;
                         currentUnicodeValue = bHi + bMd + bLo;
-                        bf.Add(leading);
-                        bf.Add(follower);
-                        bf.Add(follower2);
+                        charbytes.Add(leading);
+                        charbytes.Add(follower);
+                        charbytes.Add(follower2);
 					}
 					else // ((leading & 0x11110000) == 0b11110000)
 					{
@@ -177,7 +177,7 @@ namespace HMIListGenerator
 					}
                     else
                     {
-                        foreach(byte rep in bf)
+                        foreach(byte rep in charbytes)
                         {
                             fixin.Add(rep);
                         }
