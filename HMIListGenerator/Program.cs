@@ -72,7 +72,7 @@ namespace HMIListGenerator
 
                 // Runs after the expansion above, so a response file's first line acts as the
                 // mode.
-                mode = (string)args[0];
+                mode = args[0];
 
                 switch (mode)
                 {
@@ -508,8 +508,7 @@ namespace HMIListGenerator
                         string outfile = args[2];
                         string[] testoptions = args[3].Split(':');
 
-                        var result = db.checkXML(testoptions, outfile);
-                        if (result)
+                        if (db.checkXML(testoptions, outfile))
                         {
                             Console.WriteLine("database check found issues. Also see report.");
                             return 1;
@@ -559,8 +558,7 @@ namespace HMIListGenerator
                         }
                         else
                         {
-                            var xxx = args[3].Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
-                            foreach (string s in xxx)
+                            foreach (string s in args[3].Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 tests.Add(s);
                             }
@@ -925,7 +923,6 @@ namespace HMIListGenerator
             string s;
             Regex rx;
             string groupid, idx, txt, offset;
-            string piclist;
 
             while (!source.EndOfStream)
             {
