@@ -177,10 +177,10 @@ namespace HMIListGenerator
                             int idx;
                             for (idx = 3; idx < args.Count(); idx++)
                             {
-                                string[] y = args[idx].Split(',');
-                                if (y.Count() == 7)
+                                string[] spec = args[idx].Split(',');
+                                if (spec.Count() == 7)
                                 {
-                                    HMIHistory.Crawl(y[0], y[1], y[2], y[3], y[4], y[5], y[6]);
+                                    HMIHistory.Crawl(spec[0], spec[1], spec[2], spec[3], spec[4], spec[5], spec[6]);
                                 }
                                 else
                                 {
@@ -498,9 +498,9 @@ namespace HMIListGenerator
                         break;
 
                     case "-Settingsconverter_prep":
-                        string[] s1 = args[6].Split(':');
-                        string[] s2 = args[7].Split(':');
-                        SettingsConversion.makeconversionfile(args[1], args[2], args[3], args[4], args[5], s1, s2);
+                        string[] sourceSpecs = args[6].Split(':');
+                        string[] targetSpecs = args[7].Split(':');
+                        SettingsConversion.makeconversionfile(args[1], args[2], args[3], args[4], args[5], sourceSpecs, targetSpecs);
                         break;
  
                     case "-checkXML":
@@ -731,26 +731,26 @@ namespace HMIListGenerator
             source = new StreamReader(File.OpenRead(am_def));
             // Only INDEX: entries are searched below. DDS: and ENUM: lines are parsed but not
             // otherwise used in this method.
-            ArrayList ih = new ArrayList();
-            ArrayList pd = new ArrayList();
-            ArrayList kv = new ArrayList();
+            ArrayList mainelements = new ArrayList();
+            ArrayList ddselements = new ArrayList();
+            ArrayList enumelements = new ArrayList();
             int ctr = 0;
             while (!source.EndOfStream)
             {
                 string s = source.ReadLine().Trim();
                 if (s.StartsWith("INDEX:"))
                 {
-                    ih.Add(new Mainlistelement(s));
+                    mainelements.Add(new Mainlistelement(s));
                     ctr++;
                 }
                 if (s.StartsWith("DDS:"))
                 {
-                    pd.Add(new DDSElement(s));
+                    ddselements.Add(new DDSElement(s));
                     ctr++;
                 }
                 if (s.StartsWith("ENUM:"))
                 {
-                    kv.Add(new EnumElement(s));
+                    enumelements.Add(new EnumElement(s));
                     ctr++;
                 }
             }
@@ -787,7 +787,7 @@ namespace HMIListGenerator
                                 // an INDEX: entry.
                                 int oi = Helpers.GetINT(other_idx, -1);
                                 Mainlistelement eentry = null;
-                                foreach (Mainlistelement e in ih)
+                                foreach (Mainlistelement e in mainelements)
                                 {
                                     if (e.index == oi)
                                     {
@@ -916,13 +916,13 @@ namespace HMIListGenerator
             Database database = new Database(databasepath);
 
             //  read loggingList
-            ArrayList ih_l = new ArrayList();
-            ArrayList ih_a = new ArrayList();
+            ArrayList new_loglist = new ArrayList();
+            ArrayList new_analoglist = new ArrayList();
 
             source = new StreamReader(File.OpenRead(new_file));
             string s;
             Regex rx;
-            string groupid, idx, txt, offset;
+            string groupid, idx, txt, name;
 
             while (!source.EndOfStream)
             {
@@ -951,7 +951,7 @@ namespace HMIListGenerator
                                 txt = txt.Substring(3);
                             }
 
-                            ih_l.Add(
+                            new_loglist.Add(
                                 new string[]{
                                     groupid,
                                     idx,
@@ -973,13 +973,13 @@ namespace HMIListGenerator
                         // As in the log list, index 0 entries are dropped before lookup.
                         if (idx != "0")
                         {
-                            offset = database.find(idx);
+                            name = database.find(idx);
 
-                            ih_a.Add(
+                            new_analoglist.Add(
                                 new string[]{
                                     groupid,
                                     idx,
-                                    offset
+                                    name
                                     }
                                 );
                         }
@@ -1005,7 +1005,7 @@ namespace HMIListGenerator
                 // read loglist
                 if (s.StartsWith("mLogList_MakeEntry("))
                 {
-                    // The trailing digits after the comment text become the old index. Since the
+                    // The trailing digits after the comment text become the old offset. Since the
                     // text group is greedy, a comment ending in digits without a following number
                     // can lose them to the wrong group.
                     rx = new Regex(@"^mLogList_MakeEntry\((.*)\)\s*//(.*)\s+(\d*)$");
@@ -1014,47 +1014,47 @@ namespace HMIListGenerator
                     {
                         string o_name = "Lga" + rx.Replace(s, "$1").Trim();
                         string o_text = rx.Replace(s, "$2").Trim();
-                        string o_index = rx.Replace(s, "$3").Trim();
+                        string o_offset = rx.Replace(s, "$3").Trim();
 
                         string a_index = database.findIndex(o_name);
 
 
-                        string n_idx = "";
+                        string n_offset = "";
+                        string n_index = "";
                         string n_name = "";
-                        string n_grp = "";
 
-                        foreach (string[] ss in ih_l)
+                        foreach (string[] ss in new_loglist)
                         {
 
                             // The log list stored its text with the "Lga" prefix stripped, while
                             // o_name carries it, so the prefix is re-added here before comparing.
                             if ("Lga" + ss[2] == o_name)
                             {
-                                n_idx  = ss[0];
+                                n_offset = ss[0];
 
-                                var parts = n_idx.Split(new char[]{'.'} );
+                                var parts = n_offset.Split(new char[]{'.'} );
                                 // Flattens a "major.minor" group id from the GRP(...) capture into
                                 // one number as major*100 + minor, e.g. "3.07" -> 3*100 + 7 = 307.
                                 // The regex guarantees both parts are digits, so parts[1] always
                                 // exists here.
-                                int xxx = Helpers.GetINT(parts[0],0)*100 + Helpers.GetINT(parts[1],0);
-                                n_idx = xxx.ToString();
+                                int flatgroup = Helpers.GetINT(parts[0],0)*100 + Helpers.GetINT(parts[1],0);
+                                n_offset = flatgroup.ToString();
 
-                                n_name = ss[1];
-                                n_grp  = ss[2];
+                                n_index = ss[1];
+                                n_name = ss[2];
 
                                 break;
                             }
                         }
 
                         destination.WriteLine(
-                            o_index + ";" +
+                            o_offset + ";" +
                             o_name + ";" +
                             a_index + ";\"" +
                             o_text + "\";" +
-                            n_idx + ";" +
-                            n_grp + ";" +
-                            n_name + ";"
+                            n_offset + ";" +
+                            n_name + ";" +
+                            n_index + ";"
                         );
                     }
                 }
@@ -1084,44 +1084,44 @@ namespace HMIListGenerator
                     {
                         string o_name    = rx.Replace(s, "$1").Trim();
                         string o_text    = rx.Replace(s, "$2").Trim();
-                        string o_index   = rx.Replace(s, "$3").Trim();
+                        string o_offset  = rx.Replace(s, "$3").Trim();
 
                         string a_index = database.findIndex(o_name);
 
-                        string n_idx  = "";
+                        string n_offset = "";
+                        string n_index = "";
                         string n_name = "";
-                        string n_grp = "";
 
-                        foreach (string[] ss in ih_a)
+                        foreach (string[] ss in new_analoglist)
                         {
                             // This compares the database text found for each analog index with the
                             // bare name captured after "kIdx", so no prefix handling is done here.
                             if (ss[2] == o_name)
                             {
-                                n_idx = ss[0];
+                                n_offset = ss[0];
 
-                                var parts = n_idx.Split(new char[]{'.'} );
+                                var parts = n_offset.Split(new char[]{'.'} );
                                 // Same flattening as for the log list: "12.5" -> 12*100 + 5 =
                                 // 1205. A minor part of 100 or more would overlap the next major
                                 // group.
-                                int xxx = Helpers.GetINT(parts[0],0)*100 + Helpers.GetINT(parts[1],0);
-                                n_idx = xxx.ToString();
+                                int flatgroup = Helpers.GetINT(parts[0],0)*100 + Helpers.GetINT(parts[1],0);
+                                n_offset = flatgroup.ToString();
 
-                                n_name = ss[1];
-                                n_grp  = ss[2];
+                                n_index = ss[1];
+                                n_name = ss[2];
 
                                 break;
                             }
                         }
 
                         destination.WriteLine(
-                            o_index + ";" +
+                            o_offset + ";" +
                             o_name + ";" +
                             a_index + ";\"" +
                             o_text + "\";" +
-                            n_idx + ";" +
-                            n_grp + ";" +
-                            n_name + ";"
+                            n_offset + ";" +
+                            n_name + ";" +
+                            n_index + ";"
                         );
                     }
                 }
