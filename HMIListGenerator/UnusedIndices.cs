@@ -15,12 +15,12 @@ namespace HMIListGenerator
 		public static Boolean Find(string[] args)
 		{
 			string ExtraCodefilename = args[1];
-			string Sourcefilename = args[2];
-            string xmlfilename = args[3];
-            string TargetTextsFilename = args[4];
+			string Databasefilename = args[2];
+            string Pointlistfilename = args[3];
+            string TextsFilename = args[4];
             string TargetFilename = args[5];
 
-            Database myNamesAndIds = new Database(Sourcefilename);
+            Database myNamesAndIds = new Database(Databasefilename);
 
             List<string> ExtraCode = new List<string>();
             System.IO.StreamReader ReadCode = new System.IO.StreamReader(File.OpenRead(ExtraCodefilename));
@@ -81,7 +81,7 @@ namespace HMIListGenerator
 			}
 			ReadCode.Close();
 
-			System.IO.StreamReader sr = new System.IO.StreamReader(File.OpenRead(xmlfilename));
+			System.IO.StreamReader sr = new System.IO.StreamReader(File.OpenRead(Pointlistfilename));
 			List<string> ids = new List<string>();
 			using (sr)
 			while (!sr.EndOfStream)
@@ -152,7 +152,7 @@ namespace HMIListGenerator
 			ArrayList ddselements = new ArrayList();
 			ArrayList enumelements = new ArrayList();
 			{
-				System.IO.StreamReader srx = new System.IO.StreamReader(File.OpenRead(xmlfilename));
+				System.IO.StreamReader srx = new System.IO.StreamReader(File.OpenRead(Pointlistfilename));
 				int total = 0;
 				while (!srx.EndOfStream)
 				{
@@ -240,7 +240,7 @@ namespace HMIListGenerator
 					}
 				}
 
-			    string[] lines = File.ReadAllLines(TargetTextsFilename);
+			    string[] lines = File.ReadAllLines(TextsFilename);
 
                 List<string> TextsFound = new List<string>();
                 List<string> TextsNotFound = new List<string>();
@@ -301,8 +301,7 @@ namespace HMIListGenerator
 
                 StreamWriter w = new StreamWriter(File.Create(TargetFilename));
                 w.WriteLine("Status ; Index ; name");
-                System.Collections.ArrayList IaN = myNamesAndIds.IndicesAndNames;
-                foreach (string[] elem in IaN)
+                foreach (string[] elem in myNamesAndIds.IndicesAndNames)
                 {
                     // Indices starting with '_' are left out, as in the CSV export.
                     if (!elem[0].StartsWith("_"))
