@@ -151,20 +151,20 @@ namespace HMIListGenerator
                         // bits of the fraction reach the loader line.
                         if ((v = Helpers.extractPairOfInts(macroline, "DEF")) != null)   // eg. DEF(200,500) =  milli,micro  without quote
                         {
-                            DefaultInt = (int)v[0];         // eg. 200
+                            DefaultInt = v[0];         // eg. 200
                             DefaultIntFractional = v[1];
                         }
                         else
                             IRREGULAR(macroline);
                         if ((v = Helpers.extractPairOfInts(macroline, "MIN")) != null)   // OODL may be -500,400
                         {
-                            MinInt = (int)v[0];
+                            MinInt = v[0];
                             MinIntFractional = v[1];
                         }
                         else IRREGULAR(macroline);
                         if ((v = Helpers.extractPairOfInts(macroline, "MAX")) != null)   // OODL may be 200,900
                         {
-                            MaxInt = (int)v[0];         // eg. 200
+                            MaxInt = v[0];         // eg. 200
                             MaxIntFractional = v[1];
                         }
                         else
