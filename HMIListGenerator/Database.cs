@@ -29,34 +29,29 @@ namespace HMIListGenerator
                 {
                     // Strips "<index>" (7 chars) and "</index>" (8 chars); a shorter line throws.
                     indexval = line.Substring(7);
-                    int length = indexval.Length;
-                    indexval = indexval.Remove(length-8);
+                    indexval = indexval.Remove(indexval.Length-8);
                 }
                 if (line.StartsWith("<name>"))
                 {
                     nameval = line.Substring(6);
-                    int length = nameval.Length;
-                    nameval = nameval.Remove(length-7);
+                    nameval = nameval.Remove(nameval.Length-7);
                 }
                 if (line.StartsWith("<descript_00>"))
                 {
                     description = line.Substring(13);
-                    int length = description.Length;
-                    description = description.Remove(length - 14);
+                    description = description.Remove(description.Length - 14);
                 }
                 if (line.StartsWith("<unit_00>"))
                 {
                     unit = line.Substring(9);
-                    int length = unit.Length;
-                    unit = unit.Remove(length - 10);
+                    unit = unit.Remove(unit.Length - 10);
                 }                
                 // An entry is stored only on descript_US, using the last values seen for the other
                 // fields, so fields after it belong to the next entry.
                 if (line.StartsWith("<descript_US>"))
                 {
                     string descriptionUS = line.Substring(13);
-                    int length = descriptionUS.Length;
-                    descriptionUS = descriptionUS.Remove(length - 14);
+                    descriptionUS = descriptionUS.Remove(descriptionUS.Length - 14);
                     // Entry layout: index, name, descript_US, unit_00, descript_00.
                     IndicesAndNames.Add(new string[] { indexval, nameval, descriptionUS, unit, description});
                 }

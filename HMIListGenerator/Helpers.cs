@@ -52,8 +52,7 @@ namespace HMIListGenerator
             // The decimal separator of the current culture is taken from how 1.1 prints, so
             // float.Parse below accepts the rewritten string.
             float v = 1.1F;
-            string cv = v.ToString();
-            string decimalpoint = cv.Substring(1, 1);
+            string decimalpoint = v.ToString().Substring(1, 1);
             if (val.StartsWith("RC_"))
             {
                 val = val.Substring(3); // "RC_11_1" --> "11_1"
@@ -182,8 +181,7 @@ namespace HMIListGenerator
             checksum = checksum + val;
             string s = "0000" + String.Format("{0:x}", val);
             s = s.ToUpper();
-            int l = s.Length;
-            s = s.Remove(0, l - 4);
+            s = s.Remove(0, s.Length - 4);
             return s;
         }
 
@@ -207,8 +205,7 @@ namespace HMIListGenerator
             checksum = checksum + val;
             string s = "00" + String.Format("{0:x}", val);
             s = s.ToUpper();
-            int l = s.Length;
-            s = s.Remove(0, l - 2);
+            s = s.Remove(0, s.Length - 2);
             return s;
         }
         
