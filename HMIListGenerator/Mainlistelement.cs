@@ -42,23 +42,23 @@ namespace HMIListGenerator
         {
             macroline = macroline.Trim();
 
-            string sight;
+            string value;
 
             // A missing IDX leaves index at 0.
-            if ((sight = Helpers.extract(macroline, "IDX")) != null)
+            if ((value = Helpers.extract(macroline, "IDX")) != null)
             {
-                index = Helpers.GetINT(sight, 0);
+                index = Helpers.GetINT(value, 0);
             }
             else
             {
                 IRREGULAR(macroline);
             }
 
-            if ((sight = Helpers.extract(macroline, "TYPE")) != null)
+            if ((value = Helpers.extract(macroline, "TYPE")) != null)
             {
                 // An unrecognised type name is only reported, and type keeps its default enum
                 // value.
-                switch (sight)
+                switch (value)
                 {
                     case "T_BOOLEAN":
                         type = DS_Types.T_BOOLEAN;
@@ -91,7 +91,7 @@ namespace HMIListGenerator
                         type = DS_Types.T_ANALOGMAN;
                         break;
                     default:
-                        System.Console.WriteLine("unknown type <" + sight + ">");
+                        System.Console.WriteLine("unknown type <" + value + ">");
                         break;
                 }
             }
@@ -102,17 +102,17 @@ namespace HMIListGenerator
 
             // If the level text is present but not a number, GetINT returns -1. The same holds for
             // LEVELW and DDSNR.
-            if ((sight = Helpers.extract(macroline, "LEVELR")) != null)
+            if ((value = Helpers.extract(macroline, "LEVELR")) != null)
             {
-                levelR = Helpers.GetINT(sight, -1);
+                levelR = Helpers.GetINT(value, -1);
             }
             else
             {
                 IRREGULAR(macroline);
             }
-            if ((sight = Helpers.extract(macroline, "LEVELW")) != null)
+            if ((value = Helpers.extract(macroline, "LEVELW")) != null)
             {
-                levelW = Helpers.GetINT(sight, -1);
+                levelW = Helpers.GetINT(value, -1);
             }
             else
             {
@@ -163,9 +163,9 @@ namespace HMIListGenerator
                 flags |= FLAG_COSPHI;
             }
             // A missing DDSNR gives -1, the same value as an unreadable one.
-            if ((sight = Helpers.extract(macroline, "DDSNR")) != null)
+            if ((value = Helpers.extract(macroline, "DDSNR")) != null)
             {
-                LinkDDS = Helpers.GetINT(sight, -1);
+                LinkDDS = Helpers.GetINT(value, -1);
             }
             else
             {
@@ -174,9 +174,9 @@ namespace HMIListGenerator
             // NMSPREP gives the count n, and the names are read from NMSPACE1 to NMSPACEn into
             // slots 0 to n-1. A count of 0, or no NMSPREP at all, gives an empty array, never
             // null.
-            if ((sight = Helpers.extract(macroline, "NMSPREP")) != null)
+            if ((value = Helpers.extract(macroline, "NMSPREP")) != null)
             {
-                int count = Helpers.GetINT(sight, 0);
+                int count = Helpers.GetINT(value, 0);
                 namespaces = new string[count];
                 for (int i = 1; i <= count; i++)
                 {
