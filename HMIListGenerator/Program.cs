@@ -1176,14 +1176,14 @@ namespace HMIListGenerator
 
                 if (r.StartsWith("INDEX:"))
                 {
-                    string test;
-                    test = Helpers.extract(r, "NMSPREP");
+                    string nmsprep;
+                    nmsprep = Helpers.extract(r, "NMSPREP");
 
-                    if (test != null)
+                    if (nmsprep != null)
                     {
-                        int entries = Helpers.GetINT(test, 0);
+                        int entries = Helpers.GetINT(nmsprep, 0);
                         t.Write(Helpers.extract(r, "IDX"));
-                        t.Write(numSeparator + test);
+                        t.Write(numSeparator + nmsprep);
 
                         // The loop runs from 1 to the NMSPREP count. A count of 0 or an unparsable
                         // one writes just the index and count.
