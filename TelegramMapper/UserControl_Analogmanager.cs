@@ -24,10 +24,10 @@ namespace TelegramMapper
         private Button buttonInsert;
         private TextBox textBoxMultiplier;
         private TextBox textBoxOffset;
-        private Label label2;
-        private Label label3;
+        private Label labelTimes;
+        private Label labelPlus;
         private TextBox textBoxComment;
-        private Label label4;
+        private Label labelComment;
         private Button buttonInsertAtEnd;
         // -------------------------------------------------------------------------------------
         // -------------------------------------------------------------------------------------
@@ -194,10 +194,10 @@ namespace TelegramMapper
             this.buttonInsert = new Button();
             this.textBoxMultiplier = new TextBox();
             this.textBoxOffset = new TextBox();
-            this.label2 = new Label();
-            this.label3 = new Label();
+            this.labelTimes = new Label();
+            this.labelPlus = new Label();
             this.textBoxComment = new TextBox();
-            this.label4 = new Label();
+            this.labelComment = new Label();
             this.buttonInsertAtEnd = new Button();
             this.SuspendLayout();
             // 
@@ -290,25 +290,25 @@ namespace TelegramMapper
             this.textBoxOffset.Size = new Size(121, 24);
             this.textBoxOffset.TabIndex = 11;
             // 
-            // label2
+            // labelTimes
             // 
-            this.label2.AutoSize = true;
-            this.label2.Font = new Font("Microsoft Sans Serif", 14F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label2.Location = new Point(62, 124);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(23, 29);
-            this.label2.TabIndex = 12;
-            this.label2.Text = "*";
+            this.labelTimes.AutoSize = true;
+            this.labelTimes.Font = new Font("Microsoft Sans Serif", 14F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelTimes.Location = new Point(62, 124);
+            this.labelTimes.Name = "labelTimes";
+            this.labelTimes.Size = new Size(23, 29);
+            this.labelTimes.TabIndex = 12;
+            this.labelTimes.Text = "*";
             // 
-            // label3
+            // labelPlus
             // 
-            this.label3.AutoSize = true;
-            this.label3.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label3.Location = new Point(217, 124);
-            this.label3.Name = "label3";
-            this.label3.Size = new Size(24, 25);
-            this.label3.TabIndex = 13;
-            this.label3.Text = "+";
+            this.labelPlus.AutoSize = true;
+            this.labelPlus.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelPlus.Location = new Point(217, 124);
+            this.labelPlus.Name = "labelPlus";
+            this.labelPlus.Size = new Size(24, 25);
+            this.labelPlus.TabIndex = 13;
+            this.labelPlus.Text = "+";
             // 
             // textBoxComment
             // 
@@ -318,15 +318,15 @@ namespace TelegramMapper
             this.textBoxComment.Size = new Size(446, 24);
             this.textBoxComment.TabIndex = 14;
             // 
-            // label4
+            // labelComment
             // 
-            this.label4.AutoSize = true;
-            this.label4.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label4.Location = new Point(3, 55);
-            this.label4.Name = "label4";
-            this.label4.Size = new Size(74, 18);
-            this.label4.TabIndex = 15;
-            this.label4.Text = "Comment";
+            this.labelComment.AutoSize = true;
+            this.labelComment.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelComment.Location = new Point(3, 55);
+            this.labelComment.Name = "labelComment";
+            this.labelComment.Size = new Size(74, 18);
+            this.labelComment.TabIndex = 15;
+            this.labelComment.Text = "Comment";
             // 
             // buttonInsertAtEnd
             // 
@@ -346,10 +346,10 @@ namespace TelegramMapper
             this.BackColor = SystemColors.ControlLight;
             this.BorderStyle = BorderStyle.Fixed3D;
             this.Controls.Add(this.buttonInsertAtEnd);
-            this.Controls.Add(this.label4);
+            this.Controls.Add(this.labelComment);
             this.Controls.Add(this.textBoxComment);
-            this.Controls.Add(this.label3);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.labelPlus);
+            this.Controls.Add(this.labelTimes);
             this.Controls.Add(this.textBoxOffset);
             this.Controls.Add(this.textBoxMultiplier);
             this.Controls.Add(this.buttonInsert);

@@ -21,10 +21,10 @@ namespace TelegramMapper
         private TextBox textBoxValue;
         private Button buttonReplace;
         private Label labelDiagnosis;
-        private Label label2;
+        private Label labelValue;
         private Button buttonInsert;
         private TextBox textBoxComment;
-        private Label label3;
+        private Label labelComment;
         private Button buttonInsertAtEnd;
         // -------------------------------------------------------------------------------------
         // -------------------------------------------------------------------------------------
@@ -166,10 +166,10 @@ namespace TelegramMapper
             this.textBoxValue = new TextBox();
             this.buttonReplace = new Button();
             this.labelDiagnosis = new Label();
-            this.label2 = new Label();
+            this.labelValue = new Label();
             this.buttonInsert = new Button();
             this.textBoxComment = new TextBox();
-            this.label3 = new Label();
+            this.labelComment = new Label();
             this.buttonInsertAtEnd = new Button();
             this.SuspendLayout();
             // 
@@ -232,14 +232,14 @@ namespace TelegramMapper
             this.labelDiagnosis.Size = new Size(536, 23);
             this.labelDiagnosis.TabIndex = 5;
             // 
-            // label2
+            // labelValue
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new Point(0, 87);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(44, 17);
-            this.label2.TabIndex = 6;
-            this.label2.Text = "Value";
+            this.labelValue.AutoSize = true;
+            this.labelValue.Location = new Point(0, 87);
+            this.labelValue.Name = "labelValue";
+            this.labelValue.Size = new Size(44, 17);
+            this.labelValue.TabIndex = 6;
+            this.labelValue.Text = "Value";
             // 
             // buttonInsert
             // 
@@ -260,15 +260,15 @@ namespace TelegramMapper
             this.textBoxComment.Size = new Size(446, 24);
             this.textBoxComment.TabIndex = 8;
             // 
-            // label3
+            // labelComment
             // 
-            this.label3.AutoSize = true;
-            this.label3.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label3.Location = new Point(3, 55);
-            this.label3.Name = "label3";
-            this.label3.Size = new Size(74, 18);
-            this.label3.TabIndex = 9;
-            this.label3.Text = "Comment";
+            this.labelComment.AutoSize = true;
+            this.labelComment.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelComment.Location = new Point(3, 55);
+            this.labelComment.Name = "labelComment";
+            this.labelComment.Size = new Size(74, 18);
+            this.labelComment.TabIndex = 9;
+            this.labelComment.Text = "Comment";
             // 
             // buttonInsertAtEnd
             // 
@@ -288,10 +288,10 @@ namespace TelegramMapper
             this.BackColor = SystemColors.ControlLight;
             this.BorderStyle = BorderStyle.Fixed3D;
             this.Controls.Add(this.buttonInsertAtEnd);
-            this.Controls.Add(this.label3);
+            this.Controls.Add(this.labelComment);
             this.Controls.Add(this.textBoxComment);
             this.Controls.Add(this.buttonInsert);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.labelValue);
             this.Controls.Add(this.labelDiagnosis);
             this.Controls.Add(this.buttonReplace);
             this.Controls.Add(this.textBoxValue);

@@ -28,13 +28,13 @@ namespace TelegramMapper
         private Button buttonInsert;
         private TextBox textBoxMultiplier;
         private TextBox textBoxOffset;
-        private Label label1;
-        private Label label2;
-        private Label label3;
+        private Label labelIndex;
+        private Label labelTimes;
+        private Label labelPlus;
         private TextBox textBoxComment;
-        private Label label4;
+        private Label labelComment;
         private Button buttonInsertAtEnd;
-        private Label label5;
+        private Label labelSearch;
         private TextBox textBoxSearch;
         private ListBox listBoxSearch;
         // -------------------------------------------------------------------------------------
@@ -185,13 +185,13 @@ namespace TelegramMapper
             this.buttonInsert = new Button();
             this.textBoxMultiplier = new TextBox();
             this.textBoxOffset = new TextBox();
-            this.label1 = new Label();
-            this.label2 = new Label();
-            this.label3 = new Label();
+            this.labelIndex = new Label();
+            this.labelTimes = new Label();
+            this.labelPlus = new Label();
             this.textBoxComment = new TextBox();
-            this.label4 = new Label();
+            this.labelComment = new Label();
             this.buttonInsertAtEnd = new Button();
-            this.label5 = new Label();
+            this.labelSearch = new Label();
             this.textBoxSearch = new TextBox();
             this.listBoxSearch = new ListBox();
             this.SuspendLayout();
@@ -283,35 +283,35 @@ namespace TelegramMapper
             this.textBoxOffset.Size = new Size(121, 24);
             this.textBoxOffset.TabIndex = 11;
             // 
-            // label1
+            // labelIndex
             // 
-            this.label1.AutoSize = true;
-            this.label1.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new Point(3, 91);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(44, 18);
-            this.label1.TabIndex = 17;
-            this.label1.Text = "Index";
+            this.labelIndex.AutoSize = true;
+            this.labelIndex.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelIndex.Location = new Point(3, 91);
+            this.labelIndex.Name = "labelIndex";
+            this.labelIndex.Size = new Size(44, 18);
+            this.labelIndex.TabIndex = 17;
+            this.labelIndex.Text = "Index";
             // 
-            // label2
+            // labelTimes
             // 
-            this.label2.AutoSize = true;
-            this.label2.Font = new Font("Microsoft Sans Serif", 14F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label2.Location = new Point(62, 124);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(23, 29);
-            this.label2.TabIndex = 12;
-            this.label2.Text = "*";
+            this.labelTimes.AutoSize = true;
+            this.labelTimes.Font = new Font("Microsoft Sans Serif", 14F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelTimes.Location = new Point(62, 124);
+            this.labelTimes.Name = "labelTimes";
+            this.labelTimes.Size = new Size(23, 29);
+            this.labelTimes.TabIndex = 12;
+            this.labelTimes.Text = "*";
             // 
-            // label3
+            // labelPlus
             // 
-            this.label3.AutoSize = true;
-            this.label3.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label3.Location = new Point(217, 124);
-            this.label3.Name = "label3";
-            this.label3.Size = new Size(24, 25);
-            this.label3.TabIndex = 13;
-            this.label3.Text = "+";
+            this.labelPlus.AutoSize = true;
+            this.labelPlus.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelPlus.Location = new Point(217, 124);
+            this.labelPlus.Name = "labelPlus";
+            this.labelPlus.Size = new Size(24, 25);
+            this.labelPlus.TabIndex = 13;
+            this.labelPlus.Text = "+";
             // 
             // textBoxComment
             // 
@@ -321,15 +321,15 @@ namespace TelegramMapper
             this.textBoxComment.Size = new Size(446, 24);
             this.textBoxComment.TabIndex = 14;
             // 
-            // label4
+            // labelComment
             // 
-            this.label4.AutoSize = true;
-            this.label4.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label4.Location = new Point(3, 55);
-            this.label4.Name = "label4";
-            this.label4.Size = new Size(74, 18);
-            this.label4.TabIndex = 15;
-            this.label4.Text = "Comment";
+            this.labelComment.AutoSize = true;
+            this.labelComment.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelComment.Location = new Point(3, 55);
+            this.labelComment.Name = "labelComment";
+            this.labelComment.Size = new Size(74, 18);
+            this.labelComment.TabIndex = 15;
+            this.labelComment.Text = "Comment";
             // 
             // buttonInsertAtEnd
             // 
@@ -342,15 +342,15 @@ namespace TelegramMapper
             this.buttonInsertAtEnd.UseVisualStyleBackColor = true;
             this.buttonInsertAtEnd.Click += new EventHandler(this.buttonInsertAtEnd_Click);
             // 
-            // label5
+            // labelSearch
             // 
-            this.label5.AutoSize = true;
-            this.label5.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label5.Location = new Point(140, 163);
-            this.label5.Name = "label5";
-            this.label5.Size = new Size(54, 18);
-            this.label5.TabIndex = 18;
-            this.label5.Text = "Search";
+            this.labelSearch.AutoSize = true;
+            this.labelSearch.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelSearch.Location = new Point(140, 163);
+            this.labelSearch.Name = "labelSearch";
+            this.labelSearch.Size = new Size(54, 18);
+            this.labelSearch.TabIndex = 18;
+            this.labelSearch.Text = "Search";
             // 
             // textBoxSearch
             // 
@@ -378,13 +378,13 @@ namespace TelegramMapper
             this.BorderStyle = BorderStyle.Fixed3D;
             this.Controls.Add(this.listBoxSearch);
             this.Controls.Add(this.textBoxSearch);
-            this.Controls.Add(this.label5);
+            this.Controls.Add(this.labelSearch);
             this.Controls.Add(this.buttonInsertAtEnd);
-            this.Controls.Add(this.label4);
+            this.Controls.Add(this.labelComment);
             this.Controls.Add(this.textBoxComment);
-            this.Controls.Add(this.label3);
-            this.Controls.Add(this.label2);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelPlus);
+            this.Controls.Add(this.labelTimes);
+            this.Controls.Add(this.labelIndex);
             this.Controls.Add(this.textBoxOffset);
             this.Controls.Add(this.textBoxMultiplier);
             this.Controls.Add(this.buttonInsert);

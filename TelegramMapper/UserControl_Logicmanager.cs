@@ -22,7 +22,7 @@ namespace TelegramMapper
         private Button buttonReplace;
         private Button buttonInsert;
         private TextBox textBoxComment;
-        private Label label4;
+        private Label labelComment;
         private Button buttonInsertAtEnd;
         private ComboBox[] comboBoxBits;
         private Label[] labelBits;
@@ -162,7 +162,7 @@ namespace TelegramMapper
             this.buttonReplace = new Button();
             this.buttonInsert = new Button();
             this.textBoxComment = new TextBox();
-            this.label4 = new Label();
+            this.labelComment = new Label();
             this.buttonInsertAtEnd = new Button();
             this.comboBoxBits = new ComboBox[16];
             this.labelBits = new Label[16];
@@ -239,15 +239,15 @@ namespace TelegramMapper
             this.textBoxComment.Size = new Size(446, 24);
             this.textBoxComment.TabIndex = 14;
             // 
-            // label4
+            // labelComment
             // 
-            this.label4.AutoSize = true;
-            this.label4.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.label4.Location = new Point(3, 55);
-            this.label4.Name = "label4";
-            this.label4.Size = new Size(74, 18);
-            this.label4.TabIndex = 15;
-            this.label4.Text = "Comment";
+            this.labelComment.AutoSize = true;
+            this.labelComment.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelComment.Location = new Point(3, 55);
+            this.labelComment.Name = "labelComment";
+            this.labelComment.Size = new Size(74, 18);
+            this.labelComment.TabIndex = 15;
+            this.labelComment.Text = "Comment";
             // 
             // buttonInsertAtEnd
             // 
@@ -289,7 +289,7 @@ namespace TelegramMapper
             this.BackColor = SystemColors.ControlLight;
             this.BorderStyle = BorderStyle.Fixed3D;
             this.Controls.Add(this.buttonInsertAtEnd);
-            this.Controls.Add(this.label4);
+            this.Controls.Add(this.labelComment);
             this.Controls.Add(this.textBoxComment);
             this.Controls.Add(this.buttonInsert);
             this.Controls.Add(this.labelDiagnosis);
