@@ -34,8 +34,7 @@ namespace TelegramMapper
                 string line = stream.ReadLine().Trim();
                 if (line != "0")
                 {
-                    string[] d = theDatabase.findDescript(line);
-                    result.Add(d[0]);
+                    result.Add(theDatabase.findDescript(line)[0]);
                 }
             }
             return result;

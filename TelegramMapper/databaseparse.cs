@@ -23,7 +23,7 @@ namespace TelegramMapper
       NumericIndices = new Dictionary<string, string[]>();
 
       string index = "";
-      string namei = "";
+      string name = "";
       string unit_00 = "";
       string format_00 = "";
       string descript_00 = "";
@@ -45,10 +45,10 @@ namespace TelegramMapper
 
         if (line.StartsWith("<name>"))
         {
-          namei = line.Substring("<name>".Length);
+          name = line.Substring("<name>".Length);
 
-          int iend = namei.Length;
-          namei = namei.Remove(iend - 7);
+          int iend = name.Length;
+          name = name.Remove(iend - 7);
         }
 
         if (line.StartsWith("<unit_00>"))
@@ -122,16 +122,16 @@ namespace TelegramMapper
       string searchString = stringstart.ToLower();
       if (stringstart.Length > 1)
       {
-        foreach (var fic in NumericIndices)
+        foreach (var entry in NumericIndices)
         {
-          string searched_from_00 = fic.Value[1].ToLower();
+          string searched_from_00 = entry.Value[1].ToLower();
 
           if (searched_from_00.StartsWith(searchString))
           {
             result.Add(new IndexAndText
               {
-                index = fic.Key,
-                text = fic.Value
+                index = entry.Key,
+                text = entry.Value
               });
           }
         }
