@@ -30,8 +30,7 @@ namespace TelegramMapper
             }
             catch
             {
-                MessageBoxButtons buttons = MessageBoxButtons.OK;
-                MessageBox.Show("Cannot execute " + info.FileName, "execution", buttons);
+                MessageBox.Show("Cannot execute " + info.FileName, "execution", MessageBoxButtons.OK);
             }
         }
 

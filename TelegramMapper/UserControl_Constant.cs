@@ -67,8 +67,7 @@ namespace TelegramMapper
         {
             // The size is read at click time, so the same text can pass or fail depending on the
             // size selected at that moment.
-            sizesInfo theSize = TypesSizes.infoFromGUI(comboBoxSize.Text);
-            return check_Value(textBoxValue.Text, theSize);
+            return check_Value(textBoxValue.Text, TypesSizes.infoFromGUI(comboBoxSize.Text));
         }
         // -------------------------------------------------------------------------------------
         public void fillWithData(Dataset theDataset)

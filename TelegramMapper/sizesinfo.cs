@@ -81,17 +81,17 @@ namespace TelegramMapper
     /// </summary>
     private static List<sizesInfo> mainlist = new List<sizesInfo>
     {
-        new sizesInfo("int16", "int16", (int)-32768, (int)32767, false, 2),
-        new sizesInfo("uint16", "uint16", (int)0, (int)65535, false, 2),
-        new sizesInfo("int32", "int32", (int)-2147483648, (int)2147483647, false, 4),
-        new sizesInfo("uint32", "uint32", (int)0, (Int64)4294967295, false, 4),
-        new sizesInfo("single", "single", (int)0, (int)0, true, 4),
+        new sizesInfo("int16", "int16", -32768, 32767, false, 2),
+        new sizesInfo("uint16", "uint16", 0, 65535, false, 2),
+        new sizesInfo("int32", "int32", -2147483648, 2147483647, false, 4),
+        new sizesInfo("uint32", "uint32", 0, 4294967295, false, 4),
+        new sizesInfo("single", "single", 0, 0, true, 4),
     };
 
     /// <summary>
     /// Size given to separator lines, which occupy no bytes.
     /// </summary>
-    public static sizesInfo Emptysize = new sizesInfo("-", "-", (int)0, (int)0, false, 0);
+    public static sizesInfo Emptysize = new sizesInfo("-", "-", 0, 0, false, 0);
 
   }
 
