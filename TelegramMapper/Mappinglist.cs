@@ -141,7 +141,7 @@ namespace TelegramMapper
                 listitem = dataset.AsViewable();
                 // Separator lines get no address and do not advance the word counter; their first
                 // column keeps the default style.
-                if(dataset.theType.nameForGUI == "Separator line")
+                if(dataset.theType.nameForGUI == TypesEnum.SEPARATOR)
                 {
                     listitem.UseItemStyleForSubItems = false;
                     bool firstColumn = true;
@@ -245,7 +245,7 @@ namespace TelegramMapper
 
         public void InsertEmptyDataset()
         {
-            Dataset newDataset = new Dataset(TypesEnum.infoFromGUI("Constant"), TypesEndianness.infoFromGUI("Big endian"), TypesSizes.infoFromGUI("uint16"), "0", "", "", "newly created");
+            Dataset newDataset = new Dataset(TypesEnum.infoFromGUI(TypesEnum.CONSTANT), TypesEndianness.infoFromGUI("Big endian"), TypesSizes.infoFromGUI("uint16"), "0", "", "", "newly created");
 
             InsertDataset(newDataset, false);
         }
@@ -348,7 +348,7 @@ namespace TelegramMapper
         {
             // This local shadows the application field, so loading returns the value and leaves
             // the field unchanged.
-            string application = ""; ;
+            string application = "";
             //set back
 
             MappinglistData.Clear();
