@@ -175,12 +175,11 @@ namespace HMIListGenerator
                                         // Text fields pass through HandleHTMLEscapes; numeric
                                         // fields go through normalizeIntString so "0x"-prefixed
                                         // decimals become plain integers.
-                                        string descript_00 = OldXMLTools.HandleHTMLEscapes(oldRecord.descript_00);
                                         target.WriteLine(
                                             index + ";" +
 											tablename + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.name) + ";" +
-                                            descript_00 + ";" +
+                                            OldXMLTools.HandleHTMLEscapes(oldRecord.descript_00) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace1) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace2) + ";" +
                                             OldXMLTools.HandleHTMLEscapes(oldRecord.namespace3) + ";" +
@@ -234,14 +233,14 @@ namespace HMIListGenerator
                 int bitidx = 0;
                 string index = bits[bitidx++];
                 string type = bits[bitidx++];
+                string name = e.makeHTML(bits[bitidx++]);
                 string descript = e.makeHTML(bits[bitidx++]);
                 string namespace1 = e.makeHTML(bits[bitidx++]);
-                string group = e.makeHTML(bits[bitidx++]);
+                string namespace2 = e.makeHTML(bits[bitidx++]);
+                string namespace3 = e.makeHTML(bits[bitidx++]);
                 string GAPCategory = e.makeHTML(bits[bitidx++]);
-                string GAPBlock = e.makeHTML(bits[bitidx++]);
-                string GAPName = e.makeHTML(bits[bitidx++]);
+                string GAPBlockName = e.makeHTML(bits[bitidx++]);
                 string GAPField = e.makeHTML(bits[bitidx++]);
-				string machinename = e.makeHTML(bits[bitidx++]);
                 string min = bits[bitidx++];
                 string max = bits[bitidx++];
                 string def = bits[bitidx++];
@@ -276,19 +275,19 @@ namespace HMIListGenerator
 
                 // index, level and intFormat must parse, otherwise the run stops; intFormat is
                 // kept both as a number and as the original string.
-                listOfAllPoints.Add(new GAP_HMI_PT_DB(int.Parse(index), GAPName, group, namespace1, type, 0, 0, 0, int.Parse(level), memsave, events, double.Parse(intFormat), enums, namespaceList, tgroup.ToUpper(), wrReq, def, min, max, intFormat, descript));  
+                listOfAllPoints.Add(new GAP_HMI_PT_DB(int.Parse(index), GAPCategory, namespace1, descript, type, 0, 0, 0, int.Parse(level), memsave, events, double.Parse(intFormat), enums, namespaceList, tgroup.ToUpper(), wrReq, def, min, max, intFormat, name));  
 			}
             }
 
             // Groups are collected in first-seen order, which decides the order of sheets in the
             // output.
-            List<string> distinctNS = new List<string>();
+            List<string> distinctGroups = new List<string>();
             foreach (GAP_HMI_PT_DB elem in listOfAllPoints)
             {
                 Boolean alreadyEncountered = false;
-                foreach(string distinctnamespace in distinctNS)
+                foreach(string distinctgroup in distinctGroups)
                 {
-                    if (distinctnamespace == elem.group)
+                    if (distinctgroup == elem.group)
                     {
                         alreadyEncountered = true;
                         break;
@@ -297,7 +296,7 @@ namespace HMIListGenerator
 
                 if (!alreadyEncountered)
                 {
-                    distinctNS.Add(elem.group);
+                    distinctGroups.Add(elem.group);
                 }
             }
             using (StreamWriter target = new StreamWriter(File.Create(targetfilename)))
@@ -309,18 +308,18 @@ namespace HMIListGenerator
             target.WriteLine("  <CoverSheetSize>B/A3</CoverSheetSize>");
             target.WriteLine("  <PasswordHash>0</PasswordHash>");
             target.WriteLine("  <CdrTimestamp>636330416484231244</CdrTimestamp>");
-            // skip4block counts sheets per group; the first sheet has the plain group as Category,
+            // sheetnumber counts sheets per group; the first sheet has the plain group as Category,
             // later ones append 1, 2, ... to keep categories distinct.
-            int skip4block = 0;
+            int sheetnumber = 0;
             bool newBlock = true;
             bool blockOpen = false;
-            foreach (string nsElement in distinctNS)
+            foreach (string groupElement in distinctGroups)
             {
                 int place = 0;
-                skip4block = 0;
+                sheetnumber = 0;
                 foreach (GAP_HMI_PT_DB elem in listOfAllPoints)
                 {
-                    if (elem.group == nsElement)
+                    if (elem.group == groupElement)
                     {
                         // A sheet that filled to 24 points is only closed once another point of
                         // the same group arrives, so no empty sheet is ever opened.
@@ -331,8 +330,8 @@ namespace HMIListGenerator
                         }
                         if (newBlock)
                         {
-                            target.WriteLine("  <Sheet AllowView=\"\" Category=\"" + nsElement + (skip4block == 0 ? "" : skip4block.ToString()) + "\" Description=\"" + nsElement + "\" SheetSize=\"B/A3\">");
-                            skip4block++;
+                            target.WriteLine("  <Sheet AllowView=\"\" Category=\"" + groupElement + (sheetnumber == 0 ? "" : sheetnumber.ToString()) + "\" Description=\"" + groupElement + "\" SheetSize=\"B/A3\">");
+                            sheetnumber++;
                             place = 0;
                             newBlock = false;
                         }
@@ -413,8 +412,8 @@ namespace HMIListGenerator
                             if (blockType != "")
                             {
                                 // The name block sits 250 units below its point.
-                                GAP_NAME tmpName = new GAP_NAME(elem.index, blockType, elem.x, elem.y + 250,defaultValue,blockMin,blockMax,elem.group);
-                                target.Write(tmpName.asString());
+                                GAP_NAME nameBlock = new GAP_NAME(elem.index, blockType, elem.x, elem.y + 250,defaultValue,blockMin,blockMax,elem.group);
+                                target.Write(nameBlock.asString());
                                 elem.hasNameblock = true;
                             }
                         }
@@ -436,7 +435,7 @@ namespace HMIListGenerator
                 {
                     target.WriteLine("  </Sheet>");
                 }
-                // Reset so the next group always starts a fresh sheet with skip4block back at 0.
+                // Reset so the next group always starts a fresh sheet with sheetnumber back at 0.
                 blockOpen = false;
                 newBlock = true;
             }
