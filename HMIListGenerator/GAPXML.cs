@@ -91,8 +91,7 @@ namespace HMIListGenerator
                             {
                                 if (i < namespaces.Count())
                                 {
-                                    string a = namespaces[i].Trim('"');
-                                    sw.Write(a + ";");
+                                    sw.Write(namespaces[i].Trim('"') + ";");
                                 }
                                 else
                                 {
@@ -160,7 +159,7 @@ namespace HMIListGenerator
             {
                 string s = sr.ReadLine().Trim();
                 string[] t = s.Split(';');
-                List<string> u = new List<string>();
+                List<string> namespaces = new List<string>();
                 int nRepeatCount = 0;
                 bool endEncountered = false;
                 // The repeat count is the number of non-empty namespace cells before the first
@@ -169,7 +168,7 @@ namespace HMIListGenerator
                 for (int i = 0; i < 10; i++)
                 {
                     string v = t[i + 4];
-                    u.Add(v);
+                    namespaces.Add(v);
                     if ("" == v)
                     {
                         endEncountered = true;
@@ -192,7 +191,7 @@ namespace HMIListGenerator
                     Console.WriteLine("the written # of namespaces (" + t[3] + ") does not fit with actual number of namespace texts (" + nRepeatCount.ToString() + "). Actual number used");
                 }
                 // Matching later is on column 1, the full "NO_..." name as exported.
-                corrections.Add(new correction(t[1], nRepeatCount.ToString(), u));
+                corrections.Add(new correction(t[1], nRepeatCount.ToString(), namespaces));
             }
             sr.Close();
 
@@ -489,17 +488,15 @@ namespace HMIListGenerator
             {
                 string s = sr.ReadLine().Trim();
                 string[] t = s.Split(';');
-                // The local array hides the states enum name inside the loop body only, which is
-                // why the enum is still usable below.
-                string[] states = new string[5];
-                states[0] = t[4];
-                states[1] = t[5];
-                states[2] = t[6];
-                states[3] = t[7];
-                states[4] = t[8];
+                string[] flags = new string[5];
+                flags[0] = t[4];
+                flags[1] = t[5];
+                flags[2] = t[6];
+                flags[3] = t[7];
+                flags[4] = t[8];
                 // Arguments are column 2 (type) and column 1 (name), in that order. Rows need at
                 // least 9 columns.
-                corrections.Add(new correctionFlags(t[2], t[1], states));
+                corrections.Add(new correctionFlags(t[2], t[1], flags));
             }
             sr.Close();
 
@@ -689,8 +686,7 @@ namespace HMIListGenerator
             s = s.Trim();
             if (s.StartsWith("<RepeatNumber"))
             {
-                string n = s.Substring(13, 1);
-                switch (n)
+                switch (s.Substring(13, 1))
                 {
                     case "1":
                         s = s.Replace("<RepeatNumber1>", "");
