@@ -18,7 +18,7 @@ namespace HMIListGenerator
 
         public static void Load(string HMIFile_name)
         {
-            System.IO.StreamReader HMIFile = new System.IO.StreamReader(System.IO.File.OpenRead(@HMIFile_name));
+            System.IO.StreamReader HMIFile = new System.IO.StreamReader(System.IO.File.OpenRead(HMIFile_name));
             string actualregionname = "";
             string targetregionname = "";
             string[] actualHistory = new string[] { "0", "0", "0", "0" };
@@ -42,9 +42,9 @@ namespace HMIListGenerator
                         targetregionname = r.Replace(ltrim, "$2").Substring(1);
                         // The history array is copied so that a later mHistory line, which
                         // overwrites actualHistory in place, cannot change links already stored.
-                        string[] actualHistory2 = new string[] { actualHistory[0], actualHistory[1], actualHistory[2], actualHistory[3] };
+                        string[] historyCopy = new string[] { actualHistory[0], actualHistory[1], actualHistory[2], actualHistory[3] };
 
-                        AllLinks.Add(new LinkInfo(actualHistory2, actualregionname, targetregionname, linkname));
+                        AllLinks.Add(new LinkInfo(historyCopy, actualregionname, targetregionname, linkname));
                     }
                 }
                 else if (ltrim.StartsWith("mButton"))
@@ -53,14 +53,14 @@ namespace HMIListGenerator
                     if (r.IsMatch(ltrim))
                     {
                         targetregionname = r.Replace(ltrim, "$4").Trim();
-                        string linkname2 = r.Replace(ltrim, "$5");
+                        string flag = r.Replace(ltrim, "$5");
                         // If the number does not parse, the result is -1 and the array index below
                         // throws an exception.
                         int actualbutton = Helpers.GetINT(r.Replace(ltrim, "$1"), -1);
                         actualbuttons[actualbutton] = targetregionname.Substring(1);
                         // A target of -1 or an escape button clears the slot, so the mRect branch
                         // adds no link for it.
-                        if ((targetregionname.Trim() == "-1") || (linkname2.Trim() == "kHMI_ButEsc"))
+                        if ((targetregionname.Trim() == "-1") || (flag.Trim() == "kHMI_ButEsc"))
                         {
                             actualbuttons[actualbutton] = "";
                         }
@@ -71,10 +71,10 @@ namespace HMIListGenerator
                     Regex r = new Regex(@"^\s*mRect\(\s*kHMI_NavBut(\d)X(\d)\s*,\s*kHMI_NavBut(\d)Y(\d)\s*,([^,]*),([^,]*),([^,]*),([^,]*)\s*\).*$");
                     if (r.IsMatch(ltrim))
                     {
-                        string linkname2 = r.Replace(ltrim, "$8").Trim();
+                        string linkname = r.Replace(ltrim, "$8").Trim();
                         int x = Helpers.GetINT(r.Replace(ltrim, "$1"), -1);
                         int y = Helpers.GetINT(r.Replace(ltrim, "$3"), -1);
-                        string[] actualHistory2 = new string[] { actualHistory[0], actualHistory[1], actualHistory[2], actualHistory[3] };
+                        string[] historyCopy = new string[] { actualHistory[0], actualHistory[1], actualHistory[2], actualHistory[3] };
                         // Column 1 reads button slot y and column 5 reads slot y+4, so both
                         // columns share one 21-slot array. For example, row 2 of column 5 uses
                         // button 6.
@@ -85,12 +85,12 @@ namespace HMIListGenerator
                             // added.
                             if (actualbuttons[y] != "")
                             {
-                                AllLinks.Add(new LinkInfo(actualHistory2, actualregionname, actualbuttons[y], linkname2));
+                                AllLinks.Add(new LinkInfo(historyCopy, actualregionname, actualbuttons[y], linkname));
                             }
                         }
                         else if ((x == 5) && (actualbuttons[y + 4] != ""))
                         {
-                            AllLinks.Add(new LinkInfo(actualHistory2, actualregionname, actualbuttons[y + 4], linkname2));
+                            AllLinks.Add(new LinkInfo(historyCopy, actualregionname, actualbuttons[y + 4], linkname));
                         }
                     }
                 }
@@ -218,9 +218,9 @@ namespace HMIListGenerator
         /// </summary>
         public static void Save(string sourcefile, string targetfile)
         {
-            System.IO.StreamWriter targetfiler = new System.IO.StreamWriter(System.IO.File.Create(@targetfile));
+            System.IO.StreamWriter targetfiler = new System.IO.StreamWriter(System.IO.File.Create(targetfile));
 
-            System.IO.StreamReader sourcefiler = new System.IO.StreamReader(System.IO.File.OpenRead(@sourcefile));
+            System.IO.StreamReader sourcefiler = new System.IO.StreamReader(System.IO.File.OpenRead(sourcefile));
             string actualregionname = "";
             using (targetfiler)
             using (sourcefiler)
