@@ -118,23 +118,23 @@ namespace HMIListGenerator
                 var doublelinkes = new List<string>();
                 foreach (var element in linklist)
                 {
-                    var currentindex = element.link;
+                    var currentlink = element.link;
                     var currentlinenumber = element.linenumber;
                     bool nextfound = false;
                     foreach (var elementB in linklist)
                     {
-                        if (elementB.link == currentindex)
+                        if (elementB.link == currentlink)
                         {
                             nextfound = true;
-                            if (!doublelinkes.Contains(currentindex) && elementB.linenumber != currentlinenumber)
+                            if (!doublelinkes.Contains(currentlink) && elementB.linenumber != currentlinenumber)
                             {
-                                result.WriteLine("link " + currentindex + " in region " + element.regionname + ", line " + currentlinenumber.ToString() + " and region " + elementB.regionname + ", line " + elementB.linenumber.ToString());
+                                result.WriteLine("link " + currentlink + " in region " + element.regionname + ", line " + currentlinenumber.ToString() + " and region " + elementB.regionname + ", line " + elementB.linenumber.ToString());
                             }
                         }
                     }
                     if (nextfound)
                     {
-                        doublelinkes.Add(currentindex);
+                        doublelinkes.Add(currentlink);
                     }
                 }
             }
