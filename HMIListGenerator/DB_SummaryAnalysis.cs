@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using HMIListGenerator;
 
 namespace HMIListGenerator
 {
@@ -125,7 +124,7 @@ namespace HMIListGenerator
                 for (int index = 1; index < (MAX_INDEX + 1); index++)
                 {
                     writer.Write(index.ToString()+";");
-                    bool donot = false;
+                    bool conflict = false;
                     var bad="";
                     var desc="";
                     // The first non-empty name wins; any differing later name marks a conflict,
@@ -141,19 +140,18 @@ namespace HMIListGenerator
                         {
                             if ((td != desc) && (td!=""))
                             {
-                                donot = true;
+                                conflict = true;
                                 bad = "!!! (<" + td+ "> != <" + desc + ">";
                             }
                         }
                     }
-                    writer.Write(donot ? bad+";" : desc + ";");
+                    writer.Write(conflict ? bad+";" : desc + ";");
                     foreach (var freeindexlist in freeindexlists)
                     {
                         writer.Write(freeindexlist[index] ? "1;" : ";");
                     }
                     writer.WriteLine();
                 }
-                writer.Close();
             }
 
         }
