@@ -105,8 +105,7 @@ namespace HMIListGenerator
                             case DS_Types.T_INTEGER:
                                 // Bits 5 and 6 of the flags select the width and sign: 0 gives
                                 // Short (or Cosphi), 32 Ushort, 64 Long and 96 ULong.
-                                int TYPE = me.flags & 96;
-                                switch (TYPE)
+                                switch (me.flags & 96)
                                 {
                                     case 0:
                                         if (me.Cosphi())
@@ -129,8 +128,7 @@ namespace HMIListGenerator
                                 PlainFile.Write("Multi,");
                                 break;
                             case DS_Types.T_ANALOG:
-                                int TYPE2 = me.flags & 96;
-                                switch (TYPE2)
+                                switch (me.flags & 96)
                                 {
                                     case 0:
                                         if (me.Cosphi())
