@@ -407,11 +407,11 @@ namespace HMIListGenerator
                 wx = wx + "\" ";
                 wx = wx + "\"" + replaceEscapesAndDots(sidinfo_target.name) + "\" ";
                 wx = wx + B_factor + " ";
-                String b = "";
-                // TryGetValue leaves b null when the index has no type, and appending null adds
+                String type = "";
+                // TryGetValue leaves type null when the index has no type, and appending null adds
                 // nothing, so the line then ends with a trailing space.
-                theTypes.TryGetValue(B_index , out b);
-                wx = wx + b;
+                theTypes.TryGetValue(B_index , out type);
+                wx = wx + type;
                 destination.WriteLine(wx);
             }
             else
@@ -432,9 +432,9 @@ namespace HMIListGenerator
             wx = wx + "\" ";
             wx = wx + "\"" + replaceEscapesAndDots(sidinfo_target.name) + "\" ";
             wx = wx + "\"" + B_value + "\" ";
-            string b = "";
-            theTypes.TryGetValue(B_index , out b);
-            wx = wx + b;
+            string type = "";
+            theTypes.TryGetValue(B_index , out type);
+            wx = wx + type;
             destination.WriteLine(wx);
         }
 
@@ -529,7 +529,6 @@ namespace HMIListGenerator
                     case "MAP_CASE":
                         {
                             string sourceIndex = ExcelCell(TextRow, 2);
-                            string SourceOldProvState = "";
                             string targetIndex = ExcelCell(TextRow, 7);
                             string wx = "skip_ifnot: \"";
                             // A MAP_CASE row writes a skip_ifnot guard on the old parameter and
@@ -539,7 +538,6 @@ namespace HMIListGenerator
                             extracted_SID_info Field_info = OldNamesAndNamespaces.findSidElement(sourceIndex);
                             if (Field_info != null)
                             {
-                                SourceOldProvState = Field_info.name;
                                 bool first = true;
                                 foreach (var ns2 in Field_info.namespaces)
                                 {
@@ -547,7 +545,7 @@ namespace HMIListGenerator
                                     first = false;
                                 }
                                 wx = wx + "\" ";
-                                wx = wx + "\"" + replaceEscapesAndDots(SourceOldProvState) + "\" ";
+                                wx = wx + "\"" + replaceEscapesAndDots(Field_info.name) + "\" ";
                                 wx = wx + targetIndex;
                                 destination.WriteLine(wx);
                                 do_MAP(TextRow);
@@ -648,14 +646,12 @@ namespace HMIListGenerator
                         {
                             string oldParameterName = ExcelCell(TextRow, 2);
                             string indexstr = ExcelCell(TextRow, 8);
-                            string SourceOldProvState = "";
                             string wx = "store@: ";
                             wx = wx + oldParameterName + " ";
                             wx = wx + "\"";
                             extracted_SID_info Field_info = OldNamesAndNamespaces.findSidElement(indexstr);
                             if (Field_info != null)
                             {
-                                SourceOldProvState = Field_info.name;
                                 bool first = true;
                                 foreach (var ns2 in Field_info.namespaces)
                                 {
@@ -663,7 +659,7 @@ namespace HMIListGenerator
                                     first = false;
                                 }
                                 wx = wx + "\" ";
-                                wx = wx + "\"" + replaceEscapesAndDots(SourceOldProvState) + "\"";
+                                wx = wx + "\"" + replaceEscapesAndDots(Field_info.name) + "\"";
                                 destination.WriteLine(wx);
                             }
                             else
@@ -712,23 +708,23 @@ namespace HMIListGenerator
                         break;
 
                 case "CMDMAP_LM":
-                        string targetIndex3 = ExcelCell(TextRow, 8);
-                        string oldEnum = ExcelCell(TextRow, 16);
+                        string oldCommandLM = ExcelCell(TextRow, 8);
+                        string newCommandLM = ExcelCell(TextRow, 16);
                         // Keeps only the leading run of digits and dots from a cell, so "12 Text"
                         // gives "12"; the enumeration name is looked up by that old value.
                         Regex rule_index_value = new Regex(@"^\s*([\d\.]*)\s*(.*)$");
                         {
                             string wx = "cmdmap_LM: ";
-                            wx = wx + rule_index_value.Replace(targetIndex3, "$1").Trim() + " ";
-                            wx = wx + rule_index_value.Replace(oldEnum, "$1").Trim() + " \"";
-                            extracted_enumeration_element value_info = OldLogicmanagerEnums.findEnumerationElement(rule_index_value.Replace(targetIndex3, "$1").Trim());
+                            wx = wx + rule_index_value.Replace(oldCommandLM, "$1").Trim() + " ";
+                            wx = wx + rule_index_value.Replace(newCommandLM, "$1").Trim() + " \"";
+                            extracted_enumeration_element value_info = OldLogicmanagerEnums.findEnumerationElement(rule_index_value.Replace(oldCommandLM, "$1").Trim());
                             if (value_info != null)
                             {
                                 wx = wx + value_info.name;
                             }
                             else
                             {
-                                System.Console.WriteLine("Logicsmanager command" + targetIndex3 + " does not exist");
+                                System.Console.WriteLine("Logicsmanager command" + oldCommandLM + " does not exist");
                                 wx = wx + "not used";
                             }
                             wx = wx + "\"";
@@ -737,20 +733,20 @@ namespace HMIListGenerator
                         break;
 
                 case "CMDMAP_AM":
-                        string targetIndex2 = ExcelCell(TextRow, 8);
-                        string newEnum = ExcelCell(TextRow, 16);
+                        string oldCommandAM = ExcelCell(TextRow, 8);
+                        string newCommandAM = ExcelCell(TextRow, 16);
                         rule_index_value = new Regex(@"^\s*([\d\.]*)\s*(.*)$");
                         {
                             string wx = "cmdmap_AM: ";
-                            wx = wx + rule_index_value.Replace(targetIndex2, "$1").Trim() + " ";
-                            wx = wx + rule_index_value.Replace(newEnum, "$1").Trim() + " \"";
-                            extracted_enumeration_element value_info = OldAnalogmanagerEnums.findEnumerationElement(rule_index_value.Replace(targetIndex2, "$1").Trim());
+                            wx = wx + rule_index_value.Replace(oldCommandAM, "$1").Trim() + " ";
+                            wx = wx + rule_index_value.Replace(newCommandAM, "$1").Trim() + " \"";
+                            extracted_enumeration_element value_info = OldAnalogmanagerEnums.findEnumerationElement(rule_index_value.Replace(oldCommandAM, "$1").Trim());
                             if (value_info != null)
                             {
                                 wx = wx + value_info.name;
                             }
                             else {
-                                System.Console.WriteLine("Analogmanagermanager command" + targetIndex2 + " does not exist");
+                                System.Console.WriteLine("Analogmanagermanager command" + oldCommandAM + " does not exist");
                                 wx = wx + "not used";
                             }
                             wx = wx + "\"";
