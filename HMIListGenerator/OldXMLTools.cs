@@ -957,13 +957,13 @@ namespace HMIListGenerator
               string sesize = type=="Ushort"||type=="Multi"||type=="Short"||type=="Cosphi"?"16":"32";
               string sesigned = type=="Short"||type=="Long"||type=="Cosphi"?"true":"false";
               string[] serializationhandles = getSIDHandles(Helpers.GetINT(index, 0));
-              string serialvariablename=serializationhandles[0];
+              string servlinkhandle=serializationhandles[0];
               string multinumber=serializationhandles[1];
 
               sidlines.Add("        <DataItem Name=\""+name.Trim()+"\" Access=\""+hiddensecurity+"\">");
               sidlines.Add("                <Integer Size=\""+sesize+"\" IsSigned=\""+sesigned+"\"/>");
               sidlines.Add("                <CommunicationProperties>");
-              sidlines.Add("                        <Servlink Handle=\""+serialvariablename+"\" />");
+              sidlines.Add("                        <Servlink Handle=\""+servlinkhandle+"\" />");
               sidlines.Add("                        <CANopen Multiplexor=\""+multinumber+"\" />");
               sidlines.Add("                </CommunicationProperties>");
               if (flags.Contains("W"))
@@ -1033,7 +1033,7 @@ namespace HMIListGenerator
               maximum= OldXMLTools.hextodez(maximum);
 
               string[] serializationhandles = getSIDHandles(Helpers.GetINT(index, 0));
-              string serialvariablename=serializationhandles[0];
+              string servlinkhandle=serializationhandles[0];
               string multinumber=serializationhandles[1];
 
               // Namespaces open outer to inner here and close in reverse order below, so the item
@@ -1084,7 +1084,7 @@ namespace HMIListGenerator
                 }
                 sidlines.Add("                </BitFields>");
                 sidlines.Add("                <CommunicationProperties>");
-                sidlines.Add("                        <Servlink Handle=\""+serialvariablename+"\" />");
+                sidlines.Add("                        <Servlink Handle=\""+servlinkhandle+"\" />");
                 sidlines.Add("                        <CANopen Multiplexor=\""+multinumber+"\" />");
                 sidlines.Add("                </CommunicationProperties>");
                 sidlines.Add("        </DataItem>");
@@ -1096,7 +1096,7 @@ namespace HMIListGenerator
                   sidlines.Add("        <DataItem Name=\""+index+" "+descript_US+"\" Access=\""+standardsecurity+"\">");
                   sidlines.Add("                <String MaximumSize=\""+sesize+"\" Encoding=\"UTF-8\"/>");
                   sidlines.Add("                <CommunicationProperties>");
-                  sidlines.Add("                        <Servlink Handle=\""+serialvariablename+"\" />");
+                  sidlines.Add("                        <Servlink Handle=\""+servlinkhandle+"\" />");
                   sidlines.Add("                        <CANopen Multiplexor=\""+multinumber+"\" />");
                   sidlines.Add("                </CommunicationProperties>");
                   if (default_!="")
@@ -1109,7 +1109,7 @@ namespace HMIListGenerator
                   sidlines.Add("        <DataItem Name=\""+index+" "+descript_US+"\" Access=\""+standardsecurity+"\">");
                   sidlines.Add("                <Integer Size=\""+sesize+"\" IsSigned=\""+sesigned+"\""+enumerationname+"/>");
                   sidlines.Add("                <CommunicationProperties>");
-                  sidlines.Add("                        <Servlink Handle=\""+serialvariablename+"\" />");
+                  sidlines.Add("                        <Servlink Handle=\""+servlinkhandle+"\" />");
                   sidlines.Add("                        <CANopen Multiplexor=\""+multinumber+"\" />");
                   sidlines.Add("                </CommunicationProperties>");
                   sidlines.Add("                <Units>"+unit_US+"</Units>");
@@ -1212,9 +1212,9 @@ namespace HMIListGenerator
           sid_lines.WriteLine("\t\t<Integer Size=\"16\" IsSigned=\"false\"/>");
           sid_lines.WriteLine("\t\t<CommunicationProperties>");
           string[] serializationhandles = getSIDHandles(Helpers.GetINT(IdxPassword, 0));
-          string serialvariablename=serializationhandles[0];
+          string servlinkhandle=serializationhandles[0];
           string multinumber=serializationhandles[1];
-          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+serialvariablename+"\" />");
+          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+servlinkhandle+"\" />");
           sid_lines.WriteLine("\t\t\t<CANopen Multiplexor=\""+multinumber+"\" />");
           sid_lines.WriteLine("\t\t</CommunicationProperties>");
           sid_lines.WriteLine("\t\t<Minimum>");
@@ -1229,9 +1229,9 @@ namespace HMIListGenerator
           sid_lines.WriteLine("\t\t<Integer Size=\"16\" IsSigned=\"false\"/>");
           sid_lines.WriteLine("\t\t<CommunicationProperties>");
           serializationhandles = getSIDHandles(Helpers.GetINT(idxRandomnumber, 0));
-          serialvariablename=serializationhandles[0];
+          servlinkhandle=serializationhandles[0];
           multinumber=serializationhandles[1];
-          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+serialvariablename+"\" />");
+          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+servlinkhandle+"\" />");
           sid_lines.WriteLine("\t\t\t<CANopen Multiplexor=\""+multinumber+"\" />");
           sid_lines.WriteLine("\t\t</CommunicationProperties>");
           sid_lines.WriteLine("\t\t</RandomDataItem>");
@@ -1239,9 +1239,9 @@ namespace HMIListGenerator
           sid_lines.WriteLine("\t\t<Integer Size=\"16\" IsSigned=\"false\"/>");
           sid_lines.WriteLine("\t\t<CommunicationProperties>");
           serializationhandles = getSIDHandles(Helpers.GetINT(idxCodelevel, 0));
-          serialvariablename=serializationhandles[0];
+          servlinkhandle=serializationhandles[0];
           multinumber=serializationhandles[1];
-          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+serialvariablename+"\" />");
+          sid_lines.WriteLine("\t\t\t<Servlink Handle=\""+servlinkhandle+"\" />");
           sid_lines.WriteLine("\t\t\t<CANopen Multiplexor=\""+multinumber+"\" />");
           sid_lines.WriteLine("\t\t</CommunicationProperties>");
           sid_lines.WriteLine("\t\t</LevelDataItem>");
@@ -1858,41 +1858,41 @@ namespace HMIListGenerator
           file_handles_list.Add("    "+level+", //CodeLevelWrite");
 
           //Flags
-          string chollaflags="( 0 ";
+          string handleflags="( 0 ";
           if (flags.Contains("M"))
           {
-            chollaflags+="| FLAG_M ";
+            handleflags+="| FLAG_M ";
           }
           if (flags.Contains("E"))
           {
-            chollaflags+="| FLAG_E ";
+            handleflags+="| FLAG_E ";
           }
           if (flags.Contains("R"))
           {
-            chollaflags+="| FLAG_R ";
+            handleflags+="| FLAG_R ";
           }
           if (flags.Contains("W"))
           {
-            chollaflags+="| FLAG_W ";
+            handleflags+="| FLAG_W ";
           }
           if (unsignedformat.Contains(type))
           {
-            chollaflags+="| FLAG_UNSIGNED ";
+            handleflags+="| FLAG_UNSIGNED ";
           }
           if (longformatlist.Contains(type))
           {
-            chollaflags+="| FLAG_LONG ";
+            handleflags+="| FLAG_LONG ";
           }
           if (onebytelist.Contains(type))
           {
-            chollaflags+="| FLAG_BYTE ";
+            handleflags+="| FLAG_BYTE ";
           }
           if (type=="Group")
           {
-            chollaflags+="| FLAG_ISGROUP ";
+            handleflags+="| FLAG_ISGROUP ";
           }
-          chollaflags+=" )";
-          file_handles_list.Add("    "+chollaflags+", //Flags");
+          handleflags+=" )";
+          file_handles_list.Add("    "+handleflags+", //Flags");
           if (isimplemented)
           {
             file_handles_list.Add("    &DDS_"+count.ToString()+", //DDS address");
@@ -1911,20 +1911,20 @@ namespace HMIListGenerator
           }
 
           file_texts_list.Add("const unsigned char ucText_"+count.ToString()+"[] = {  //index: "+index+" Name: "+name);
-          List<string[]> listtmp= new List<string[]>();
-          listtmp.Add(new string[]{"DE",dbelement.descript_DE,dbelement.format_DE,dbelement.unit_DE});
-          listtmp.Add(new string[]{"US",dbelement.descript_US,dbelement.format_US,dbelement.unit_US});
-          listtmp.Add(new string[]{"JP",dbelement.descript_JP,dbelement.format_JP,dbelement.unit_JP});
-          listtmp.Add(new string[]{"PT",dbelement.descript_PT,dbelement.format_PT,dbelement.unit_PT});
-          listtmp.Add(new string[]{"CN",dbelement.descript_CN,dbelement.format_CN,dbelement.unit_CN});
-          listtmp.Add(new string[]{"RU",dbelement.descript_RU,dbelement.format_RU,dbelement.unit_RU});
-          listtmp.Add(new string[]{"TR",dbelement.descript_TR,dbelement.format_TR,dbelement.unit_TR});
-          listtmp.Add(new string[]{"ES",dbelement.descript_ES,dbelement.format_ES,dbelement.unit_ES});
-          listtmp.Add(new string[]{"FR",dbelement.descript_FR,dbelement.format_FR,dbelement.unit_FR});
-          listtmp.Add(new string[]{"IT",dbelement.descript_IT,dbelement.format_IT,dbelement.unit_IT});
-          listtmp.Add(new string[]{"PL",dbelement.descript_PL,dbelement.format_PL,dbelement.unit_PL});
+          List<string[]> langtexts= new List<string[]>();
+          langtexts.Add(new string[]{"DE",dbelement.descript_DE,dbelement.format_DE,dbelement.unit_DE});
+          langtexts.Add(new string[]{"US",dbelement.descript_US,dbelement.format_US,dbelement.unit_US});
+          langtexts.Add(new string[]{"JP",dbelement.descript_JP,dbelement.format_JP,dbelement.unit_JP});
+          langtexts.Add(new string[]{"PT",dbelement.descript_PT,dbelement.format_PT,dbelement.unit_PT});
+          langtexts.Add(new string[]{"CN",dbelement.descript_CN,dbelement.format_CN,dbelement.unit_CN});
+          langtexts.Add(new string[]{"RU",dbelement.descript_RU,dbelement.format_RU,dbelement.unit_RU});
+          langtexts.Add(new string[]{"TR",dbelement.descript_TR,dbelement.format_TR,dbelement.unit_TR});
+          langtexts.Add(new string[]{"ES",dbelement.descript_ES,dbelement.format_ES,dbelement.unit_ES});
+          langtexts.Add(new string[]{"FR",dbelement.descript_FR,dbelement.format_FR,dbelement.unit_FR});
+          langtexts.Add(new string[]{"IT",dbelement.descript_IT,dbelement.format_IT,dbelement.unit_IT});
+          langtexts.Add(new string[]{"PL",dbelement.descript_PL,dbelement.format_PL,dbelement.unit_PL});
 
-          foreach (string[] substrList in listtmp)
+          foreach (string[] substrList in langtexts)
           {
             string lang=substrList[0];
             // Each language block is compiled only when that language is enabled in kAllLanguages.
@@ -2001,24 +2001,24 @@ namespace HMIListGenerator
             string[] bf_elements=bf_string.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
             List<string> bf_elements2=new List<string>();
             bool inside=false;
-            string tmp="";
+            string bf_joined="";
             foreach (string elem in bf_elements)
             {
               if (inside)
               {
-                tmp=tmp+","+elem.Trim();
+                bf_joined=bf_joined+","+elem.Trim();
                 if (elem.IndexOf(")")>=0)
                 {
-                  bf_elements2.Add(tmp.Trim());
+                  bf_elements2.Add(bf_joined.Trim());
                   inside=false;
-                  tmp="";
+                  bf_joined="";
                 }
               }
               else
               {
                 if (elem.IndexOf("(")>=0 && elem.IndexOf(")")<0)
                 {
-                  tmp=elem.Trim();
+                  bf_joined=elem.Trim();
                   inside=true;
                 }
                 else
@@ -2032,23 +2032,23 @@ namespace HMIListGenerator
             // Entries are taken in pairs of bit specifier and name. An odd last entry is dropped.
             for (int bf_cnt=0; bf_cnt<(bf_elements2.Count()/2*2); bf_cnt+=2)
             {
-              string bf_e1=bf_elements2[bf_cnt].Trim();
-              string bf_e2=bf_elements2[bf_cnt+1].Trim();
-              int[] bf_numbers = Helpers.getBitgroupinfo(Helpers.GetINT(bf_e1, 0));
+              string bf_mask=bf_elements2[bf_cnt].Trim();
+              string bf_field=bf_elements2[bf_cnt+1].Trim();
+              int[] bf_numbers = Helpers.getBitgroupinfo(Helpers.GetINT(bf_mask, 0));
               int bf_startbit=bf_numbers[0];
               int bf_length=bf_numbers[1];
 
-              if (bf_e2.IndexOf("(")>=0)
+              if (bf_field.IndexOf("(")>=0)
               {
                 Regex r;
                 r = new Regex("^([^\\(\\)]+)(\\(.+\\))\\s*$");
-                if (r.IsMatch(bf_e2))
+                if (r.IsMatch(bf_field))
                 {
-                  string msgname=r.Replace(bf_e2,"$1");
+                  string msgname=r.Replace(bf_field,"$1");
                   file_bitfielddefs_list.Add("/* GROUP="+msgname+" */");
                   file_bitfielddefs_list.Add("#define BF_"+name+"_"+msgname+"_Pos  "+bf_startbit.ToString());
                   file_bitfielddefs_list.Add("#define BF_"+name+"_"+msgname+"_Len  "+bf_length.ToString());
-                  string enumstring=r.Replace(bf_e2,"$2");
+                  string enumstring=r.Replace(bf_field,"$2");
                   enumstring=enumstring.Substring(1,enumstring.Length-2);
                   string[] enumerations=enumstring.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
                   foreach (string enu in enumerations)
@@ -2066,7 +2066,7 @@ namespace HMIListGenerator
               {
                 // A field without listed alternatives is treated as a flag with alternatives 0 and
                 // 1.
-                string msgname=bf_e2;
+                string msgname=bf_field;
                 file_bitfielddefs_list.Add("/* GROUP="+msgname+" */");
                 file_bitfielddefs_list.Add("#define BF_"+name+"_"+msgname+"_Pos  "+bf_startbit.ToString());
                 file_bitfielddefs_list.Add("#define BF_"+name+"_"+msgname+"_Len  "+bf_length.ToString());
