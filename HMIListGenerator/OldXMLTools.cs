@@ -175,7 +175,7 @@ namespace HMIListGenerator
         {
           if (!(element.index.StartsWith("_")))
           {
-            namesfile.WriteLine("#define kIdx"+element.name+" "+element.index.ToString());
+            namesfile.WriteLine("#define kIdx"+element.name+" "+element.index);
           }
         }
         namesfile.Close();
@@ -840,8 +840,7 @@ namespace HMIListGenerator
             if (element.type=="Multi")   //has to be enumerated
             {
               string idx=element.index.Trim();
-              string extra=element.extra;
-              string[] values=extra.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
+              string[] values=element.extra.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
               enumlines.Add("        <Enumeration Name=\"ENUM_"+idx+"\" Else=\"!!!\">");
               // Alternatives are emitted in reverse order, but each keeps its position as its
               // value. An alternative without a known name is skipped, which leaves a gap in the
@@ -1293,8 +1292,7 @@ namespace HMIListGenerator
 
         //then read out the typenames that refer to elements which shall be changed
         List<string> elementslistlist = new List<string>();
-        string elementsliststring = elementslist;
-        foreach (string substr in elementsliststring.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries))
+        foreach (string substr in elementslist.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries))
         {
           elementslistlist.Add("<"+substr.Trim()+">");
         }
@@ -1522,8 +1520,7 @@ namespace HMIListGenerator
         string bytes = "";
 
         int count = 0;
-        char[] charArray = strng.ToCharArray();
-        foreach (char c in charArray)
+        foreach (char c in strng.ToCharArray())
         {
           var utfVal = (int)c;
 
@@ -1972,9 +1969,8 @@ namespace HMIListGenerator
             }
             file_enumdefs_list.Add("/* Enumeration, index ="+index+", name="+name+" */");
 
-            string[] temp2=extra.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
             int enumindex=0;
-            foreach (string substr in temp2)
+            foreach (string substr in extra.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries))
             {
               // Alternatives are numbered from 0 in the order listed in extra.
               file_enumdefs_list.Add("#define EN_"+name+"_Alt_"+substr.Trim()+"  "+(enumindex++).ToString());
