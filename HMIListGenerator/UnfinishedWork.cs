@@ -27,7 +27,7 @@ namespace HMIListGenerator
         ///    mManagerLogicResult mit idx, name und description aus GAP, sonst mManagerLogicResult(1,1)  //Check!
         /// 
         /// </summary>
-        private static bool dummy()
+        private static bool replaceManagerResults()
         {
 
             StreamReader sourceFile;
@@ -47,7 +47,7 @@ namespace HMIListGenerator
             Database database = new Database(database_xmlFileName);
 
             List<string[]> Logmans = new List<string[]>();
-            List<string[]> ALOgmans = new List<string[]>();
+            List<string[]> Analogmans = new List<string[]>();
 
 
 
@@ -73,7 +73,7 @@ namespace HMIListGenerator
                             string description = database.findDescript(idx);
                             string[] entry = { idx/*0*/, spl[0]/*1*/, spl[1]/*2*/, name/*3*/, description/*4*/ };
 
-                            ALOgmans.Add(entry);
+                            Analogmans.Add(entry);
 
                         }
 
@@ -113,7 +113,7 @@ namespace HMIListGenerator
             // the matching mListend( of an analog or logic manager.
             string mode = "start";
 
-            string[] gans = null;
+            string[] foundLogman = null;
 
 
             // Set by a state when the current line must be dropped; reset after each line so only
@@ -150,7 +150,7 @@ namespace HMIListGenerator
 
                             // Cleared per logic list so a match from an earlier list never leaks
                             // into a later one.
-                            gans = null;
+                            foundLogman = null;
                             if (s.StartsWith("Logman_"))
                             {
                                 // Drops the 7-character "Logman_" prefix, so kIdxLogman_12 is
@@ -161,7 +161,7 @@ namespace HMIListGenerator
                                 {
                                     if ("Lga" + t == logman[3])
                                     {
-                                        gans = logman;
+                                        foundLogman = logman;
                                         break;
 
                                     }
@@ -224,11 +224,11 @@ namespace HMIListGenerator
 
                             // With no matching entry a placeholder marked //Check! is written for
                             // manual follow-up.
-                            if (gans != null)
+                            if (foundLogman != null)
                             {
                                 // Emits group parts as the macro arguments and keeps index, name
                                 // and description only in the trailing comment.
-                                targetFile.WriteLine("mManagerLogicResult(" + gans[1] + "," + gans[2] + ")  //idx(" + gans[0] + ") name(" + gans[3] + ")  descript_00(\"" + gans[4] + "\")ok?");
+                                targetFile.WriteLine("mManagerLogicResult(" + foundLogman[1] + "," + foundLogman[2] + ")  //idx(" + foundLogman[0] + ") name(" + foundLogman[3] + ")  descript_00(\"" + foundLogman[4] + "\")ok?");
                             }
                             else
                             {
@@ -278,7 +278,7 @@ namespace HMIListGenerator
         /// Copies the panel source and, in each logic or analog manager, replaces everything
         /// between mButton08 and mButton10 with a conditional mButton09.
         /// </summary>
-        private static bool dummy1()
+        private static bool replaceButton09InManagers()
         {
 
             StreamReader sourceFile;
@@ -378,7 +378,7 @@ namespace HMIListGenerator
 
 
 
-        public static bool dummy2(string sourceFilename, string targetFilename)
+        public static bool expandAnalogmanagerSequence(string sourceFilename, string targetFilename)
         {
 
             // Both parameters are overwritten, so the arguments passed in are ignored.
@@ -402,56 +402,55 @@ namespace HMIListGenerator
                 if (r.IsMatch(line))
                 {
                     string s = r.Replace(line, "$1");
-                    string nspcs = r.Replace(line, "$2");
+                    string namespacePath = r.Replace(line, "$2");
 
 
 
 
                     // A double dot is an escaped literal dot: it is masked before splitting so
                     // only the last real namespace segment is taken, then restored.
-                    string temp4 = nspcs.Replace("..", "_THISISAPOINT_");
-                    string[] spl = temp4.Split('.');
+                    string[] spl = namespacePath.Replace("..", "_THISISAPOINT_").Split('.');
 
-                    string temp3 = spl[spl.Count() - 1].Replace("_THISISAPOINT_", ".");
-
+                    string lastSegment = spl[spl.Count() - 1].Replace("_THISISAPOINT_", ".");
 
 
 
-                    string temp2 = temp3.Trim();
+
+                    string name = lastSegment.Trim();
 
                     // Strips leading digits one at a time, e.g. "12Boost" becomes "Boost"; a name
                     // that is all digits ends up empty.
                     r = new Regex(@"^\d.*$");
 
-                    while (r.IsMatch(temp2))
+                    while (r.IsMatch(name))
                     {
-                        temp2 = temp2.Substring(1);
+                        name = name.Substring(1);
                     }
 
-                    temp2 = temp2.Trim();
+                    name = name.Trim();
 
                     // Each match expands into a START/END block with the name, the raw last
                     // segment and a fixed list of sub-entries.
-                    targetFile.WriteLine("START -------------- " + temp2);
+                    targetFile.WriteLine("START -------------- " + name);
 
-                    targetFile.WriteLine(temp2); 
+                    targetFile.WriteLine(name); 
                     targetFile.WriteLine();
-                    targetFile.WriteLine(temp3);
+                    targetFile.WriteLine(lastSegment);
 
 
-                    targetFile.WriteLine(nspcs + ".Analog1");
-                    targetFile.WriteLine(nspcs + ".Analog2");
-                    targetFile.WriteLine(nspcs + ".Constant1");
-                    targetFile.WriteLine(nspcs + ".Logic1");
-                    targetFile.WriteLine(nspcs + ".Logic2");
-                    targetFile.WriteLine(nspcs + ".FunctionType");
+                    targetFile.WriteLine(namespacePath + ".Analog1");
+                    targetFile.WriteLine(namespacePath + ".Analog2");
+                    targetFile.WriteLine(namespacePath + ".Constant1");
+                    targetFile.WriteLine(namespacePath + ".Logic1");
+                    targetFile.WriteLine(namespacePath + ".Logic2");
+                    targetFile.WriteLine(namespacePath + ".FunctionType");
 
-                    targetFile.WriteLine(nspcs + ".Operators-Unary1");
-                    targetFile.WriteLine(nspcs + ".Operators-Unary2");
+                    targetFile.WriteLine(namespacePath + ".Operators-Unary1");
+                    targetFile.WriteLine(namespacePath + ".Operators-Unary2");
                     // FunctionType is written twice per block.
-                    targetFile.WriteLine(nspcs + ".FunctionType");
+                    targetFile.WriteLine(namespacePath + ".FunctionType");
 
-                    targetFile.WriteLine("END -------------- " + temp2);
+                    targetFile.WriteLine("END -------------- " + name);
                     targetFile.WriteLine();
                     targetFile.WriteLine();
                     targetFile.WriteLine();
@@ -473,7 +472,7 @@ namespace HMIListGenerator
         /// <summary>
         /// get allenums in list
         /// </summary>
-        public static void dummy3()
+        public static void exportLogicElements()
         {
             string xmlFileName = @"C:\c166\LS5\trunk\LS5_database.xml";
             
@@ -484,11 +483,11 @@ namespace HMIListGenerator
 
             // Exports only Logic elements as semicolon-separated rows; the leading apostrophe
             // keeps the description as text in a spreadsheet.
-            List<OldXMLDatabaseelement> eigal = OldXMLTools.GetAllDatabasecontent(xmlFileName);
+            List<OldXMLDatabaseelement> elements = OldXMLTools.GetAllDatabasecontent(xmlFileName);
 
 
             StreamWriter file = new System.IO.StreamWriter(File.Create(csvFileName));
-            foreach (OldXMLDatabaseelement elem in eigal)
+            foreach (OldXMLDatabaseelement elem in elements)
             {
                 if (elem.type == "Logic")
                 {
@@ -507,10 +506,10 @@ namespace HMIListGenerator
                     // Padding with two spaces lets Substring(0, 2) work on text shorter than two
                     // characters.
                     string shorttxt = (text + "  ").Substring(0, 2);
-                    bool txtoktopic = true;
+                    bool textMatchesTopic = true;
                     if(!topic.Contains("Group"))
                     {
-                        txtoktopic = false;
+                        textMatchesTopic = false;
                     }
                     else
                     {
@@ -523,10 +522,10 @@ namespace HMIListGenerator
                         string twochar = (topic + "  ").Substring(pos + 5 , 2);
                         if (twochar != shorttxt)
                         {
-                            txtoktopic = false;
+                            textMatchesTopic = false;
                         }
                     }
-                    if (!txtoktopic)
+                    if (!textMatchesTopic)
                     {
                         file.Write("!!!!!!");
                     }
