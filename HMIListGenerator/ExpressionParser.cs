@@ -87,10 +87,8 @@ namespace HMIListGenerator
                     r = new Regex("^(.*\\D)(\\d+)\\s*==\\s*(\\d+)(\\D.*)$");
                     while (r.IsMatch(argument))
                     {
-                        string s = r.Replace(argument, "$1");
                         string x = r.Replace(argument, "$2");
                         string xx = r.Replace(argument, "$3");
-                        string y_ = r.Replace(argument, "$4");
                         {
                             int q = int.Parse(x);
                             int qq = int.Parse(xx);
@@ -109,10 +107,8 @@ namespace HMIListGenerator
                     r = new Regex("^(.*\\D)(\\d+)\\s*!=\\s*(\\d+)(\\D.*)$");
                     while (r.IsMatch(argument))
                     {
-                        string s = r.Replace(argument, "$1");
                         string x = r.Replace(argument, "$2");
                         string xx = r.Replace(argument, "$3");
-                        string y_ = r.Replace(argument, "$4");
                         {
                             int q = int.Parse(x);
                             int qq = int.Parse(xx);
@@ -138,8 +134,7 @@ namespace HMIListGenerator
                         {
                             int q = int.Parse(x);
                             int qq = int.Parse(xx);
-                            int qqq = q & qq;
-                            argument = s + qqq.ToString() + y_;
+                            argument = s + (q & qq).ToString() + y_;
                         }
                     }
                 }
@@ -154,8 +149,7 @@ namespace HMIListGenerator
                         {
                             int q = int.Parse(x);
                             int qq = int.Parse(xx);
-                            int qqq = q | qq;
-                            argument = s + qqq.ToString() + y_;
+                            argument = s + (q | qq).ToString() + y_;
                         }
                     }
                 }
