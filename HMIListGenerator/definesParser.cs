@@ -201,8 +201,7 @@ namespace HMIListGenerator
 
             int nesting = 0;
             List<preproelement> preprolist = new List<preproelement>();
-            string[] prearray = predefinitions.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string s in prearray)
+            foreach (string s in predefinitions.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] param = s.Split(new Char[] { ':' });
                 // Predefinitions come as name:value pairs separated by commas; an entry without a
@@ -247,8 +246,7 @@ namespace HMIListGenerator
                 List<preproelement> interimlist = new List<preproelement>();
                 for (int a = 0; a < IfPosition; a++)                  // all old items up to #if remain unmodified
                 {
-                    preproelement element = preprolist[a];
-                    interimlist.Add(element);
+                    interimlist.Add(preprolist[a]);
                 }
                 // Only the chosen branch stays; the #if, #else and #endif entries and the other
                 // branch are dropped.
@@ -270,8 +268,7 @@ namespace HMIListGenerator
                     }
                 for (int a = EndifPosition + 1; a < preprolist.Count(); a++)          // all after #endif
                 {
-                    preproelement element = preprolist[a];
-                    interimlist.Add(element);
+                    interimlist.Add(preprolist[a]);
                 }
                 preprolist = interimlist;
             }
