@@ -401,7 +401,6 @@ namespace HMIListGenerator
                 Regex r = new Regex(@"^#*:replace_Analogmanager ""([^""]*)"" ""(.*)""$");
                 if (r.IsMatch(line))
                 {
-                    string s = r.Replace(line, "$1");
                     string namespacePath = r.Replace(line, "$2");
 
 
